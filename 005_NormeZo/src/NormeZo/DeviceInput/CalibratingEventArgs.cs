@@ -1,0 +1,27 @@
+using System;
+
+namespace NormeZo.DeviceInput
+{
+  /// <summary>
+  /// Calibration progress; CurrentStep can exceed NbSteps by one on the final report.
+  /// </summary>
+  public class CalibratingEventArgs:EventArgs
+  {
+    public int CurrentStep
+    {
+      get;
+      private set;
+    }
+    public int NbSteps
+    {
+      get;
+      private set;
+    }
+
+    public CalibratingEventArgs(int currentStep, int maxSteps)
+    {
+      CurrentStep = currentStep;
+      NbSteps = maxSteps;
+    }
+  }
+}

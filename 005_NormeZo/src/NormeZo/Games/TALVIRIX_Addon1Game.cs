@@ -1,0 +1,43 @@
+using System.Resources;
+using System.Windows.Forms;
+using NormeZo.Drawing;
+using NormeZo.TalvirixDevice;
+
+namespace NormeZo.Games
+{
+    /// <summary>
+    /// Represents the core of a complete training game.
+    /// A valid game ...
+    /// - has a constructor with no arguments
+    /// - is a subclass of BBGame
+    /// </summary>
+    internal class TALVIRIX_Addon1Game : BBGame
+    {
+        /// <summary>
+        /// Spielspezifische aktuelle Zeit auf dem Feld.
+        /// </summary>
+        public GameTime TimeOnField
+        {
+            get;
+            protected set;
+        }
+
+        /// <summary>
+        /// Spielspezifische aktuelle Zeit neben dem Feld.
+        /// </summary>
+        public GameTime TimeOffField
+        {
+            get;
+            protected set;
+        }
+
+        /// <summary>
+        /// Spielspezifische aktuelle Gesamtzeit.
+        /// </summary>
+        public GameTime TotalTime
+        {
+            get;
+            protected set;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace NormeZo.Printing
+{
+    public class PrintPrimitiveImage : IPrintPrimitive
+    {
+        public Bitmap Image
+        {
+            set { _bitmap = value; }
+            get { return _bitmap; }
+        }
+        private Bitmap _bitmap;
+
+        public PrintPrimitiveImage(Bitmap buf)
+        {
+            Image = buf;
+        }
+
+        public float CalculateHeight(PrintEngine engine, System.Drawing.Graphics graphics) 
+        {
+            GraphicsUnit unit = graphics.PageUnit;
+            // Height is the bitmap's own size in the page unit, whatever width it is later drawn
+            // at.
+            return Image.GetBounds(ref unit).Height;
+        }
+
+        public void Draw(PrintEngine engine, float yPos, System.Drawing.Graphics graphics, System.Drawing.Rectangle elementBounds) 
+        {
+			graphics.SmoothingMode = SmoothingMode.HighQuality;
+			graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
+			// Stretches to fill elementBounds exactly; the aspect ratio holds only if the caller's
+			// rectangle matches it.
+			graphics.DrawImage(Image, elementBounds.Left, yPos, elementBounds.Width, elementBounds.Height);
+        }
+    }
+}
