@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using WELDEZO;
 using DalteTix;
 using DorleRio;
-using HelperX;
+using Helper;
 using Timer = System.Timers.Timer;
 
 namespace WeldezoManagerDll

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using WELDEZO;
-using WELDEZO.ChannelSetConfiguration;
+using static WELDEZO.ChannelSetConfiguration;
 using System.Data;
 
 namespace DorleRio

@@ -1,5 +1,5 @@
 using WELDEZO;
-using WELDEZO.ChannelSetConfiguration;
+using static WELDEZO.ChannelSetConfiguration;
 
 namespace DorleRio
 {

@@ -1,4 +1,4 @@
-using HelperX;
+using Helper;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using NormeZo.DeviceInput;
 using NormeZo.DeviceInput.WELDEZO_DeviceInput;
-using NormeZo.Helper;
+using Helper;
 using NormeZo.HEG;
 using NormeZo.MbpInput;
 using NormeZo.Properties;

@@ -14,7 +14,7 @@ using NormeZo.Statistics;
 using NormeZo.License;
 using NormeZo.MbpDevice;
 using NormeZo.ExternConnectors;
-using NormeZo.Helper;
+using Helper;
 using NormeZo.Database;
 using NormeZo.Properties;
 using DorleRioDll;

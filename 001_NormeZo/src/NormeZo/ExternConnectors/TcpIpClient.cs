@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
 using System.Diagnostics;
-using NormeZo.ExternConnectors.Helper;
+using Helper;
 
 
 

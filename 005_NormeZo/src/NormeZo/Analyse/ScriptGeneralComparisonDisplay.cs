@@ -10,7 +10,7 @@ using NormeZo.Analyse;
 using DorleRio;
 using DorleRioDll;
 using NormeZo.MelvariaConnector;
-using NormeZo.Helper;
+using Helper;
 using System.Windows.Forms.DataVisualization.Charting;
 using NormeZo.DatalinkManagement;
 

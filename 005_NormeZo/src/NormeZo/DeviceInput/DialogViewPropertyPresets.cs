@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 
-using NormeZo.Helper;
+using Helper;
 using NormeZo.Properties;
 
 namespace NormeZo.DeviceInput

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using NormeZo.Helper;
+using Helper;
 
 namespace NormeZo.DeviceInput
 {

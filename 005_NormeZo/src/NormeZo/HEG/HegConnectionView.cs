@@ -1,5 +1,5 @@
 using NormeZo.DeviceInput;
-using NormeZo.Helper;
+using Helper;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
