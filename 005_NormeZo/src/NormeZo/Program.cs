@@ -25,7 +25,8 @@ namespace NormeZo
 
         public static MainWindow MainWnd;
         public static ResourceManager Resource = global::NormeZo.Resource.ResourceManager;
-        public static CultureInfo Culture = CultureInfo.CurrentUICulture;
+        /// <summary>The strings and the reading scripts (data\scripts\en) are English.</summary>
+        public static CultureInfo Culture = CultureInfo.GetCultureInfo("en");
         public static LicenseManager License;
         public static ConnectorToDiagnosticManager ConnectorToDiagnosticManager;
 
