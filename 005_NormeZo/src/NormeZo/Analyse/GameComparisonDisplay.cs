@@ -172,7 +172,7 @@ namespace NormeZo.Analyse
             bool printCorporateID = (Program.License.IsServiceSubscriptionLicenseValid && Settings.Default.useCustomerData);
             bool printLogo = printCorporateID && Settings.Default.useLogo && Program.makeLogoAvaiable;
 
-            e.Graphics.DrawString(Properties.Resource.S_Compare_Script5 + " - " +
+            e.Graphics.DrawString(Resource.S_Compare_Script5 + " - " +
                                   m_gamesComparisonParameters.m_sessionType + " - " +
                                   m_gamesComparisonParameters.parentNode.Parent.Text,
                                   font, brush, bounds.X, bounds.Y);
@@ -182,7 +182,7 @@ namespace NormeZo.Analyse
                 StringFormat format = new StringFormat();
                 format.Alignment = StringAlignment.Far;
                 // Far alignment makes the text end at the right margin instead of starting there.
-                e.Graphics.DrawString("© " + DateTime.Now.Year + " " + Properties.Resource.S_Printing_Copyright2, font, brush, bounds.X + bounds.Width, bounds.Y, format);
+                e.Graphics.DrawString("© " + DateTime.Now.Year + " " + Resource.S_Printing_Copyright2, font, brush, bounds.X + bounds.Width, bounds.Y, format);
             }
             e.Graphics.DrawLine(pen, bounds.Left, bounds.Top + lineHeight + 2, bounds.Right, bounds.Top + lineHeight + 2);
 
@@ -207,10 +207,10 @@ namespace NormeZo.Analyse
             string text = "";
             if (!printCorporateID)
             {
-                text = "© " + DateTime.Now.Year + " " + Properties.Resource.S_Printing_Copyright2 + ", " +
-                       Properties.Resource.S_Printing_Copyright_Address + ", " +
-                       Properties.Resource.S_Printing_Copyright_Tel + ", " +
-                       Properties.Resource.S_Printing_Copyright_EMail;
+                text = "© " + DateTime.Now.Year + " " + Resource.S_Printing_Copyright2 + ", " +
+                       Resource.S_Printing_Copyright_Address + ", " +
+                       Resource.S_Printing_Copyright_Tel + ", " +
+                       Resource.S_Printing_Copyright_EMail;
             }
             else
             {
@@ -224,8 +224,8 @@ namespace NormeZo.Analyse
                        ScriptFourStepComparisonDisplay.decideIfThere(strasse, strasse + ", ") +
                        ScriptFourStepComparisonDisplay.decideIfThere(PLZ, PLZ + " ") +
                        ScriptFourStepComparisonDisplay.decideIfThere(Stadt, Stadt + ", ") +
-                       ScriptFourStepComparisonDisplay.decideIfThere(tel, Properties.Resource.S_Printing_Copyright_TelText + " " + tel + ", ") +
-                       ScriptFourStepComparisonDisplay.decideIfThere(email, Properties.Resource.S_Printing_Copyright_EMailText + " " + email);
+                       ScriptFourStepComparisonDisplay.decideIfThere(tel, Resource.S_Printing_Copyright_TelText + " " + tel + ", ") +
+                       ScriptFourStepComparisonDisplay.decideIfThere(email, Resource.S_Printing_Copyright_EMailText + " " + email);
 
                 // Every part except the email ends in ", ", so when the email part adds nothing
                 // the trailing separator is cut.
@@ -416,7 +416,7 @@ namespace NormeZo.Analyse
                 return;
             }
 
-            m_druckenToolStripMenuItem.Text = Properties.Resource.S_StatsModule_ContextMenu_PrintMenu;
+            m_druckenToolStripMenuItem.Text = Resource.S_StatsModule_ContextMenu_PrintMenu;
             m_druckenToolStripMenuItem.Enabled = true;
             this.Cursor = Cursors.Default;
         }
