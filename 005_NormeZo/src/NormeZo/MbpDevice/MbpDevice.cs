@@ -1,5 +1,4 @@
 using AreaByPath.Geometry;
-using MbpSocketConnectorDll;
 using System.IO.Ports;
 
 namespace NormeZo.MbpDevice

@@ -5,9 +5,8 @@ using System.Drawing;
 using System.Threading;
 using System.Timers;
 using System.IO.Ports;
-using NormeZo.LogEntry;
+using Helper;
 using NormeZo.MbpDevice.Helper;
-using NormeZo.MbpUtil;
 using System.Reflection;
 using System.Management;
 using System.Windows.Forms;
@@ -192,7 +191,7 @@ namespace NormeZo.MbpDevice
 
         private void startReceiving(int timeOut)
         {
-            Helper.Auxiliary.logprint(1, String.Format("MBPUsbCdcComPort::startReceiving() 001 : stable={0}", m_doUseStableSampleRate));
+            global::Helper.Auxiliary.logprint(1, String.Format("MBPUsbCdcComPort::startReceiving() 001 : stable={0}", m_doUseStableSampleRate));
             m_startTime = new DateTime(0001, 1, 1, 00, 00, 0000);
             prepareReceivingData();
             m_hasNewDataArrived = false;
@@ -238,7 +237,7 @@ namespace NormeZo.MbpDevice
         {
             if (m_isReceiving && !m_hasNewDataArrived && m_isInitialized)
             {
-                Helper.Auxiliary.logprint(String.Format("receive: No new data received since {0} seconds. Stop receiving.", m_timeOutTimer.Period/1000d));
+                global::Helper.Auxiliary.logprint(String.Format("receive: No new data received since {0} seconds. Stop receiving.", m_timeOutTimer.Period/1000d));
                 endReceiving();
                 handleReceivedData();
                 disconnectDevice();
@@ -496,7 +495,7 @@ namespace NormeZo.MbpDevice
                     if ((port["PNPDeviceID"] as string).Contains(VID_PID))
                     {
                         _comPortName = port["DeviceID"] as string;
-                        Helper.Auxiliary.WriteLine(11, "Found MbpDevice in ComPortList : " + _comPortName);
+                        global::Helper.Auxiliary.WriteLine(11, "Found MbpDevice in ComPortList : " + _comPortName);
                         return true;
                     }
                 }
@@ -563,7 +562,7 @@ namespace NormeZo.MbpDevice
                     {
                         if (DataRecieved != null)
                         {
-                            Helper.Auxiliary.WriteLine(11, string.Format("IDR Point [{0}] {1}/{2} at {3},{4} deltaT={5}ms", _ixIdrPoints, buffer[i], buffer[i+1], DateTime.Now, DateTime.Now.Millisecond, (DateTime.Now-_oldTime).TotalMilliseconds));
+                            global::Helper.Auxiliary.WriteLine(11, string.Format("IDR Point [{0}] {1}/{2} at {3},{4} deltaT={5}ms", _ixIdrPoints, buffer[i], buffer[i+1], DateTime.Now, DateTime.Now.Millisecond, (DateTime.Now-_oldTime).TotalMilliseconds));
                             _ixIdrPoints++;
                             _oldTime = DateTime.Now;
                             try

@@ -5,16 +5,20 @@ using System.Drawing;
 using System.Timers;
 using System.Windows.Forms;
 
-namespace NormeZo.DeviceInput
+namespace NormeZo.MbpDevice
 {
     /// <summary>
-    /// Base for board input. Samples come from the serial driver when a board is connected,
+    /// Base for board input. Samples come from the board's manager when a board is connected,
     /// otherwise from a timer that reads the cursor; subclasses supply pointRecalculation for
-    /// device-specific correction.
+    /// device-specific correction and the hooks that connect to their device.
     /// </summary>
-    public abstract class DeviceManager : IDisposable
+    public abstract class MbpDeviceManager : IDisposable
     {
         private int _version = 3;
+
+        // Board coordinates span the full unsigned 16-bit range, 0 to 65535, with this centre.
+        public const float MbpDeviceMiddleValue = 32767.5f;
+        public const int MbpDeviceMaxValue = 65535;
 
         public System.Timers.Timer _timerReading;
         public double _interval;
@@ -25,10 +29,6 @@ namespace NormeZo.DeviceInput
         private bool _useMouseMode;
         public bool _mirrorX;
         public bool _mirrorY;
-
-        private MBP_ComPortDevice _mbpComDevice; // given device
-
-        IntPtr _windowHandle;
 
         private LinkedList<PointF> _dataBuffer;
         private LinkedList<PointF> _filteredDataBuffer;
@@ -47,15 +47,22 @@ namespace NormeZo.DeviceInput
 
         private int _dataCounter;
 
-        private Guid UsbDevicesGuid = new Guid(0xa5dcbf10, 0x6530, 0x11d2, 0x90, 0x1f, 0x00, 0xc0, 0x4f, 0xb9, 0x51, 0xed); //USB
-        private IntPtr _usbEventHandle = IntPtr.Zero;
-
-        // debounce MBPComPortDll_MsgDeviceChanged
-        private DateTime m_lastTimeDeviceChanged = new DateTime(1, 1, 1);
-
         public bool _calibMsgShowing = false;
 
         public abstract bool IsDevicePresent { get; }
+
+        /// <summary>
+        /// Defaults for managers that set none of their own: a stopped cursor timer, the origin in
+        /// the board centre and the board's full range as bounds.
+        /// </summary>
+        protected MbpDeviceManager()
+        {
+            _interval = 5.0;
+            _timerReading = new System.Timers.Timer(_interval);
+            _timerReading.Elapsed += _timerReading_Elapsed;
+            Origin = new PointF(MbpDeviceMiddleValue, MbpDeviceMiddleValue);
+            HardwareBounds = new Rectangle(0, 0, MbpDeviceMaxValue, MbpDeviceMaxValue);
+        }
 
         public int Version
         {
@@ -76,8 +83,6 @@ namespace NormeZo.DeviceInput
             set
             {
                 _interval = value;
-                // Assumes _timerReading was created before the setter is used; it is not created
-                // in this class.
                 _timerReading.Interval = _interval;
             }
         }
@@ -279,71 +284,6 @@ namespace NormeZo.DeviceInput
             }
         }
 
-        /// <summary>
-        /// Order matters: the driver must know the window handle and notification mode before
-        /// setUseMouseMode(false) tries to open the device. Returns whether a board was actually
-        /// opened.
-        /// </summary>
-        public bool Connect(IntPtr windowHandle, int maxBufferSize)
-        {
-            Trace.WriteLine(string.Format("{0} MBPDLL.DeviceManager : Connect 000 : WindowHandle: {1}", DateTime.Now, windowHandle));
-            _windowHandle = windowHandle;
-
-            // Window-message notification is requested only when no reader thread is used; in that
-            // mode data arrives as message 1128 handled in wndproc.
-            int blnDeviceNotification = this._useThread ? 0: 1;
-
-            // inform the Dll about the app's window handle and some other settings...
-            Trace.WriteLine(string.Format("{0} MBPDLL.DeviceManager : Connect 010 : WindowHandle: {1}", DateTime.Now, windowHandle));
-            MBP_ComPortDll.Initialize(_windowHandle, blnDeviceNotification);
-            Trace.WriteLine(string.Format("{0} MBPDLL.DeviceManager : Connect 011 : WindowHandle: {1}", DateTime.Now, windowHandle));
-
-            _usbEventHandle = MBP_UsbCOM.Win32Usb.RegisterForUsbEvents(_windowHandle, UsbDevicesGuid);
-
-            // force a connection attempt...
-            Trace.WriteLine(string.Format("{0} MBPDLL.DeviceManager : Connect 012 : WindowHandle: {1}", DateTime.Now, windowHandle));
-            setUseMouseMode(false);
-
-            _dataBuffer.Clear();
-            _filteredDataBuffer.Clear();
-            setBufferLength(maxBufferSize);
-
-            return _mbpComDevice != null;
-        }
-
-        public bool Connect(IntPtr windowHandle)
-        {
-            // Default buffer capacity of 10000 samples.
-            return Connect(windowHandle, 10000);
-
-        }
-
-
-        /// <summary>
-        /// Returns true when no board connection remains afterwards.
-        /// </summary>
-        public bool Disconnect()
-        {
-            _windowHandle = IntPtr.Zero;
-            setUseMouseMode(true);
-            _dataBuffer.Clear();
-            _filteredDataBuffer.Clear();
-            MBP_UsbCOM.Win32Usb.UnregisterForUsbEvents(_usbEventHandle);
-
-            return _mbpComDevice == null;
-        }
-
-        public bool SwitchToMouseMode()
-        {
-            _windowHandle = IntPtr.Zero;
-            setUseMouseMode(true);
-            _dataBuffer.Clear();
-            _filteredDataBuffer.Clear();
-            MBP_UsbCOM.Win32Usb.UnregisterForUsbEvents(_usbEventHandle);
-
-            return _mbpComDevice == null;
-        }
-
         public delegate void DataTimeOutEventHandler(object sender, EventArgs args);
 
         public event DataTimeOutEventHandler DataTimeOut;
@@ -356,91 +296,10 @@ namespace NormeZo.DeviceInput
 
         /// <summary>
         /// Message pump hook; returns true only when the application has been told to exit and the
-        /// caller should stop processing.
+        /// caller should stop processing. Managers whose driver talks by window messages override it.
         /// </summary>
-        public bool wndproc(Message m)
+        public virtual bool WndProc(ref Message m)
         {
-
-            if (m.Msg == 1125)
-            {
-                DateTime now = DateTime.Now;
-                // Handles the device-changed message only when a previous one arrived within the
-                // last second. The comparison uses time of day only, so around midnight the
-                // difference goes negative and also passes. The timestamp is updated on every
-                // message either way.
-                if (now.TimeOfDay.TotalSeconds - m_lastTimeDeviceChanged.TimeOfDay.TotalSeconds < 1)
-                {
-                    Trace.WriteLine(string.Format("{0} WndProc : received MBPComPortDll_MsgDeviceChanged", DateTime.Now));
-                    if (MBP_ComPortDll.IsConnected())
-                    {
-                        Trace.WriteLine(string.Format("{0} WndProc : board is connected", DateTime.Now));
-                        ConnectToMBPComDevice();
-                        OnDeviceArrived(new DeviceChangedEventArgs(m.Msg, m.LParam, m.WParam));
-                    }
-                    else
-                    {
-                        Trace.WriteLine(string.Format("{0} WndProc : board is NOT connected", DateTime.Now));
-                        DisconnectFromMBPComDevice();
-
-                        OnDeviceRemoved(new DeviceChangedEventArgs(m.Msg, m.LParam, m.WParam));
-             
-
-                    }
-                }
-                m_lastTimeDeviceChanged = now;
-            }
-            else if (m.Msg == 11126)
-            {
-                Trace.WriteLine(string.Format("{0} MBPDLL -- WndProc : ERROR TimeOut 200: msg={1}, lp={2}, wp={3}", DateTime.Now, m.Msg, (int)m.LParam, (int)m.WParam));
-                OnDataTimeOut(new EventArgs());
-                Trace.WriteLine(string.Format("{0} WndProc : received MBPComPortDll_MBPComPortDll_MsgTimeOut", DateTime.Now));
-                Trace.WriteLine(""); Trace.WriteLine("");
-
-                // Both fatal driver errors show a notice and end the application; there is no
-                // recovery path.
-                NotifyForm.Show(Resource.S_DeviceManager_ErrorTimeOut);
-
-                Application.Exit();
-
-                return true;
-            }
-            else if (m.Msg == 1127)
-            {
-                Trace.WriteLine(string.Format("{0} WndProc : received MBPComPortDll_MBPComPortDll_MsgWrongLineBreak", DateTime.Now));
-                Trace.WriteLine("");
-
-                // Logs every process with its priority and CPU time for diagnosis. Reading either
-                // value can throw for processes the app may not query, hence the per-field
-                // fallbacks.
-                foreach (Process p in Process.GetProcesses())
-                {
-                    string prio = "";
-                    try { prio = p.PriorityClass.ToString(); } catch { prio = "-unbekannte Priority-"; }
-                    string t = "";
-                    try { t = p.TotalProcessorTime.ToString(); } catch { t = "-unbekannte ProcessorTime-"; }
-                    Trace.WriteLine(string.Format("{0}: Process: name:{1} priority:{2} ProcessorTime:{3}", DateTime.Now, p.ProcessName, prio, t));
-                }
-                Trace.WriteLine("");
-
-
-                NotifyForm.Show(Resource.S_DeviceManager_ErrorWrongLineBreak);
-
-                Application.Exit();
-                return true;
-            }
-            else if (!_useThread && m.Msg == 1128)
-            {
-                // Only reached without a reader thread, where the driver signals data by message
-                // and the read runs on the UI thread.
-                _mbpComDevice.InvokeDataReceived();
-            }
-            else if (m.Msg == 537)
-            {
-                Trace.WriteLine(string.Format("{0} WndProc : received WM_DEVICECHANGED", DateTime.Now));
-                // Raw device-change notifications are forwarded so the driver can detect its own
-                // board arriving or leaving.
-                MBP_ComPortDll.MessageToDll(m.Msg, m.WParam, m.LParam);
-            }
             return false;
         }
 
@@ -475,12 +334,7 @@ namespace NormeZo.DeviceInput
             if (_useMouseMode)
             {
                 // revert changes
-                if (_mbpComDevice != null)
-                {
-                    _mbpComDevice.DataRecieved -= _mbpComDevice_DataRecieved;
-                    _mbpComDevice.Dispose();
-                    _mbpComDevice = null;
-                }
+                disconnectMbpDeviceInternal();
 
                 HardwareBounds = Screen.PrimaryScreen.Bounds;
 
@@ -490,7 +344,7 @@ namespace NormeZo.DeviceInput
             {
                 _timerReading.Stop();
 
-                ConnectToMBPComDevice();
+                ConnectToMbpDevice();
             }
         }
 
@@ -505,16 +359,16 @@ namespace NormeZo.DeviceInput
 
         public event DeviceArrivedEventHandler DeviceArrived;
 
-        private bool ConnectToMBPComDevice()
+        /// <summary>
+        /// Never connects while in mouse mode; connectMbpDeviceInternal refuses a second device.
+        /// </summary>
+        protected bool ConnectToMbpDevice()
         {
-            // Never opens a second device and never connects while in mouse mode.
-            if (_useMouseMode || _mbpComDevice != null)
+            if (_useMouseMode)
                 return false;
 
-            if (MBP_ComPortDll.IsConnected())
+            if (connectMbpDeviceInternal())
             {
-                _mbpComDevice = new MBP_ComPortDevice(this._useThread);
-                _mbpComDevice.DataRecieved += _mbpComDevice_DataRecieved;
                 // Board coordinates span the full unsigned 16-bit range, 0 to 65535.
                 HardwareBounds = new Rectangle(0, 0, 65535, 65535);
 
@@ -596,15 +450,10 @@ namespace NormeZo.DeviceInput
             }
         }
 
-        private bool DisconnectFromMBPComDevice()
+        protected bool DisconnectFromMbpDevice()
         {
-            if (_mbpComDevice == null)
-                return false;
-            if (!MBP_ComPortDll.IsConnected())
+            if (disconnectMbpDeviceInternal())
             {
-                _mbpComDevice.DataRecieved -= _mbpComDevice_DataRecieved;
-                _mbpComDevice.Dispose();
-                _mbpComDevice = null;
                 Trace.WriteLine("Die Verbindung zum MBP-Board wurde getrennt!");
                 if (Program.MainWnd.IsLoaded)
                 {
@@ -696,7 +545,7 @@ namespace NormeZo.DeviceInput
         /// </summary>
         public void startCalibrate()
         {
-            Program.MainWnd.notifyCalibrationState(CalibrationState.Origin);
+            Program.MainWnd?.notifyCalibrationState(CalibrationState.Origin);
             Origin = new PointF(32767.5f, 32767.5f);
             IsOriginCalibrated = false;
             tmpData = new PointF(0, 0);
@@ -724,6 +573,11 @@ namespace NormeZo.DeviceInput
         public bool IsCalibrating
         {
             get { return _calibrating; }
+        }
+
+        public float CalibrationPercentage
+        {
+            get { return 100f * _nbStepData / MaxStepData; }
         }
 
 
@@ -797,17 +651,24 @@ namespace NormeZo.DeviceInput
 
         protected virtual void Dispose(bool bDisposing)
         {
-            // Releases only managed resources; the USB notification handle is released by
-            // Disconnect, not here.
-            if (bDisposing && _mbpComDevice != null)
-            {
-                _mbpComDevice.DataRecieved -= _mbpComDevice_DataRecieved;
-                _mbpComDevice.Dispose();
-                _mbpComDevice = null;
-            }
+            // Releases only managed resources: the board connection.
+            if (bDisposing)
+                disconnectMbpDeviceInternal();
         }
 
         public abstract PointF pointRecalculation(PointF point);
+
+        internal abstract void finalize();
+
+        internal virtual void SetDoUseStableSampleRate(bool doUseStableSampleRate)
+        {
+        }
+
+        protected abstract bool isConnected();
+
+        protected abstract bool connectMbpDeviceInternal();
+
+        protected abstract bool disconnectMbpDeviceInternal();
 
         #region calculate Methods 
         //Normalizes Point in Pixel into a value which could be upscaled without knowledge of Resolution

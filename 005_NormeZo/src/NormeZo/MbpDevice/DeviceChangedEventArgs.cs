@@ -1,6 +1,6 @@
 using System;
 
-namespace NormeZo.DeviceInput
+namespace NormeZo.MbpDevice
 {
   public class DeviceChangedEventArgs : EventArgs
   {

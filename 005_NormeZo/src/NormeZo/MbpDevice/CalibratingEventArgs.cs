@@ -1,6 +1,6 @@
 using System;
 
-namespace NormeZo.DeviceInput
+namespace NormeZo.MbpDevice
 {
   /// <summary>
   /// Calibration progress; CurrentStep can exceed NbSteps by one on the final report.

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace NormeZo.DeviceInput
+namespace NormeZo.MbpDevice
 {
   /// <summary>
   /// Carries one sample with its sequence number. Data holds the raw point and FilteredData holds
