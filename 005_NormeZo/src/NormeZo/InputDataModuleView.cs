@@ -149,7 +149,7 @@ namespace NormeZo
         {
             Auxiliary.logprint(11, "InputDataModule.fillPresetList 000 : get presets from DB");
             PropertiesPresetList = DBManager.getInputDataViewPropertiesPresets();
-            PropertiesPresetList.OrderBy(p => p.Name);
+            PropertiesPresetList.Sort((a, b) => string.Compare(a.Name, b.Name));
 
             Auxiliary.logprint(11, "InputDataModule.fillPresetList 100 : get presets from data/presets");
             try
@@ -164,7 +164,7 @@ namespace NormeZo
                         if (PropertiesPresetList.FindIndex(p => p.Name == newProps.Name) == -1)
                         {
                             PropertiesPresetList.Add(newProps);
-                            PropertiesPresetList.OrderBy(p => p.Name);
+                            PropertiesPresetList.Sort((a, b) => string.Compare(a.Name, b.Name));
                         }
                     }
                 }
@@ -269,7 +269,7 @@ namespace NormeZo
             Auxiliary.WriteLine(11, "InputDataModuleView.setRecordingDurationInSeconds 999 9b");
         }
 
-        public InputDataStorage prepareRecording(double recordDurationInSeconds)
+        public InputDataStorage prepareRecording(double recordDurationInSeconds = 0)
         {
             Auxiliary.WriteLine(1, "InputDataModule.prepareRecording 000");
 
@@ -287,13 +287,16 @@ namespace NormeZo
                 c.Enabled = false;
             }
 
+            string failingPrefix = null;
             try
             {
                 foreach (InputDataConnectionView idc in _inputDataConnectionList)
                 {
                     Auxiliary.WriteLine(11, "InputDataModule.prepareRecording 100 : " + idc.Manager.Prefix + " ----------------");
+                    failingPrefix = idc.Manager.Prefix;
                     idc.Manager.prepareRecording();
                 }
+                failingPrefix = null;
 
                 InputDataStorage = new InputDataStorage();
                 addUsedChannelsToInputDataStorage();
@@ -367,7 +370,7 @@ namespace NormeZo
                     Auxiliary.WriteLine(1, e.Message);
                     Auxiliary.WriteLine(1, e.StackTrace);
                     NotifyForm.Show(Resource.S_InputDataModuleView14 + " " + e.Message);
-                    ((WeldezoConnectionManager)(_inputDataConnectionList.Find(idc => idc.Manager.Prefix == "WELDEZO").Manager)).killWELDEZO();
+                    if (failingPrefix == "WELDEZO") ((WeldezoConnectionManager)(_inputDataConnectionList.Find(idc => idc.Manager.Prefix == "WELDEZO").Manager)).killWELDEZO();
                 }
                 stopRecording();
                 throw e;
@@ -553,7 +556,7 @@ namespace NormeZo
             if (dvpp.PresetName != null)
             {
                 Properties.Name = dvpp.PresetName;
-                _cmbChoosePreset.Items.Add(Properties.Name);
+                if (!_cmbChoosePreset.Items.Contains(Properties.Name)) _cmbChoosePreset.Items.Add(Properties.Name);
 
                 _isInternalChange02 = true;
                 _isInternalChange02 = false;

@@ -53,7 +53,7 @@ namespace NormeZo.DeviceInput
 
             _presetList = presetList;
             _currentProperties = currentProperties;
-            _presetList.OrderBy(p => p.Name);
+            _presetList.Sort((a, b) => string.Compare(a.Name, b.Name));
 
             foreach (InputDataModuleView.ViewProperties prop in _presetList) // fill the list view
                 this._listBoxPresets.Items.Add(prop.Name);
@@ -289,7 +289,7 @@ namespace NormeZo.DeviceInput
             {
                 _presetList.Add(newProp.Clone());
                 _listBoxPresets.Items.Clear();
-                _presetList.OrderBy(p => p.Name);
+                _presetList.Sort((a, b) => string.Compare(a.Name, b.Name));
                 foreach (var item in _presetList)
                     this._listBoxPresets.Items.Add(item.Name);
             }

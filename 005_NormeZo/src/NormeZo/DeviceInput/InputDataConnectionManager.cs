@@ -152,6 +152,12 @@ namespace NormeZo.DeviceInput
             return newChannel.UniqueID;
         }
 
+        /// <summary> add a channel without a unit </summary>
+        public string channelList_Add(string userFriendlyName, string idSuffix, double frequency)
+        {
+            return channelList_Add(userFriendlyName, idSuffix, frequency, "");
+        }
+
         /// <summary>
         /// Prepare the data recording to be done when startRecording is called.
         /// </summary>

@@ -168,6 +168,14 @@ namespace NormeZo.DeviceInput
         }
 
         /// <summary>
+        /// Text of the tab that shows this connection, override in childs
+        /// </summary>
+        public virtual string getTabName()
+        {
+            return Manager.Prefix;
+        }
+
+        /// <summary>
         /// create controls of scales view after manager has been set
         /// </summary>
         public virtual void initializeGuiControlsFromManager()

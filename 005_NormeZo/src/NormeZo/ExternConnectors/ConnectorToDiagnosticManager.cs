@@ -98,10 +98,10 @@ namespace NormeZo.ExternConnectors
             // One poll runs at once so a request already waiting is picked up without the one
             // second delay.
             tickFunction(null,null);
-            // A DispatcherTimer ticks on the thread that creates it, so StartPolling must be
-            // called from a thread with a running dispatcher.
-            m_pollingTimer = new System.Windows.Threading.DispatcherTimer();
-            m_pollingTimer.Interval = TimeSpan.FromMilliseconds(1000);
+            // A Forms timer ticks on the thread that creates it, so StartPolling must be
+            // called from a thread with a running message loop (the WPF DispatcherTimer never ticks in one under Mono).
+            m_pollingTimer = new System.Windows.Forms.Timer();
+            m_pollingTimer.Interval = 1000;
             m_pollingTimer.Tick += tickFunction;
             m_pollingTimer.Start();
         }
@@ -123,7 +123,7 @@ namespace NormeZo.ExternConnectors
         }
 
         public event ChangeClientEventHandler ChangeClientEvent;
-        private volatile DispatcherTimer m_pollingTimer;
+        private volatile System.Windows.Forms.Timer m_pollingTimer;
         
         private void tickFunction(object sender, EventArgs e)
         {

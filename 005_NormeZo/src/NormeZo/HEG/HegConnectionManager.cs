@@ -45,7 +45,8 @@ namespace NormeZo.HEG
             HegView = (HegConnectionView)view;
 
             // The first search always passes doConnect true, so starting up connects automatically
-            // to the best-charged sensor if one is found.
+            // to the best-charged sensor if one is found. Viewers of stored sessions do not search.
+            if (Program.MainWnd?.InputDataModule == null)
             Task.Run(() =>
             {
                 BeginnStart();
@@ -163,8 +164,8 @@ namespace NormeZo.HEG
             Helper.Auxiliary.logprint(1, "HegConnectionManager.startSearching 100 : before HegView.afterSearching()");
             HegView.afterSearching();
 
-            // Manual scans pass false and leave the choice to the user.
-            if (doConnect)
+            // Manual scans pass false and leave the choice to the user; a sensor connected meanwhile stays.
+            if (doConnect && !_sensorManager.IsSensorConnected)
             {
                 Helper.Auxiliary.logprint(1, "HegConnectionManager.startSearching 110");
                 automaticConnect();
@@ -389,8 +390,8 @@ namespace NormeZo.HEG
         }
 
         /// <summary>
-        /// Timer and handler are removed only on the HegNeuro path. The other paths return early
-        /// and skip the base and view stopRecording calls.
+        /// Stops the sensor's measurement when it is connected, then the sample timer, base and
+        /// view (the base stops the view).
         /// </summary>
         public override void stopRecording()
         {
@@ -409,18 +410,10 @@ namespace NormeZo.HEG
                         }
                         else
                         {
-                            return;
+                            _sensorManager.getActiveSensor().trystopMeasurement();
                         }
                     }
-                    else
-                    {
-                        return;
-                    }
 
-                }
-                else
-                {
-                    return;
                 }
                 _timerReceiveSamples.Stop();
                 _timerReceiveSamples.Elapsed -= timer_Elapsed_Heg_Value;
@@ -432,7 +425,6 @@ namespace NormeZo.HEG
 
 
             base.stopRecording();
-            View.stopRecording();
 
 
 
@@ -449,7 +441,7 @@ namespace NormeZo.HEG
         {
 
             List<HegSample> buffer = _sensorManager.getActiveSensor().getReceivedPointsBuffer();
-            bool erorrstate = _sensorManager.getActiveSensor().ErrorState;
+            bool erorrstate = _sensorManager.getActiveSensor().ErrorState != HegSensor.Error.NoError;
             if (buffer.Count == 0)
                 return;
 

@@ -341,6 +341,7 @@ namespace NormeZo.HEG
         /// </summary>
         public async void writeLedValue(int value)
         {
+            if (_brightnessCharacteristic == null) return; // Arduino sensors have no LED characteristic
             var writer = new DataWriter();
             writer.WriteByte((byte)value);
             await _brightnessCharacteristic.WriteValueAsync(writer.DetachBuffer());
@@ -404,7 +405,8 @@ namespace NormeZo.HEG
                                 GattClientCharacteristicConfigurationDescriptorValue.Notify) ==
                         GattCommunicationStatus.Success)
                     {
-                        //register ValueChanged event handler here
+                        //register ValueChanged event handler here (once, also when started again)
+                        _valueHegMiniBleCharacteristic.ValueChanged -= Characteristic_ValueChanged_HEG;
                         _valueHegMiniBleCharacteristic.ValueChanged += Characteristic_ValueChanged_HEG;
 
                     }
@@ -421,7 +423,8 @@ namespace NormeZo.HEG
                             GattClientCharacteristicConfigurationDescriptorValue.Notify) ==
                         GattCommunicationStatus.Success)
                     {
-                        //register ValueChanged event handler here
+                        //register ValueChanged event handler here (once, also when started again)
+                        _valueHegArduino.ValueChanged -= Characteristic_ValueChanged_HEG;
                         _valueHegArduino.ValueChanged += Characteristic_ValueChanged_HEG;
 
                     }

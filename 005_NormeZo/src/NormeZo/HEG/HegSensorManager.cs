@@ -5,16 +5,12 @@ using System.Threading.Tasks;
 using System.Threading;
 using Windows.Devices.Bluetooth;
 using Windows.Devices.Enumeration;
-using Windows.Devices.Bluetooth.Advertisement;
 using Windows.Foundation;
 using Windows.Storage.Streams;
 
-using Windows.Devices.Bluetooth.Rfcomm;
-using Windows.Networking.Sockets;
 using Windows.Storage;
 
 using System.Runtime.InteropServices.WindowsRuntime;
-using Windows.System.Threading;
 
 using Helper;
 using System.Runtime.CompilerServices;
@@ -168,6 +164,13 @@ namespace NormeZo.HEG {
             // active.
             setActiveSensor(sensor.SensorId);
             return true;
+        }
+
+        /// <summary>
+        /// Releases the active sensor; false when there is none or it was not released.
+        /// </summary>
+        public bool Disconnecting() {
+            return _activeSensor != null && _activeSensor.disconnecting();
         }
 
         public void setActiveSensor(string sensorID) {

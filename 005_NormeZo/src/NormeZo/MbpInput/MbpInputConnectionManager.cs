@@ -20,6 +20,7 @@ namespace NormeZo.MbpInput {
         float _timeStep = 1f/125;
 
         public MbpInputConnectionManager(InputDataConnectionView view):base(view, "MBP") {
+            if (Program.MainWnd.InputDataModule != null) return; // viewers of stored sessions do not follow the board
             Program.MainWnd.BalanceBoard.DeviceArrived += deviceArrived;
             Program.MainWnd.BalanceBoard.DeviceRemoved += deviceRemoved;
         }
@@ -71,14 +72,13 @@ namespace NormeZo.MbpInput {
         public override void stopRecording() {
             Program.MainWnd.BalanceBoard.NewData -= newDataForMbpChart;
             base.stopRecording();
-            View.stopRecording();
         }
 
         /// <summary>
         /// Moves the origin to the board centre, flips the direction and scales by 0.1 to
         /// millimetres; for a 1000-wide board, raw X 600 becomes -10 mm.
         /// </summary>
-        public void newDataForMbpChart(object sender, NewDataEventArgs a) {
+        public void newDataForMbpChart(object sender, MbpDevice.NewDataEventArgs a) {
             float X = a.Data.X;
             float Y = a.Data.Y;
 
