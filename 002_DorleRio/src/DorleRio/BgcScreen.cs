@@ -454,10 +454,8 @@ namespace DorleRio
                     string tok = tokens[i];
                     if (string.IsNullOrWhiteSpace(tok))
                         continue;
-                    // A group is read only if at least three more tokens follow its first, so the
-                    // last group in the string is always skipped. For example, "<<5 0 1 6 0 2>>"
-                    // gives only instrument 5.
-                    if (i + 3 < tokens.Length)
+                    // A group is read only if all three of its tokens are there.
+                    if (i + 2 < tokens.Length)
                     {
                         int instrumentID = int.Parse(tokens[i++]);
                         int exportIndex = int.Parse(tokens[i++]);

@@ -38,6 +38,7 @@ namespace DalteTix
         public enum ConnectionError
         {
             None,
+            ErrorNone = None,
 
             ConnectFailed,
             DisconnectFailed,
@@ -45,9 +46,9 @@ namespace DalteTix
             ConnectionLost
         }
 
-        public enum TConnectionState { None, Initialized, Connected }
-        public enum TSessionState { None, Frozen, Paused, Running, Stopped }
-        public enum TStreamState { None, Paused, Started, Resumed }
+        public enum TConnectionState { None, Initialized, Connected, ConnectionStateNone = None, ConnectionStateInitializing = Initialized }
+        public enum TSessionState { None, Frozen, Paused, Running, Stopped, SessionStateNone = None, SessionStateMute = Frozen, SessionStatePause = Paused, SessionStateRun = Running }
+        public enum TStreamState { None, Paused, Started, Resumed, StateClosed = Paused, StateOpen = Started, StateOpening = Resumed }
 
         #endregion Public Enumerations
 

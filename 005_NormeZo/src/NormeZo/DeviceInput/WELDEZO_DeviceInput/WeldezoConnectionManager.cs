@@ -66,7 +66,7 @@ namespace NormeZo.DeviceInput.WELDEZO_DeviceInput {
       Helper.Auxiliary.WriteLine((int)Config.DebugLevelEnum.CallTracing, "WeldezoConnectionManager.ctor 000");
       // An installed copy with no detected language still creates the manager, but the connection
       // is marked unused.
-      if (!WeldezoManagerDll.WeldezoManager.IsWeldezoInstalled || WeldezoManagerDll.WeldezoManager.WeldezoLanguage == WeldezoManagerDll.WeldezoManager.WeldezoLang.None) {
+      if (!WeldezoManagerDll.WeldezoManager.IsWeldezoInstalled || WeldezoManagerDll.WeldezoManager.WeldezoLanguage == WeldezoManagerDll.WeldezoManager.WeldezoLang.Unkown) {
         this.IsUsed = false;
       }
 
@@ -311,7 +311,7 @@ namespace NormeZo.DeviceInput.WELDEZO_DeviceInput {
     // Only good for debugging to print out what was received
     // </summary>
     public string dbgScreenTitleFromWindow {
-      get { return _weldezoManager.dbgWindowTitle; }
+      get { return _weldezoManager.dbgScreenTitleFromWindow; }
     }
 
     public string ErrorStateAsString {
