@@ -9,8 +9,8 @@ namespace WeldezoManagerDll
     /// Watches the WELDEZO host program through its process ("MainApplication") and the title of
     /// its main window, and reports the window state to WeldezoManager. Written from
     /// WeldezoManager's calls. It makes no user32 calls: pressing the host's buttons (start, stop,
-    /// pause, freeze, resume) needs Windows UI automation, so those commands only act while the
-    /// host runs and otherwise do nothing. With no host program on the machine the state is
+    /// pause, freeze, resume) needs Windows UI automation, so those commands only write a trace
+    /// line while the host runs. With no host program on the machine the state is
     /// WeldezoIsNotRunning.
     /// </summary>
     internal class WeldezoWindowController : IDisposable
