@@ -10,15 +10,11 @@ using System.Reflection;
 using System.Resources;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using NormeZo.Statistics;
 using NormeZo.License;
 using NormeZo.MbpDevice;
 using NormeZo.ExternConnectors;
 using Helper;
-using NormeZo.Database;
 using NormeZo.Properties;
-using DorleRioDll;
-using NormeZo.Version;
 
 namespace NormeZo
 {
@@ -211,7 +207,8 @@ namespace NormeZo
         private void mbpDataTimeOut(object sender, EventArgs args)
         {
             Trace.WriteLine($"{DateTime.Now}: MainWindow.mbpDataTimeOut 000 : TIME OUT - TIME OUT - TIME OUT - TIME OUT - TIME OUT - TIME OUT");
-            // Each timeout adds one more NewData subscription for drawCalibCircle.
+            // drawCalibCircle is subscribed once, however many time-outs occur.
+            BalanceBoard.NewData -= ReadModule.drawCalibCircle;
             BalanceBoard.NewData += ReadModule.drawCalibCircle;
         }
 
@@ -242,7 +239,7 @@ namespace NormeZo
 
         private void processInitializationError(Exception e)
         {
-            Trace.WriteLine($"{DateTime.Now}: !! Error initialising {e.TargetSite.DeclaringType.Name} in {e.TargetSite.Name} !!");
+            Trace.WriteLine($"{DateTime.Now}: !! Error initialising {e.TargetSite?.DeclaringType?.Name} in {e.TargetSite?.Name} !!");
             Trace.WriteLine($"\t-> {e.Message}");
             Trace.WriteLine($"\tShutting down...");
 
@@ -274,6 +271,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             // Client Module
@@ -287,6 +285,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             // Read Module
@@ -300,6 +299,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             // Training
@@ -316,6 +316,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             // Statistics
@@ -332,6 +333,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             try
@@ -345,6 +347,7 @@ namespace NormeZo
             catch (Exception err)
             {
                 processInitializationError(err);
+                return;
             }
 
             // Establish connections
@@ -874,6 +877,8 @@ namespace NormeZo
             if (Program.IsNetworkInstalled)
             {
                 ClientModule = new ClientModule();
+                ClientModule.MdiParent = this;
+                ClientModule.ConnectWithOtherModules();
             }
             if (ClientModule.WindowState == FormWindowState.Minimized)
                 ClientModule.WindowState = FormWindowState.Normal;
@@ -959,7 +964,7 @@ namespace NormeZo
 
             String traceLogPath = Program.CommonAppFolderPath + "tracelog.txt";
 
-            File.Copy(traceLogPath, logFileName);
+            File.Copy(traceLogPath, logFileName, true);
             NotifyForm.Show(Resource.S_MainWindow_ErrorLogCopy);
         }
         #endregion
@@ -976,9 +981,7 @@ namespace NormeZo
             }
             else
             {
-                // This runs the close-time saving first and then closes the window, always on the
-                // UI thread.
-                MainWindow_FormClosed(sender, e);
+                // Closes the window on the UI thread; FormClosed then runs the close-time saving.
                 Close();
             }
         }
@@ -1060,11 +1063,11 @@ namespace NormeZo
             {
                 // A manual import clears the import marker, while the folder import sets it.
                 DBManager.doSetImportMarker = false;
-                // The list is static and is emptied by DoWork after the import.
-                ImportDbList.Add(dialog.FileName);
                 // check database        
                 if (MessageBox.Show(Resource.S_MainWindow_AskDatabaseImport, Resource.S_MainWindow_DatabaseImport, MessageBoxButtons.YesNoCancel) == DialogResult.Yes)
                 {
+                    // The list is static and is emptied by DoWork after the import.
+                    ImportDbList.Add(dialog.FileName);
                     DatabaseImportProgress.Show();
                     DatabaseImportProgress.BringToFront();
                     backgroundWorkerImportDB.WorkerReportsProgress = true;
@@ -1156,6 +1159,8 @@ namespace NormeZo
                 // recreated, and then all data is reloaded.
                 ClientModule.ClientModule_FormClosing(null, new FormClosingEventArgs(CloseReason.UserClosing, true));
                 ClientModule = new ClientModule();
+                ClientModule.MdiParent = this;
+                ClientModule.ConnectWithOtherModules();
                 refreshDB(true);
                 DatabaseImportProgress.button1.Enabled = true;
                 DatabaseImportProgress.label1.Text = Resource.S_MainWindow_DatabaseImportReady01;

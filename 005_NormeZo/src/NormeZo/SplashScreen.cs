@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Text;
 using System.Windows.Forms;
-using NormeZo.Language;
-using NormeZo.Serial;
-using NormeZo.Config;
 
 namespace NormeZo
 {
