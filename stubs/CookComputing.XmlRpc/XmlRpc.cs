@@ -37,8 +37,23 @@ namespace CookComputing.XmlRpc
         int Timeout { get; set; }
     }
 
+    [Serializable]
     public class XmlRpcFaultException : Exception
     {
+        protected XmlRpcFaultException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+            : base(info, context)
+        {
+            FaultCode = info.GetInt32("FaultCode");
+            FaultString = info.GetString("FaultString");
+        }
+
+        public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("FaultCode", FaultCode);
+            info.AddValue("FaultString", FaultString);
+        }
+
         public XmlRpcFaultException(int faultCode, string faultString) : base(faultString)
         {
             FaultCode = faultCode;
