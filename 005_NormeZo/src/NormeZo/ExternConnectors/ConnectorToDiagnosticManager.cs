@@ -4,7 +4,6 @@ using System.Diagnostics;
 using Microsoft.Win32;
 using System.IO;
 using System.Text;
-using System.Windows.Threading;
 using System.Xml;
 
 namespace NormeZo.ExternConnectors
@@ -98,10 +97,10 @@ namespace NormeZo.ExternConnectors
             // One poll runs at once so a request already waiting is picked up without the one
             // second delay.
             tickFunction(null,null);
-            // A DispatcherTimer ticks on the thread that creates it, so StartPolling must be
-            // called from a thread with a running dispatcher.
-            m_pollingTimer = new System.Windows.Threading.DispatcherTimer();
-            m_pollingTimer.Interval = TimeSpan.FromMilliseconds(1000);
+            // A Forms timer ticks on the UI thread (also under Mono, where a WPF DispatcherTimer
+            // never ticks), so StartPolling must be called from the UI thread.
+            m_pollingTimer = new System.Windows.Forms.Timer();
+            m_pollingTimer.Interval = 1000;
             m_pollingTimer.Tick += tickFunction;
             m_pollingTimer.Start();
         }
@@ -123,7 +122,7 @@ namespace NormeZo.ExternConnectors
         }
 
         public event ChangeClientEventHandler ChangeClientEvent;
-        private volatile DispatcherTimer m_pollingTimer;
+        private volatile System.Windows.Forms.Timer m_pollingTimer;
         
         private void tickFunction(object sender, EventArgs e)
         {
