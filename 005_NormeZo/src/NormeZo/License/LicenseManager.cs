@@ -187,7 +187,7 @@ namespace NormeZo.License
                 if (isEqualBase(value) && isKeyOkayInKeyStorage(value, true))
                 {
                     LicensedFlags = getDataFromCode(value);
-                    setLicenseType(Type.FullLicense);
+                    setLicenseType(LicensedFlags.HasFlag(Flags.FlagFullVersion) ? Type.FullLicense : Type.LightLicense);
 
                     if (LicensedFlags.HasFlag(Flags.FlagServiceSubscription))
                     {
