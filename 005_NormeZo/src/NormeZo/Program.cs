@@ -83,10 +83,16 @@ namespace NormeZo
             global::NormeZo.Resource.Culture = Culture;
 
             string registryPath = @"SOFTWARE\Normefen\EvdeTia Pro\" + ShortVersion;
-            License = new LicenseManager(AppName, ShortVersion, ClientsDb.ProgramId, AppName, Odoo.OdooConnector.SubscriptionType.None);
+            License = new LicenseManager(AppName, ShortVersion, ClientsDb.ProgramId, AppName, Odoo.OdooConnector.SubscriptionType.EvdeTiaPro);
             License.initialize(registryPath, "", "");
 
+            // The diagnostic manager starts the program with its handshake directory.
             ConnectorToDiagnosticManager = new ConnectorToDiagnosticManager();
+            if (args.Length > 0 && Directory.Exists(args[0]))
+            {
+                ConnectorToDiagnosticManager.HandshakeDirectory = args[0];
+                ConnectorToDiagnosticManager.IsConnected = true;
+            }
 
             MainWnd = new MainWindow();
             Application.Run(MainWnd);
