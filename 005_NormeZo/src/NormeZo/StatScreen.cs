@@ -4,11 +4,9 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using NormeZo.Config;
 using System.Threading;
 using System.Diagnostics;
 using NormeZo.Printing;
-using NormeZo.Language;
 
 namespace NormeZo
 {

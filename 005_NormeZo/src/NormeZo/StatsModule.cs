@@ -27,9 +27,9 @@ namespace NormeZo
             foreach (var control in Controls)
                 ((Control)control).Font = Program.StandardFont;
 
-            // Excel export needs the Excel COM ProgID to be registered, so without it the button
-            // stays disabled.
-            if (Type.GetTypeFromProgID("Excel.Application") == null)
+            // Excel export needs the Excel interop (here its stand-in assembly), so without it the
+            // button stays disabled.
+            if (Type.GetType("Microsoft.Office.Interop.Excel.Application, Microsoft.Office.Interop.Excel") == null)
             {
                 _buttonExcelExport.Enabled = false;
             }
@@ -118,7 +118,7 @@ namespace NormeZo
 
         public void refreshSingleClient(int clientID)
         {
-            this._dbTreeViewData.refreshClientNode(clientID, refreshClientData: true, refreshSessionsOfClient: true, refreshScriptsOfClient: true);
+            this._dbTreeViewData.refreshClientNode(clientID, true, true, true);
         }
 
         /// <summary>

@@ -191,9 +191,8 @@ namespace NormeZo.Analyse
             Application excelApp = null;
             try
             {
-                // This CLSID creates an Excel.Application COM instance without a compile-time type
-                // reference.
-                Type officeType = Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
+                // The Excel application of the interop stand-in.
+                Type officeType = typeof(Application);
                 excelApp = (Application)Activator.CreateInstance(officeType);
                 excelApp.Visible = true;
                 excelApp.ScreenUpdating = true;
@@ -1299,6 +1298,8 @@ namespace NormeZo.Analyse
                     if (script.Name.Contains("80kg")) weightFactorStr = "80-";
                     if (script.Name.Contains("60kg")) weightFactorStr = "60-";
                     if (script.Name.Contains("40kg")) weightFactorStr = "40-";
+                    // Only session counts and weights that both tables know can be written.
+                    if (!scriptOrder.ContainsKey(script.Sessions.Count) || !lookup.ContainsKey(weightFactorStr + "L-0-" + script.Sessions.Count)) continue;
                     using (ScriptStatistics scriptStats = new ScriptStatistics(script))
                     {
                         while (!scriptStats.IsReady)
@@ -1326,8 +1327,7 @@ namespace NormeZo.Analyse
                         ixColumn++;// Sample-Date
                         int nbSessions = scriptStats.NbSessions;
                         int sampleRange = 1;
-                        // Only 3, 5 and 11 sessions have an order. Any other session count throws
-                        // KeyNotFoundException here.
+                        // Only 3, 5 and 11 sessions have an order; other counts were skipped above.
                         int[] thisScriptOrder = scriptOrder[nbSessions];
                         for (int i = 0; i < nbSessions; i++)
                         {
@@ -1431,10 +1431,8 @@ namespace NormeZo.Analyse
                             int j = thisScriptOrder[i];
                             double weight = 0.0;
                             // The key is the weight prefix, the side, the session index j and the
-                            // session count, for example "60-L-2-11". A script whose name has none
-                            // of the kg tags leaves the prefix empty, so the key becomes "L-2-11".
-                            // That key is not in the table, and the indexer throws
-                            // KeyNotFoundException.
+                            // session count, for example "60-L-2-11". Scripts whose keys the table
+                            // lacks were skipped above.
                             int[] thisWeightCalInfo = lookup[weightFactorStr + "L-" + j.ToString() + "-" + nbSessions.ToString()];
                             // Each lookup entry lists indices into _weightTable, and the left load
                             // is their sum. For example, "40-R-1-3" is { 2, 14 }, giving 2650 +
@@ -1539,6 +1537,131 @@ namespace NormeZo.Analyse
                     script.Dispose();
                 }
             }
+        }
+
+        /// <summary>
+        /// Runs on the worker thread. Creates the workbook and fills one sheet per kind of data
+        /// for the clients checked in the tree: master data, single sessions, four-step scripts,
+        /// other scripts and weight calibrations. Each sheet is collected in a DataMatrix first
+        /// and written in one piece by exportToExcel. glueTogether is not used: every kind gets
+        /// its own sheet.
+        /// </summary>
+        private void collectDataAndExport(bool saveScripts, bool saveSessions, bool saveClients, bool glueTogether, bool saveWeightCalibration, int loopType)
+        {
+            var clientNodes = new List<TreeNode>();
+            collectCheckedClientNodes(_treeView.Nodes, clientNodes);
+            _nbClients = clientNodes.Count;
+            _progressPercentage = 0;
+            if (_nbClients == 0) return;
+
+            // Counts the rows each sheet can need and the most sessions of a script.
+            int nbSessionRows = 0, nbScriptRows = 0, nbMaxOtherSessions = 1;
+            DBManager dbi = new DBManager();
+            foreach (TreeNode clientNode in clientNodes)
+            {
+                int clientID = (int)((DataRow)clientNode.Tag)["CLIENTID"];
+                dbi.fillData("select count(*) from BB_READING_SESSION where CLIENT_ID=" + clientID);
+                nbSessionRows += Convert.ToInt32(dbi.Data.Rows[0][0]);
+                dbi.fillData("select NAME, SESSION_IDS from BB_READING_SCRIPT where CLIENT_ID=" + clientID);
+                foreach (DataRow row in dbi.Data.Rows)
+                {
+                    nbScriptRows++;
+                    int nbSessions = BlobConverter.byteArrayToLongArray((byte[])row["SESSION_IDS"]).Length;
+                    if (!(row["NAME"].ToString().StartsWith("#MTS#") && nbSessions == 4))
+                        nbMaxOtherSessions = Math.Max(nbMaxOtherSessions, nbSessions);
+                }
+            }
+
+            excelApp = new Application();
+            excelApp.Visible = false;
+            excelApp.ScreenUpdating = false;
+            workbook = excelApp.Workbooks.Add(Type.Missing);
+            // A new workbook comes with one empty sheet; it goes once the data sheets are there.
+            Worksheet defaultSheet = workbook.ActiveSheet as Worksheet;
+            int nbSheets = 0;
+
+            if (saveClients)
+            {
+                DataMatrix matrix = new DataMatrix(_nbClients, 12);
+                createExcelClientsHeader(ref matrix);
+                forEachClient(clientNodes, (client, clientNode) => createExcelClientRow(client, (DataRow)clientNode.Tag, ref matrix));
+                exportSheet(Resource.S_ExcelHeader_CustomID, matrix, ref nbSheets);
+            }
+            if (saveSessions)
+            {
+                DataMatrix matrix = new DataMatrix(nbSessionRows, 60);
+                createExcelSessionsHeader(ref matrix);
+                forEachClient(clientNodes, (client, clientNode) => { DBManager dbci = null; createExcelSessionRows(client, ref dbi, ref dbci, ref matrix); });
+                exportSheet(Resource.S_ExcelExport_SingleMeasurement, matrix, ref nbSheets);
+            }
+            if (saveScripts)
+            {
+                DataMatrix matrix = new DataMatrix(nbScriptRows, 12 + 4 * 50);
+                createExcelScriptHeader(loopType, 4, ref matrix);
+                forEachClient(clientNodes, (client, clientNode) => createExcelScriptRows(client, loopType, StepType.Step4, ref dbi, ref matrix));
+                exportSheet(Resource.S_ExcelExport_Script + " 4", matrix, ref nbSheets);
+
+                matrix = new DataMatrix(nbScriptRows, 12 + nbMaxOtherSessions * 50);
+                createExcelScriptHeader(loopType, nbMaxOtherSessions, ref matrix);
+                forEachClient(clientNodes, (client, clientNode) => createExcelScriptRows(client, loopType, StepType.StepOther, ref dbi, ref matrix));
+                exportSheet(Resource.S_ExcelExport_Script, matrix, ref nbSheets);
+            }
+            if (saveWeightCalibration)
+            {
+                DataMatrix matrix = new DataMatrix(nbScriptRows * 16, 40);
+                createExcelWeightCalibrationHeader(ref matrix);
+                forEachClient(clientNodes, (client, clientNode) => createExcelWeightCalibrationRows(client, clientNode, ref dbi, ref matrix));
+                // Only written when a calibration script was found.
+                if (matrix.IxRow > matrix.NbHeaderRows)
+                    exportSheet("Gewichts-Messung", matrix, ref nbSheets);
+            }
+            if (nbSheets > 0 && defaultSheet != null)
+                defaultSheet.Delete();
+            _progressPercentage = 100;
+        }
+
+        private static void collectCheckedClientNodes(TreeNodeCollection nodes, List<TreeNode> clientNodes)
+        {
+            foreach (TreeNode node in nodes)
+            {
+                if (node.Name.StartsWith("##CLIENT##") && node.Checked && node.Tag is DataRow)
+                    clientNodes.Add(node);
+                else if (!node.Name.StartsWith("##CLIENT##"))
+                    collectCheckedClientNodes(node.Nodes, clientNodes);
+            }
+        }
+
+        /// <summary>
+        /// Calls write for each client, keeping _ixClient and the progress percentage current.
+        /// </summary>
+        private void forEachClient(List<TreeNode> clientNodes, Action<Client, TreeNode> write)
+        {
+            for (_ixClient = 0; _ixClient < clientNodes.Count; _ixClient++)
+            {
+                _progressPercentage = _ixClient * 100 / clientNodes.Count;
+                write(new Client((DataRow)clientNodes[_ixClient].Tag), clientNodes[_ixClient]);
+            }
+        }
+
+        /// <summary>
+        /// Cuts the matrix to the rows and columns written, blanks empty cells and writes it as a
+        /// sheet.
+        /// </summary>
+        private void exportSheet(string sheetName, DataMatrix matrix, ref int nbSheets)
+        {
+            int nbColumns = 10; // exportToExcel reads columns 8 and 9 of every row
+            for (int ixColumn = 0; ixColumn < matrix.NbColumns; ixColumn++)
+                for (int ixRow = 0; ixRow < matrix.NbRows; ixRow++)
+                    if (matrix._matrix[ixRow, ixColumn] != null && matrix._matrix[ixRow, ixColumn].ToString() != "")
+                        nbColumns = Math.Max(nbColumns, ixColumn + 1);
+            int nbRows = Math.Min(matrix.NbRows, Math.Max(matrix.IxRow, matrix.NbHeaderRows));
+            var trimmed = new DataMatrix(nbRows - matrix.NbHeaderRows, nbColumns);
+            for (int ixRow = 0; ixRow < nbRows; ixRow++)
+                for (int ixColumn = 0; ixColumn < nbColumns; ixColumn++)
+                    trimmed._matrix[ixRow, ixColumn] = matrix._matrix[ixRow, ixColumn];
+            trimmed.deleteZeros();
+            exportToExcel(ref excelApp, ref workbook, sheetName, trimmed);
+            nbSheets++;
         }
 
         private static void createExcelClientsHeader(ref DataMatrix matrix)

@@ -1,4 +1,3 @@
-using MbpDevice;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO.Compression;

@@ -1,4 +1,3 @@
-using NormeZo.DatalinkManagement;
 namespace NormeZo.Analyse {
     partial class ScriptGeneralComparisonDisplay {
         /// <summary>

@@ -8,11 +8,9 @@ using System.Drawing.Printing;
 using System.Linq;
 using NormeZo.Analyse;
 using DorleRio;
-using DorleRioDll;
 using NormeZo.MelvariaConnector;
 using Helper;
 using System.Windows.Forms.DataVisualization.Charting;
-using NormeZo.DatalinkManagement;
 
 namespace NormeZo.Analyse {
     public partial class ScriptGeneralComparisonDisplay: Form, ScriptComparisonDisplay {
