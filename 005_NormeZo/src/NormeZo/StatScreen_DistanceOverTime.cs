@@ -579,21 +579,21 @@ namespace NormeZo
 
       if (_showSway && _graphData.Length > 0)
       {
-        MeasureLine.AddLine(rect.Left + stepTime * (_graphData.Length - 1), FirstYHgtPos - (_graphData[_graphData.Length - 1] * rect.Height), rect.Right, FirstYHgtPos);
+        MeasureLine.AddLine(rect.Left + stepTime * (_graphData.Length - 1), FirstYHgtPos - ((_graphData[_graphData.Length - 1] - yMin) * ryScale), rect.Right, FirstYHgtPos);
         MeasureLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         MeasureLine.CloseFigure();
         g.DrawPath(new Pen(ColorMeasureLine, lineWidth), MeasureLine);
       }
       if (_showDiff && _diffData.Length > 0)
       {
-        diffLine.AddLine(rect.Left + stepTime * (_diffData.Length - 1), FirstYHgtPos -  (_diffData[_diffData.Length - 1] * rect.Height),  rect.Right, FirstYHgtPos);
+        diffLine.AddLine(rect.Left + stepTime * (_diffData.Length - 1), FirstYHgtPos - ((_diffData[_diffData.Length - 1] - yMin) * ryScale),  rect.Right, FirstYHgtPos);
         diffLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         diffLine.CloseFigure();
         g.DrawPath(new Pen(ColorDiff, lineWidth), diffLine);
       }
       if (_showMean && _meanGraphData.Length > 0)
       {
-        MeanLine.AddLine(rect.Left + stepTime * (_meanGraphData.Length - 1), FirstYHgtPos - (_meanGraphData[_meanGraphData.Length - 1] * rect.Height), rect.Right, FirstYHgtPos);
+        MeanLine.AddLine(rect.Left + stepTime * (_meanGraphData.Length - 1), FirstYHgtPos - ((_meanGraphData[_meanGraphData.Length - 1] - yMin) * ryScale), rect.Right, FirstYHgtPos);
         MeanLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         MeanLine.CloseFigure();
         g.DrawPath(new Pen(ColorCenter, lineWidth), MeanLine);

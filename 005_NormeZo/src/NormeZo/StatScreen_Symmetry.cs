@@ -608,34 +608,33 @@ namespace NormeZo
                 if (this.Worker.CancelPending) return;
             }
 
-            if (_showLeftRight)
+            if (_showLeftRight && _xGraphData.Length > 0)
             {
-                // The closing segment scales the last sample by the full bitmap height, not by the
-                // millimetre factor used for the curve; the figure is then closed back along the
-                // bottom edge to the start.
-                graphPathL2R.AddLine(rectangle.Left + xWidth * (_xGraphData.Length - 1), offset_Bottom + _xGraphData[_xGraphData.Length - 1] * rectangle.Height, rectangle.Right, offset_Bottom);
+                // The closing segment runs from the last curve point to the bottom right corner;
+                // the figure is then closed back along the bottom edge to the start.
+                graphPathL2R.AddLine(rectangle.Left + xWidth * (_xGraphData.Length - 1), offset_Bottom - (-_xGraphData[_xGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom);
                 graphPathL2R.AddLine(rectangle.Right, offset_Bottom, rectangle.Left, offset_Bottom);
                 graphPathL2R.CloseFigure();
                 g.DrawPath(new Pen(ColorLeftRightLine, lineWidth), graphPathL2R);
 
                 if (_showMean)
                 {
-                    graphPathL2RMean.AddLine(rectangle.Left + xWidth * (_xMeanGraphData.Length - 1), offset_Bottom + _xMeanGraphData[_xMeanGraphData.Length - 1] * rectangle.Height, rectangle.Right, offset_Bottom);
+                    graphPathL2RMean.AddLine(rectangle.Left + xWidth * (_xMeanGraphData.Length - 1), offset_Bottom - (-_xMeanGraphData[_xMeanGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom);
                     graphPathL2RMean.AddLine(rectangle.Right, offset_Bottom, rectangle.Left, offset_Bottom);
                     graphPathL2RMean.CloseFigure();
                     g.DrawPath(new Pen(ColorLeftRightCenter, lineWidth), graphPathL2RMean);
                 }
             }
-            if (_showFrontBack)
+            if (_showFrontBack && _yGraphData.Length > 0)
             {
-                graphPathF2B.AddLine(rectangle.Left + xWidth * (_yGraphData.Length - 1), rectangle.Bottom - _yGraphData[_yGraphData.Length - 1] * rectangle.Height, rectangle.Right, rectangle.Bottom);
+                graphPathF2B.AddLine(rectangle.Left + xWidth * (_yGraphData.Length - 1), offset_Bottom - (_yGraphData[_yGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, rectangle.Bottom);
                 graphPathF2B.AddLine(rectangle.Right, rectangle.Bottom, rectangle.Left, rectangle.Bottom);
                 graphPathF2B.CloseFigure();
                 g.DrawPath(new Pen(ColorFrontBackLine, lineWidth), graphPathF2B);
 
                 if (_showMean)
                 {
-                    graphPathF2BMean.AddLine(rectangle.Left + xWidth * (_yMeanGraphData.Length - 1), rectangle.Bottom - _yMeanGraphData[_yMeanGraphData.Length - 1] * rectangle.Height, rectangle.Right, rectangle.Bottom);
+                    graphPathF2BMean.AddLine(rectangle.Left + xWidth * (_yMeanGraphData.Length - 1), offset_Bottom - (_yMeanGraphData[_yMeanGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, rectangle.Bottom);
                     graphPathF2BMean.AddLine(rectangle.Right, rectangle.Bottom, rectangle.Left, rectangle.Bottom);
                     graphPathF2BMean.CloseFigure();
                     g.DrawPath(new Pen(ColorFrontBackCenter, lineWidth), graphPathF2BMean);

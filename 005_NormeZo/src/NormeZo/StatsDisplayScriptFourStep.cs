@@ -885,7 +885,7 @@ namespace NormeZo {
                     displayedScreens |= iBaseTwo;
                 } // end if( ( this.IsModeDisplayed & iBaseTwo ) > 0 )
             }
-            Properties.Settings.Default.SM_SDScreens = displayedScreens;
+            // SM_SDScreens belongs to the session window; this window never sets its modes.
             Properties.Settings.Default.Save();
 
             // Disposing a control removes it from Controls, so index 0 always points at the next

@@ -177,7 +177,7 @@ namespace NormeZo.Analyse
                                   m_gamesComparisonParameters.parentNode.Parent.Text,
                                   font, brush, bounds.X, bounds.Y);
 
-            if (!printCorporateID)
+            if (printCorporateID)
             {
                 StringFormat format = new StringFormat();
                 format.Alignment = StringAlignment.Far;
@@ -346,45 +346,6 @@ namespace NormeZo.Analyse
                             valueFacY *= game.calcDifficultyFactor(sessionInfo);
                             break;
                         }
-                    }
-                }
-
-                if (m_gamesComparisonParameters.parentNode.Parent.Text == "Sample, Erik")
-                {
-                    string datum = m_gamesComparisonParameters.m_games[i].StartTime.ToString();
-                    //2D 1 Spieler
-                    if (datum == "12.03.2021 14:48:42")
-                    {
-                        valueFacY = 1;
-                    }
-                    if (datum == "12.03.2021 14:48:47")
-                    {
-                        valueFacY = 1.20;
-                    }
-                    if (datum == "12.03.2021 14:48:52")
-                    {
-                        valueFacY = 1.35;
-                    }
-                    if (datum == "12.03.2021 14:48:55")
-                    {
-                        valueFacY = 1.45;
-                    }
-                    //Kamera
-                    if (datum == "12.03.2021 14:49:03")
-                    {
-                        valueFacY = 1.50;
-                    }
-                    if (datum == "12.03.2021 14:49:05")
-                    {
-                        valueFacY = 1.55;
-                    }
-                    if (datum == "12.03.2021 14:49:07")
-                    {
-                        valueFacY = 1.57;
-                    }
-                    if (datum == "12.03.2021 14:49:17")
-                    {
-                        valueFacY = 1.58;
                     }
                 }
 

@@ -374,7 +374,7 @@ namespace NormeZo.Analyse {
             for (int sess = 0; sess < num_sess; sess++) {
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).AvgVelocity;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertCentimeterPerSec2InchPerSec(value);
                     maxvalue = Math.Max(maxvalue, value);
                 }
             }
@@ -383,7 +383,7 @@ namespace NormeZo.Analyse {
                 var colors = new List<Color>();
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).AvgVelocity;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertCentimeterPerSec2InchPerSec(value);
                     values.Add(value);
                     colors.Add(Color.CornflowerBlue);
                 }
@@ -396,7 +396,7 @@ namespace NormeZo.Analyse {
             for (int sess = 0; sess < num_sess; sess++) {
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).DataArea;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertSquareCentimeter2SquareInch(value);
                     maxvalue = Math.Max(maxvalue, value);
                 }
             }
@@ -405,7 +405,7 @@ namespace NormeZo.Analyse {
                 var colors = new List<Color>();
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).DataArea;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertSquareCentimeter2SquareInch(value);
                     values.Add(value);
                     colors.Add(Color.CornflowerBlue);
                 }
