@@ -1585,7 +1585,7 @@ namespace NormeZo.Analyse
                 DataMatrix matrix = new DataMatrix(_nbClients, 12);
                 createExcelClientsHeader(ref matrix);
                 forEachClient(clientNodes, (client, clientNode) => createExcelClientRow(client, (DataRow)clientNode.Tag, ref matrix));
-                exportSheet(Resource.S_ExcelHeader_CustomID, matrix, ref nbSheets);
+                exportSheet(Resource.S_StatsModule_Client, matrix, ref nbSheets);
             }
             if (saveSessions)
             {
