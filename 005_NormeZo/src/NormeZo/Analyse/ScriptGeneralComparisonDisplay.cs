@@ -8,11 +8,9 @@ using System.Drawing.Printing;
 using System.Linq;
 using NormeZo.Analyse;
 using DorleRio;
-using DorleRioDll;
 using NormeZo.MelvariaConnector;
 using Helper;
 using System.Windows.Forms.DataVisualization.Charting;
-using NormeZo.DatalinkManagement;
 
 namespace NormeZo.Analyse {
     public partial class ScriptGeneralComparisonDisplay: Form, ScriptComparisonDisplay {
@@ -376,7 +374,7 @@ namespace NormeZo.Analyse {
             for (int sess = 0; sess < num_sess; sess++) {
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).AvgVelocity;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertCentimeterPerSec2InchPerSec(value);
                     maxvalue = Math.Max(maxvalue, value);
                 }
             }
@@ -385,7 +383,7 @@ namespace NormeZo.Analyse {
                 var colors = new List<Color>();
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).AvgVelocity;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertCentimeterPerSec2InchPerSec(value);
                     values.Add(value);
                     colors.Add(Color.CornflowerBlue);
                 }
@@ -398,7 +396,7 @@ namespace NormeZo.Analyse {
             for (int sess = 0; sess < num_sess; sess++) {
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).DataArea;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertSquareCentimeter2SquareInch(value);
                     maxvalue = Math.Max(maxvalue, value);
                 }
             }
@@ -407,7 +405,7 @@ namespace NormeZo.Analyse {
                 var colors = new List<Color>();
                 for (int script = 0; script < num_scripts; script++) {
                     double value = ss[script].getSession(sess).DataArea;
-                    value = Program.ConvertMillimeter(value);
+                    value = Program.ConvertSquareCentimeter2SquareInch(value);
                     values.Add(value);
                     colors.Add(Color.CornflowerBlue);
                 }
