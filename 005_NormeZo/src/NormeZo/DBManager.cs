@@ -983,6 +983,21 @@ namespace NormeZo
       fillData();
     }
 
+    /// <summary>
+    /// Fills Data from a select whose values are bound as the parameters @0, @1, ...
+    /// </summary>
+    public void fillData(string selectCmd, params object[] values)
+    {
+      if (_fbc.State != ConnectionState.Open) { return; }
+
+      FbCommand cmd = new FbCommand(selectCmd, _fbc);
+      for (int i = 0; i < values.Length; i++) { cmd.Parameters.AddWithValue("@" + i, values[i]); }
+      Data = new DataTable();
+      _fbda = new FbDataAdapter(cmd);
+      _fbcb = new FbCommandBuilder(_fbda);
+      fillData();
+    }
+
     private void fillData()
     {
       if (_fbc.State != ConnectionState.Open) { _fbc.Open(); }

@@ -144,7 +144,8 @@ namespace NormeZo.Analyse
                     long sessionID;
                     if (!long.TryParse(Convert.ToString(row["ASSOCIATED_SESSION_ID"]), out sessionID))
                         continue;
-                    DBManager manager = DBManager.getSessions(null, "SESSION_ID = " + sessionID);
+                    DBManager manager = new DBManager();
+                    manager.fillData("select * from BB_READING_SESSION where SESSION_ID = @0", sessionID);
                     if (manager.Data.Rows.Count == 0)
                         continue;
                     string info = row.Table.Columns.Contains("GAMESPECIFICDATA") ? row["GAMESPECIFICDATA"].ToString() : "";

@@ -1560,9 +1560,9 @@ namespace NormeZo.Analyse
             foreach (TreeNode clientNode in clientNodes)
             {
                 int clientID = (int)((DataRow)clientNode.Tag)["CLIENTID"];
-                dbi.fillData("select count(*) from BB_READING_SESSION where CLIENT_ID=" + clientID);
+                dbi.fillData("select count(*) from BB_READING_SESSION where CLIENT_ID=@0", clientID);
                 nbSessionRows += Convert.ToInt32(dbi.Data.Rows[0][0]);
-                dbi.fillData("select NAME, SESSION_IDS from BB_READING_SCRIPT where CLIENT_ID=" + clientID);
+                dbi.fillData("select NAME, SESSION_IDS from BB_READING_SCRIPT where CLIENT_ID=@0", clientID);
                 foreach (DataRow row in dbi.Data.Rows)
                 {
                     nbScriptRows++;
