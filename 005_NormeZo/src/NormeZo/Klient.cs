@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using FirebirdSql.Data.FirebirdClient;
-using DorleRioDll.PatientDBcsTableAdapters;
-using DorleRioDll.GamesDBcsTableAdapters;
-using DorleRioDll;
 using Candyland;
 using System.Data.SqlClient;
-using NormeZo.Studies;
 using System.Data.OleDb;
 using System.Security.Policy;
 
