@@ -20,7 +20,8 @@ namespace Helper
         {
             None,
             Client,
-            Server
+            Server,
+            TCPIP_SERVER = Server
         };
         
         // Parameters

@@ -10,8 +10,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
-using DJ.Demo.ModalCode.Util;
-using RessourceHandling;
 
 namespace NormeZo
 {

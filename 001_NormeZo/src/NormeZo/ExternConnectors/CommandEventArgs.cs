@@ -25,7 +25,13 @@ namespace NormeZo.ExternConnectors
             OptionsToServer,
             OptionsToClient,
             ScoreToServer,
-            Exit
+            Exit,
+            // The names the server side (TcpIpGameServer, TcpIpGame) uses. A start that the game
+            // sends to the server asks NormeZo to begin a new game.
+            NONE = None,
+            START = Start,
+            STOP = Stop,
+            NEWGAME = Start
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Xml.Linq;
-using Microsoft.Xna.Framework;
 using NormeZo.MbpDevice;
 
 

@@ -72,6 +72,16 @@ namespace NormeZo.Games
             }//set
         }//Difficulty
 
+        /// <summary>
+        /// The difficulty combo's indices, for switches on Difficulty.
+        /// </summary>
+        public static class Schwierigkeit
+        {
+            public const int einfach = 0;
+            public const int mittel = 1;
+            public const int schwer = 2;
+        }
+
         public virtual void optionsReferDatabaseInformation()
         {
             // The dictionary is recreated each time, so repeated calls start from an empty map

@@ -14,7 +14,7 @@ namespace NormeZo.Games
         /// Exactly four points are required; they are stored in the order given, so callers must
         /// match these field names.
         /// </summary>
-        public GameQuadrilateral(Point[] givenPoints)
+        public GameQuadrilateral(params Point[] givenPoints)
         {
             if (givenPoints.Length != 4)
             {

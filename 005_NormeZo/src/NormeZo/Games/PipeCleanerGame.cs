@@ -10,8 +10,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using System.IO;
 using NormeZo.MbpDevice;
-using NormeZo.SensoAddressData;
-using NormeZo.SensoAddressData.Instrument;
 
 
 namespace NormeZo.Games

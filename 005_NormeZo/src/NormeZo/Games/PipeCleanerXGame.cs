@@ -32,8 +32,8 @@ namespace NormeZo.Games
 
         public PipeCleanerXGame()
         {
-            Name = NormeZo.Games.Resource.S_PipeCleanerXGame_Name;
-            Description = NormeZo.Games.Resource.S_PipeCleanerXGame_Description;
+            Name = Resource.S_PipeCleanerXGame_Name;
+            Description = Resource.S_PipeCleanerXGame_Description;
         }
 
         // a required member to identify a game, but not communicate it to the user
@@ -321,7 +321,7 @@ namespace NormeZo.Games
                 {
                     using (Font forcedEnding_Font = new Font("Tahoma", size.Width / 30, FontStyle.Bold, GraphicsUnit.Pixel))
                     {
-                        graphics.DrawString(Games.Resource.S_PipeCleanerGame_forcedEnding_Text, forcedEnding_Font, Brushes.Black, new PointF(size.Width / 10, size.Height * 0.90f));
+                        graphics.DrawString(Resource.S_PipeCleanerGame_forcedEnding_Text, forcedEnding_Font, Brushes.Black, new PointF(size.Width / 10, size.Height * 0.90f));
                     }
                 }
                 return;

@@ -236,14 +236,14 @@ namespace NormeZo.Games
 
             this.enemyspeedLabel.Text = Program.Resource.GetString("S_PongAdvancedOptions_enemyMaxSpeed", Program.Culture);
 
-            this._PongOptionsGroupBox.Text = Resources.Resource.S_PongAdvancedOptions_PongOptionen_Text;
-            this._leftHalfLabel.Text = Resources.Resource.S_PongAdvancedOptions_upperHalfLabel_Text;
-            this._rightHalfLabel.Text = Resources.Resource.S_PongAdvancedOptions_lowerHalfLabel_Text;
+            this._PongOptionsGroupBox.Text = Resource.S_PongAdvancedOptions_PongOptionen_Text;
+            this._leftHalfLabel.Text = Resource.S_PongAdvancedOptions_upperHalfLabel_Text;
+            this._rightHalfLabel.Text = Resource.S_PongAdvancedOptions_lowerHalfLabel_Text;
 
-            this._rightShowLess.Text = Resources.Resource.S_RaindropsAdvancedOptions_showLess_Text;
-            this._rightShowMore.Text = Resources.Resource.S_RaindropsAdvancedOptions_showMore_Text;
-            this._leftShowLess.Text = Resources.Resource.S_RaindropsAdvancedOptions_showLess_Text;
-            this._leftShowMore.Text = Resources.Resource.S_RaindropsAdvancedOptions_showMore_Text;
+            this._rightShowLess.Text = Resource.S_RaindropsAdvancedOptions_showLess_Text;
+            this._rightShowMore.Text = Resource.S_RaindropsAdvancedOptions_showMore_Text;
+            this._leftShowLess.Text = Resource.S_RaindropsAdvancedOptions_showLess_Text;
+            this._leftShowMore.Text = Resource.S_RaindropsAdvancedOptions_showMore_Text;
 
         }
 

@@ -15,7 +15,6 @@ using System.Drawing.Drawing2D;
 
 using NormeZo.MbpDevice;
 using NormeZo.Properties;
-using NormeZo.Games.AdvancedOptions;
 
 using System.Windows.Forms;
 

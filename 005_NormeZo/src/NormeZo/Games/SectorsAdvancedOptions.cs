@@ -106,22 +106,22 @@ namespace NormeZo.Games
 			// the difficulty to INDIVIDUAL.
 			switch (_comboBoxDifficulty.SelectedIndex)
 			{
-				case (int)Difficulty.EASY:
+				case (int)Games.Difficulty.EASY:
 					if (_circleSize.Value != 4)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.MEDIUM:
+				case (int)Games.Difficulty.MEDIUM:
 					if (_circleSize.Value != 2)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.HARD:
+				case (int)Games.Difficulty.HARD:
 					if (_circleSize.Value != 1)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
 			}
@@ -234,7 +234,7 @@ namespace NormeZo.Games
 			// preset values, so they leave the difficulty unchanged.
 			switch (Difficulty)
 			{
-				case (int)Difficulty.EASY:
+				case (int)Games.Difficulty.EASY:
 
 					_circleSize.Value = 4;
 					_ring1Check.Checked = true;
@@ -242,7 +242,7 @@ namespace NormeZo.Games
 					_ring3Check.Checked = false;
 
 					break;
-				case (int)Difficulty.MEDIUM:
+				case (int)Games.Difficulty.MEDIUM:
 
 					_circleSize.Value = 2;
 					_ring1Check.Checked = true;
@@ -250,7 +250,7 @@ namespace NormeZo.Games
 					_ring3Check.Checked = false;
 
 					break;
-				case (int)Difficulty.HARD:
+				case (int)Games.Difficulty.HARD:
 
 					_circleSize.Value = 1;
 					_ring1Check.Checked = true;
@@ -266,22 +266,22 @@ namespace NormeZo.Games
 			// The inner ring is on in every preset, so unchecking it always leaves the preset.
 			switch (_comboBoxDifficulty.SelectedIndex)
 			{
-				case (int)Difficulty.EASY:
+				case (int)Games.Difficulty.EASY:
 					if (!_ring1Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.MEDIUM:
+				case (int)Games.Difficulty.MEDIUM:
 					if (!_ring1Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.HARD:
+				case (int)Games.Difficulty.HARD:
 					if (!_ring1Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
 			}
@@ -299,22 +299,22 @@ namespace NormeZo.Games
 			// MEDIUM or HARD, leaves the preset.
 			switch (_comboBoxDifficulty.SelectedIndex)
 			{
-				case (int)Difficulty.EASY:
+				case (int)Games.Difficulty.EASY:
 					if (_ring2Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.MEDIUM:
+				case (int)Games.Difficulty.MEDIUM:
 					if (!_ring2Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.HARD:
+				case (int)Games.Difficulty.HARD:
 					if (!_ring2Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
 			}
@@ -331,22 +331,22 @@ namespace NormeZo.Games
 			// The outer ring is on only in HARD.
 			switch (_comboBoxDifficulty.SelectedIndex)
 			{
-				case (int)Difficulty.EASY:
+				case (int)Games.Difficulty.EASY:
 					if (_ring3Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.MEDIUM:
+				case (int)Games.Difficulty.MEDIUM:
 					if (_ring3Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
-				case (int)Difficulty.HARD:
+				case (int)Games.Difficulty.HARD:
 					if (!_ring3Check.Checked)
 					{
-						_comboBoxDifficulty.SelectedIndex = (int)Difficulty.INDIVIDUAL;
+						_comboBoxDifficulty.SelectedIndex = (int)Games.Difficulty.INDIVIDUAL;
 					}
 					break;
 			}

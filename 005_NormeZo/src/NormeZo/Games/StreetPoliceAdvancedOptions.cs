@@ -1,5 +1,3 @@
-using NormeZo.Games.StreetPolice;
-using NormeZo.WPF_Controls.AdvancedOptions;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -86,7 +84,7 @@ namespace NormeZo.Games
             // Each value sits within its control's range (level scale and spawn factor 1 to 10,
             // spawn delay 1 to 5). Custom matches no case here, so the current values stay as they
             // are.
-            switch (Difficulty)
+            switch ((AdvancedOptionsDifficulty)Difficulty)
             {
                 case AdvancedOptionsDifficulty.EASY:
                     // Setting these values raises their ValueChanged handlers. Each handler

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
-using CookComputing.XmlRpc;
 using NormeZo.MbpDevice;
 
 using System.Threading;
-using MbpBalanceTransform;
 using System.Drawing;
 using System.Xml.Linq;
 

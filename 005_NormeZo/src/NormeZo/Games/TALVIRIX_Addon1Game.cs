@@ -1,7 +1,5 @@
 using System.Resources;
 using System.Windows.Forms;
-using NormeZo.Drawing;
-using NormeZo.TalvirixDevice;
 
 namespace NormeZo.Games
 {
@@ -11,8 +9,15 @@ namespace NormeZo.Games
     /// - has a constructor with no arguments
     /// - is a subclass of BBGame
     /// </summary>
-    internal class TALVIRIX_Addon1Game : BBGame
+    internal abstract class MBP_Addon1Game : BBGame
     {
+        /// <summary>
+        /// Nothing calls pause; the games that do not override it keep running.
+        /// </summary>
+        public override void pause()
+        {
+        }
+
         /// <summary>
         /// Spielspezifische aktuelle Zeit auf dem Feld.
         /// </summary>

@@ -17,7 +17,7 @@ namespace NormeZo.Games
    /// Hosts an external game process over a local TCP/IP link: sends options and filtered board
    /// data, and reacts to NEWGAME and STOP commands from the game.
    /// </summary>
-   internal class TcpIpGame : BBGame
+   internal abstract class TcpIpGame : BBGame
       {
       public delegate void StartNewGameEventHandler(object sender, EventArgs args);
       public StartNewGameEventHandler OnStartNewGame;
@@ -148,7 +148,7 @@ namespace NormeZo.Games
                {
                CommandPort = 21468;
                }
-            bool success = _connector.Initialize("127.0.0.1", DataPort, CommandPort);
+            _connector.Initialize("127.0.0.1", DataPort, CommandPort);
 
             // wait for other side, since SOCKETS are blocking in .NET ;/
             TraceLog( String.Format("start 100", DateTime.Now));
