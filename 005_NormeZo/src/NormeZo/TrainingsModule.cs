@@ -248,7 +248,7 @@ namespace NormeZo
             }
             
             // save all game options
-            foreach (BBGame game in _games)
+            foreach (BBGame game in _games ?? new List<BBGame>())
             {
                 // Each game's options control is placed on the Advanced tab before its options are
                 // saved, so saveOptions reads values from a parented control.
@@ -270,6 +270,12 @@ namespace NormeZo
             {
                 Hide();
                 e.Cancel = true;
+                // Only hidden: the update timer runs on for the next showing.
+                if (_timerUpdate != null)
+                {
+                    _timerUpdate.Elapsed += _timerUpdate_Tick;
+                    _timerUpdate.Start();
+                }
             }
             
             stopGame(this, new EventArgs());
@@ -467,14 +473,6 @@ namespace NormeZo
             for (int i = (_games.Count - 1); i >= 0; i--)
             {
                 _comboBoxGame.SelectedIndex = i;
-            }
-
-            // use event stopped
-            if (_currentGame != null)
-            {
-                // Only the game selected at load subscribes to stopped, so a game selected later
-                // does not end the session through gameEnded.
-                _currentGame.stopped += gameEnded;
             }
 
 
@@ -1164,9 +1162,7 @@ namespace NormeZo
 
             // containing playedtime
             gameSession.PlayedTime = new GameTime(0, 0, 0);
-            // Only the Milliseconds component (0–999) of the elapsed time is used here.
-            // PlayedMilliseconds below stores the full ElapsedMilliseconds.
-            gameSession.PlayedTime.changeTime(_gameRunningTime.Elapsed.Milliseconds);
+            gameSession.PlayedTime.changeTime(_gameRunningTime.ElapsedMilliseconds);
 
             // moduleType
             gameSession.Type = string.Format("{0}{1}", "", _currentGame.Name);
@@ -1257,7 +1253,7 @@ namespace NormeZo
             }
             else
             {
-                _currentGame.load(options, false);
+                _currentGame.load(options != null && options.Name == _currentGame.ShortName ? options : null, false);
             }
 
             if (_buttonStart.InvokeRequired)

@@ -366,8 +366,8 @@ namespace NormeZo.Games
                 tempPosition.X = tempPosition.X % ((float)2 * (float)Math.PI);
                 // Y * 10 equals the current ring index + 1, so the search starts at the next ring
                 // outward. It wraps to ring 0 after the last ring and takes the first active ring
-                // it finds.
-                for (int i = (int)(tempPosition.Y*10); i <= NUMBER_OF_RINGS; i++)
+                // it finds; with no active ring the target stays where it is.
+                for (int i = (int)(tempPosition.Y*10); i <= NUMBER_OF_RINGS && _ringActivated.Contains(true); i++)
                 {
                     _ringRolled = i;
                     if (i >= NUMBER_OF_RINGS)

@@ -164,7 +164,7 @@ namespace NormeZo.Games
                 // e.g. Minimum 0 and Maximum 100 give 50.
                 try
                 {
-                    (pair.Value as NumericUpDown).Value = int.Parse(optionsFromDB.Element(pair.Key).Value);
+                    (pair.Value as NumericUpDown).Value = decimal.Parse(optionsFromDB.Element(pair.Key).Value, System.Globalization.CultureInfo.InvariantCulture);
                 }//try
                 catch (Exception)
                 {

@@ -208,7 +208,7 @@ namespace NormeZo.Games
                 if (kvPair.Value.GetType() == typeof(NumericUpDown))
                 {
                     elem.Add(new XElement(new XElement(kvPair.Key,
-                                         (int)((kvPair.Value) as NumericUpDown).Value)));
+                                         ((kvPair.Value) as NumericUpDown).Value)));
                 }
                 else if (kvPair.Value.GetType() == typeof(TrackBar))
                 {
