@@ -46,7 +46,7 @@ namespace NormeZo.Games
             InitializeComponent();
             isRunningGame = runningGame;
 
-            string path = Assembly.GetExecutingAssembly().GetName().CodeBase;
+            string path = Assembly.GetExecutingAssembly().Location;
             if (path.StartsWith("file:///"))
             {
                 path = path.Substring("file:///".Length);
