@@ -458,6 +458,9 @@ namespace NormeZo
             // A stored splitter distance of 0 means none was saved. In that case the right panel
             // gets about 400 px, and the distance is clamped at 0 for narrow forms.
             splitContainer1.SplitterDistance = (Properties.Settings.Default.TMSplitterDistance != 0) ? Properties.Settings.Default.TMSplitterDistance : Math.Max(0, splitContainer1.Width - 400);
+            // The tab control follows the right panel's new size, as in TrainingsModule_Resize.
+            TrainingsModuleTabControl.Height = splitContainer1.Panel2.Height - TrainingsModuleTabControl.Location.Y - 16;
+            TrainingsModuleTabControl.Width = splitContainer1.Panel2.Width - TrainingsModuleTabControl.Location.X - 16;
 
             // register events 
             Program.MainWnd.BalanceBoard.NewData += BalanceBoard_NewData;
@@ -589,8 +592,8 @@ namespace NormeZo
             bool fine = false;
             // The font starts at 1/20 of the text box's shorter side and shrinks by 10% until the
             // whole text fits in 80% of the box. The final pass shrinks it once more, so the text
-            // fits with one step of margin, and the size never drops below 1.
-            while (!fine)
+            // fits with one step of margin, and the size never drops below 1; at 1 it stops.
+            while (!fine && _textBoxDescription.Font.Size > 1f)
             {
                 Graphics gfx = _textBoxDescription.CreateGraphics();
                 int charFit;
@@ -741,6 +744,7 @@ namespace NormeZo
             // register event for TCP/IP
             if (_currentGame is TcpIpGame)
             {
+                ((TcpIpGame) _currentGame).OnStartNewGame -= startNewTcpIpGame;
                 ((TcpIpGame) _currentGame).OnStartNewGame += startNewTcpIpGame;
             }
 
