@@ -179,8 +179,8 @@ namespace NormeZo.Games
             (AdvancedOptions as MarshmallowOptions).movementSpeed = Candyland.SharedData.walkSpeed;
             (AdvancedOptions as MarshmallowOptions).selectedLevel = Candyland.SharedData.selectedLevel;
             // Game is assigned on the game thread, so it stays null if the thread has not yet
-            // built the game or construction threw.
-            Game.Exit();
+            // built the game or construction threw; then there is no game to end.
+            Game?.Exit();
             Trace.WriteLine(String.Format("{0}: --> {1}.{2}() {3}: {4}", DateTime.Now, "SaveTheSweets", "endGame", "999", this));
         }
 
