@@ -10,8 +10,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
-using DJ.Demo.ModalCode.Util;
-using RessourceHandling;
 
 namespace NormeZo
 {
@@ -250,7 +248,7 @@ namespace NormeZo
             }
             
             // save all game options
-            foreach (BBGame game in _games)
+            foreach (BBGame game in _games ?? new List<BBGame>())
             {
                 // Each game's options control is placed on the Advanced tab before its options are
                 // saved, so saveOptions reads values from a parented control.
@@ -272,6 +270,12 @@ namespace NormeZo
             {
                 Hide();
                 e.Cancel = true;
+                // Only hidden: the update timer runs on for the next showing.
+                if (_timerUpdate != null)
+                {
+                    _timerUpdate.Elapsed += _timerUpdate_Tick;
+                    _timerUpdate.Start();
+                }
             }
             
             stopGame(this, new EventArgs());
@@ -454,6 +458,9 @@ namespace NormeZo
             // A stored splitter distance of 0 means none was saved. In that case the right panel
             // gets about 400 px, and the distance is clamped at 0 for narrow forms.
             splitContainer1.SplitterDistance = (Properties.Settings.Default.TMSplitterDistance != 0) ? Properties.Settings.Default.TMSplitterDistance : Math.Max(0, splitContainer1.Width - 400);
+            // The tab control follows the right panel's new size, as in TrainingsModule_Resize.
+            TrainingsModuleTabControl.Height = splitContainer1.Panel2.Height - TrainingsModuleTabControl.Location.Y - 16;
+            TrainingsModuleTabControl.Width = splitContainer1.Panel2.Width - TrainingsModuleTabControl.Location.X - 16;
 
             // register events 
             Program.MainWnd.BalanceBoard.NewData += BalanceBoard_NewData;
@@ -469,14 +476,6 @@ namespace NormeZo
             for (int i = (_games.Count - 1); i >= 0; i--)
             {
                 _comboBoxGame.SelectedIndex = i;
-            }
-
-            // use event stopped
-            if (_currentGame != null)
-            {
-                // Only the game selected at load subscribes to stopped, so a game selected later
-                // does not end the session through gameEnded.
-                _currentGame.stopped += gameEnded;
             }
 
 
@@ -593,8 +592,8 @@ namespace NormeZo
             bool fine = false;
             // The font starts at 1/20 of the text box's shorter side and shrinks by 10% until the
             // whole text fits in 80% of the box. The final pass shrinks it once more, so the text
-            // fits with one step of margin, and the size never drops below 1.
-            while (!fine)
+            // fits with one step of margin, and the size never drops below 1; at 1 it stops.
+            while (!fine && _textBoxDescription.Font.Size > 1f)
             {
                 Graphics gfx = _textBoxDescription.CreateGraphics();
                 int charFit;
@@ -745,6 +744,7 @@ namespace NormeZo
             // register event for TCP/IP
             if (_currentGame is TcpIpGame)
             {
+                ((TcpIpGame) _currentGame).OnStartNewGame -= startNewTcpIpGame;
                 ((TcpIpGame) _currentGame).OnStartNewGame += startNewTcpIpGame;
             }
 
@@ -1166,9 +1166,7 @@ namespace NormeZo
 
             // containing playedtime
             gameSession.PlayedTime = new GameTime(0, 0, 0);
-            // Only the Milliseconds component (0–999) of the elapsed time is used here.
-            // PlayedMilliseconds below stores the full ElapsedMilliseconds.
-            gameSession.PlayedTime.changeTime(_gameRunningTime.Elapsed.Milliseconds);
+            gameSession.PlayedTime.changeTime(_gameRunningTime.ElapsedMilliseconds);
 
             // moduleType
             gameSession.Type = string.Format("{0}{1}", "", _currentGame.Name);
@@ -1259,7 +1257,7 @@ namespace NormeZo
             }
             else
             {
-                _currentGame.load(options, false);
+                _currentGame.load(options != null && options.Name == _currentGame.ShortName ? options : null, false);
             }
 
             if (_buttonStart.InvokeRequired)

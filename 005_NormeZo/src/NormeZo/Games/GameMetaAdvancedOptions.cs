@@ -72,6 +72,16 @@ namespace NormeZo.Games
             }//set
         }//Difficulty
 
+        /// <summary>
+        /// The difficulty combo's indices, for switches on Difficulty.
+        /// </summary>
+        public static class Schwierigkeit
+        {
+            public const int einfach = 0;
+            public const int mittel = 1;
+            public const int schwer = 2;
+        }
+
         public virtual void optionsReferDatabaseInformation()
         {
             // The dictionary is recreated each time, so repeated calls start from an empty map
@@ -154,7 +164,7 @@ namespace NormeZo.Games
                 // e.g. Minimum 0 and Maximum 100 give 50.
                 try
                 {
-                    (pair.Value as NumericUpDown).Value = int.Parse(optionsFromDB.Element(pair.Key).Value);
+                    (pair.Value as NumericUpDown).Value = decimal.Parse(optionsFromDB.Element(pair.Key).Value, System.Globalization.CultureInfo.InvariantCulture);
                 }//try
                 catch (Exception)
                 {

@@ -32,8 +32,8 @@ namespace NormeZo.Games
 
         public PipeCleanerXGame()
         {
-            Name = NormeZo.Resource.S_PipeCleanerXGame_Name;
-            Description = NormeZo.Resource.S_PipeCleanerXGame_Description;
+            Name = Resource.S_PipeCleanerXGame_Name;
+            Description = Resource.S_PipeCleanerXGame_Description;
         }
 
         // a required member to identify a game, but not communicate it to the user
