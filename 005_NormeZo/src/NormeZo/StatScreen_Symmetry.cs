@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Drawing.Text;
-using System.Windows;
 using System.Windows.Forms;
 using NormeZo.Properties;
 
