@@ -74,7 +74,18 @@ namespace NormeZo
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            Initialize(args);
+            MainWnd = new MainWindow();
+            Application.Run(MainWnd);
+            Settings.Default.Save();
+        }
 
+        /// <summary>
+        /// What the main window expects before it is built: trace log, strings, licence and the
+        /// diagnostic-manager connector.
+        /// </summary>
+        public static void Initialize(string[] args)
+        {
             Directory.CreateDirectory(CommonAppFolderPath);
             Trace.Listeners.Add(new TextWriterTraceListener(CommonAppFolderPath + "tracelog.txt"));
             Trace.AutoFlush = true;
@@ -93,10 +104,6 @@ namespace NormeZo
                 ConnectorToDiagnosticManager.HandshakeDirectory = args[0];
                 ConnectorToDiagnosticManager.IsConnected = true;
             }
-
-            MainWnd = new MainWindow();
-            Application.Run(MainWnd);
-            Settings.Default.Save();
         }
 
         #region shared client database
