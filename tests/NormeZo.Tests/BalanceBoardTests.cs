@@ -8,12 +8,15 @@ namespace NormeZo.Tests
     /// <summary>
     /// The program's board manager without a board: samples enter at its data entry.
     /// </summary>
+    [Collection("Program")]
     public class BalanceBoardTests : IDisposable
     {
-        private readonly MbpDeviceManagerUSB _board = new MbpDeviceManagerUSB(IntPtr.Zero, true);
+        private readonly MbpDeviceManager _board = Program.MainWnd.BalanceBoard;
+        private readonly PointF _origin;
 
         public BalanceBoardTests()
         {
+            _origin = _board.Origin;
             _board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
             _board._mirrorX = false;
             _board._mirrorY = false;
@@ -21,7 +24,7 @@ namespace NormeZo.Tests
 
         public void Dispose()
         {
-            _board.Dispose();
+            _board.Origin = _origin;
         }
 
         private NewDataEventArgs feed(ushort x, ushort y)
@@ -68,7 +71,7 @@ namespace NormeZo.Tests
         [Fact]
         public void CalibrationAveragesItsSamplesIntoTheOrigin()
         {
-            _board.startCalibrate();
+            ProgramFixture.Ui(_board.startCalibrate);
             for (int i = 0; i < 600; i++)
                 feed((ushort)(i % 2 == 0 ? 30000 : 30002), 31000);
             Assert.True(_board.IsCalibrating);

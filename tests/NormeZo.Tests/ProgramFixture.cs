@@ -1,43 +1,58 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
 namespace NormeZo.Tests
 {
     /// <summary>
-    /// Starts the program as Main does, without its message loop: the main window is built and
-    /// shown, so the database check, the board and the modules exist as at a real start. Modal
-    /// dialogs (the program's notices) are answered with their first button, as a user would,
-    /// and their texts are kept in Notices.
+    /// Starts the program as Main does, on a thread of its own with its message loop: the main
+    /// window is built and loaded, so the database check, the board and the modules exist as at a
+    /// real start. Tests reach the window's thread through Ui. Modal dialogs (the program's
+    /// notices) are answered with their default button, as a user would, and their texts are
+    /// kept in Notices.
     /// </summary>
     public class ProgramFixture : IDisposable
     {
         public static readonly List<string> Notices = new List<string>();
-        private readonly Timer _dialogCloser = new Timer { Interval = 100 };
+        private readonly System.Threading.Timer _dialogCloser;
 
         public ProgramFixture()
         {
-            _dialogCloser.Tick += (s, e) =>
+            var loaded = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                Program.Initialize(new string[0]);
+                Program.MainWnd = new MainWindow();
+                // Runs after MainWindow_Load, which the window subscribes first.
+                Program.MainWnd.Load += (s, e) => loaded.Set();
+                Application.Run(Program.MainWnd);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            _dialogCloser = new System.Threading.Timer(_ =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                {
-                    Notices.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
-                    form.Close();
-                }
-            };
-            _dialogCloser.Start();
-            Program.Initialize(new string[0]);
-            Program.MainWnd = new MainWindow();
-            Program.MainWnd.Show();
-            Application.DoEvents();
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        lock (Notices) Notices.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
+                        form.Close();
+                    }));
+            }, null, 100, 100);
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "the main window did not load");
         }
+
+        /// <summary>Runs an action on the main window's thread and waits for it.</summary>
+        public static void Ui(Action action) => Program.MainWnd.Invoke(action);
+
+        public static T Ui<T>(Func<T> function) => (T)Program.MainWnd.Invoke(function);
 
         public void Dispose()
         {
-            _dialogCloser.Stop();
-            Program.MainWnd.Close();
+            _dialogCloser.Dispose();
         }
     }
 

@@ -64,8 +64,8 @@ namespace NormeZo {
 
             _dbCommonData = DBManager.getClients();
 
-            _dgvProbands.DataSource = _bsData;
             _bsData.DataSource = _dbCommonData.Data;
+            _dgvProbands.DataSource = _bsData;
             // These indexer lookups throw if the client table lacks any of these columns.
             _dgvProbands.Columns["CLIENTID"].Visible = true;
             _dgvProbands.Columns["GENDER"].Visible = false;
