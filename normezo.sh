@@ -24,9 +24,10 @@ create_db() {
   chown firebird:firebird "$1"
 }
 
-# set_registry KEY NAME=VALUE...: writes HKLM values in Mono's registry store.
+# set_registry KEY NAME=VALUE...: writes HKLM values in Mono's registry store, kept beside the program.
+export MONO_REGISTRY_PATH="$OUT/registry"
 set_registry() {
-  local dir="/etc/mono/registry/LocalMachine/$(echo "$1" | tr 'A-Z\\' 'a-z/')"; shift
+  local dir="$MONO_REGISTRY_PATH/LocalMachine/$(echo "$1" | tr 'A-Z\\' 'a-z/')"; shift
   mkdir -p "$dir"
   { echo "<values>"; for kv in "$@"; do echo "<value name=\"${kv%%=*}\" type=\"string\">${kv#*=}</value>"; done; echo "</values>"; } > "$dir/values.xml"
 }
