@@ -455,14 +455,19 @@ namespace NormeZo.ExternConnectors
 
 
         /// <summary>
-        /// Each sample is two 4-byte floats, X then Y, in machine byte order. The packet length is
-        /// assumed to be a multiple of 8, and a shorter tail makes BitConverter throw.
+        /// Each sample is two 4-byte floats, X then Y, in machine byte order. A read can end
+        /// inside a sample: its first bytes are kept and joined with the next read.
         /// </summary>
+        private byte[] _dataRest = new byte[0];
         private void newInputDataRecieved(object sender, MtSocketEventArgs args)
         {
             int packetSize = 4;// 4 bytes per float
-            byte[] data = args.Data;
-            int iMax = data.Length;
+            byte[] data = new byte[_dataRest.Length + args.Data.Length];
+            Buffer.BlockCopy(_dataRest, 0, data, 0, _dataRest.Length);
+            Buffer.BlockCopy(args.Data, 0, data, _dataRest.Length, args.Data.Length);
+            int iMax = data.Length - data.Length % (2 * packetSize);
+            _dataRest = new byte[data.Length - iMax];
+            Buffer.BlockCopy(data, iMax, _dataRest, 0, _dataRest.Length);
             int i = 0;
 
             while (i < iMax)
@@ -552,9 +557,9 @@ namespace NormeZo.ExternConnectors
                         OnCommand.Invoke(this, new CommandEventArgs(CommandEventArgs.Type.ScoreToServer, cmd));
                 }
 
-                // Tested with EndsWith, so a payload is taken only when "</optionsToClient>" is
-                // the last thing received. It is handed over as the event content.
-                if (_commandInputBuffer.EndsWith("</optionsToClient>"))
+                // A complete options element at the start of the buffer is handed over as the
+                // event content; commands that came in the same read stay for the next pass.
+                if (_commandInputBuffer.StartsWith("<optionsToClient>") && _commandInputBuffer.Contains("</optionsToClient>"))
                 {
                     TraceLog(string.Format("newCommandReceived 180 : options to client", DateTime.Now));
 
