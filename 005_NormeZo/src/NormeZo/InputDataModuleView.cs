@@ -1234,7 +1234,7 @@ namespace NormeZo
 
                 Auxiliary.WriteLine(11, "InputDataModuleView.DeviceChannelsModule_FormClosing 100 : save view settings");
                 byte[] data;
-                ViewProperties props = getCurrentViewProperties();
+                ViewProperties props = getCurrentViewProperties() ?? Properties; // hidden: the last properties
                 IFormatter formatter = new BinaryFormatter();
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
