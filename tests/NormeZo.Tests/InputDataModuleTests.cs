@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using NormeZo.DeviceInput;
+using NormeZo.HEG;
+using NormeZo.MbpDevice;
+using Xunit;
+
+namespace NormeZo.Tests
+{
+    /// <summary>
+    /// The program's input-data module (built at load, its window hidden: the Input data button
+    /// needs a service subscription, which this program never has) and the connections it holds.
+    /// </summary>
+    [Collection("Program")]
+    public class InputDataModuleTests
+    {
+        private static InputDataModuleView Module => Program.MainWnd.InputDataModule;
+
+        private static InputDataConnectionView connection(string prefix) =>
+            ((List<InputDataConnectionView>)typeof(InputDataModuleView)
+                .GetField("_inputDataConnectionList", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(Module)).Single(c => c.Manager.Prefix == prefix);
+
+        private static float[] values(InputDataConnectionManager manager, string id) =>
+            Enumerable.Range(0, manager.getChannelByUniqueID(id).NbSamples).Select(i => manager.getChannelByUniqueID(id).getSampleValue(i)).ToArray();
+
+        private static void waitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
+        }
+
+        [Fact]
+        public void WithoutSubscriptionTheHiddenModuleNeitherRecordsNorHoldsUpReadings()
+        {
+            ProgramFixture.Ui(() =>
+            {
+                Assert.False(Module.IsUsed);
+                Assert.True(Module.isReadyForMeasurement());
+                Assert.Null(Module.prepareRecording(10));
+                Assert.Null(Module.getCurrentViewProperties());
+                Module.startRecording();
+                Module.stopRecording();
+            });
+        }
+
+        [Fact]
+        public void MbpChannelsFollowTheBoardSamplesAt125Hz()
+        {
+            MbpDeviceManager board = Program.MainWnd.BalanceBoard;
+            PointF origin = board.Origin;
+            bool mirrorX = board._mirrorX, mirrorY = board._mirrorY;
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            try
+            {
+                board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
+                board._mirrorX = board._mirrorY = false;
+                ProgramFixture.Ui(() =>
+                {
+                    mbp.prepareRecording();
+                    mbp.startRecording();
+                    // board centre, 10 mm to one side, then 10 mm forward as well
+                    foreach (var (x, y) in new[] { (32767, 32767), (32867, 32767), (32867, 32667) })
+                        board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs((ushort)x, (ushort)y));
+                    mbp.stopRecording();
+                });
+
+                Assert.Equal(125.0, mbp.getChannelByUniqueID("MBP001").Frequency);
+                Assert.Equal(new[] { 0f, -10f, -10f }, values(mbp, "MBP001"));
+                Assert.Equal(new[] { 0f, 0f, 10f }, values(mbp, "MBP002"));
+                Assert.Equal(new[] { 0f, 10f, 10f }, values(mbp, "MBP003"));
+                Assert.Equal(new[] { 0f, 10f, (float)Math.Sqrt(200) }, values(mbp, "MBP004"));
+            }
+            finally
+            {
+                board.Origin = origin;
+                board._mirrorX = mirrorX;
+                board._mirrorY = mirrorY;
+            }
+        }
+
+        [Fact]
+        public void HegTabConnectsToTheSensorAndRecordsRatioValues()
+        {
+            InputDataConnectionManager heg = connection("HEG").Manager;
+            HegConnectionManager manager = (HegConnectionManager)heg;
+            // the module's HEG tab searched at start and connected to the sensor with the most battery
+            waitFor(() => heg.isReadyForMeasurement(), 20);
+            Assert.True(manager.IsSensorConnected);
+            Assert.StartsWith("HEG", manager.ActiveSensor.SensorName);
+
+            ProgramFixture.Ui(() => { heg.prepareRecording(); heg.startRecording(); });
+            waitFor(() => heg.getChannelByUniqueID("HEG002").NbSamples >= 64, 5);
+            ProgramFixture.Ui(() => heg.stopRecording());
+
+            Assert.Equal(64.0, heg.getChannelByUniqueID("HEG002").Frequency);
+            float[] red = values(heg, "HEG003"), ir = values(heg, "HEG004"), ratio = values(heg, "HEG002"), damped = values(heg, "HEG001");
+            Assert.True(ratio.Length >= 64);
+            for (int i = 0; i < ratio.Length; i++)
+                Assert.Equal(red[i] / ir[i] * 200.0f, ratio[i], 3);
+            // the damper averages the ratios of the last 4 s: the first equals the first ratio
+            Assert.Equal(ratio[0], damped[0], 3);
+            Assert.Equal(ratio.Take(10).Average(), damped[9], 2);
+        }
+    }
+}
