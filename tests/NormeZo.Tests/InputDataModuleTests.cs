@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using NormeZo.DeviceInput;
 using NormeZo.HEG;
@@ -106,6 +109,52 @@ namespace NormeZo.Tests
             // the damper averages the ratios of the last 4 s: the first equals the first ratio
             Assert.Equal(ratio[0], damped[0], 3);
             Assert.Equal(ratio.Take(10).Average(), damped[9], 2);
+        }
+        [Fact]
+        public void PresetExportedToDatComesBackThroughImportPresetFolderAndDatabase()
+        {
+            InputDataModuleView.ViewProperties preset = ProgramFixture.Ui(() =>
+            {
+                typeof(InputDataModuleView).GetMethod("collectProperties", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                InputDataModuleView.ViewProperties p = Module.Properties.Clone();
+                p.Name = "Test preset " + Guid.NewGuid();
+                return p;
+            });
+            // the export writes the preset as DialogViewPropertyPresets._btnExport_Click does
+            string dir = Path.Combine(Program.MainWnd.WorkingDir, "data", "presets");
+            string file = Path.Combine(dir, preset.Name + ".dat");
+            Directory.CreateDirectory(dir);
+            using (var stream = File.Create(file)) new BinaryFormatter().Serialize(stream, preset);
+            List<InputDataModuleView.ViewProperties> dbPresets = DBManager.getInputDataViewPropertiesPresets();
+            try
+            {
+                // import with the dialog's binder, which only lets the preset's own types through
+                var binder = (SerializationBinder)Activator.CreateInstance(typeof(DialogViewPropertyPresets).GetNestedType("PresetSerializationBinder", BindingFlags.NonPublic));
+                InputDataModuleView.ViewProperties imported;
+                using (var stream = File.OpenRead(file)) imported = (InputDataModuleView.ViewProperties)new BinaryFormatter { Binder = binder }.Deserialize(stream);
+                Assert.Equal(preset.Name, imported.Name);
+                Assert.Equal(preset.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId + c.LineColor),
+                             imported.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId + c.LineColor));
+                Assert.Contains("MBP001", imported.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId));
+
+                // presets in data\presets are offered beside those of the database
+                List<InputDataModuleView.ViewProperties> list = ProgramFixture.Ui(() =>
+                {
+                    typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+                });
+                Assert.Contains(list, p => p.Name == preset.Name);
+
+                // the module keeps its list in the database
+                DBManager.setInputDataViewPropertiesPresets(list);
+                Assert.Contains(DBManager.getInputDataViewPropertiesPresets(), p => p.Name == preset.Name);
+            }
+            finally
+            {
+                File.Delete(file);
+                DBManager.setInputDataViewPropertiesPresets(dbPresets);
+                ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+            }
         }
     }
 }
