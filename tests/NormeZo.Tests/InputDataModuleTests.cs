@@ -32,6 +32,9 @@ namespace NormeZo.Tests
         private static float[] values(InputDataConnectionManager manager, string id) =>
             Enumerable.Range(0, manager.getChannelByUniqueID(id).NbSamples).Select(i => manager.getChannelByUniqueID(id).getSampleValue(i)).ToArray();
 
+        private static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
+            connection(manager.Prefix).getVisualPropertiesOfChannel(id)._cmbGraphicStyle;
+
         private static void waitFor(Func<bool> condition, int seconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -154,6 +157,65 @@ namespace NormeZo.Tests
                 File.Delete(file);
                 DBManager.setInputDataViewPropertiesPresets(dbPresets);
                 ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+            }
+        }
+        [Fact]
+        public void RecordedChannelsAreStoredWithTheSessionAndReadBack()
+        {
+            MbpDeviceManager board = Program.MainWnd.BalanceBoard;
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            const int clientId = 990417;
+            DBManager clients = DBManager.getClients();
+            System.Data.DataRow row = clients.Data.NewRow();
+            row["CLIENTID"] = clientId;
+            row["LASTNAME"] = "Input data test";
+            row["WEIGHT"] = 700;
+            row["HEIGHT"] = 1700;
+            clients.Data.Rows.Add(row);
+            clients.UpdateDB();
+            Client previous = Program.MainWnd.ActiveClient;
+            ReadingSession session = new ReadingSession { ClientID = clientId, Duration = TimeSpan.FromSeconds(1) };
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    Program.MainWnd.ActiveClient = new Client(clientId);
+                    // the user shows channel X as a number: only displayed channels are recorded
+                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical;
+                    Assert.Equal("Default", Module.Properties.Name);
+                    // as the module's prepareRecording, startRecording and stopRecording do for each connection
+                    mbp.prepareRecording();
+                    Module.InputDataStorage = new InputDataStorage();
+                    typeof(InputDataModuleView).GetMethod("addUsedChannelsToInputDataStorage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    mbp.startRecording();
+                    foreach (ushort x in new ushort[] { 32000, 32100, 32200 })
+                        board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(x, 32767));
+                    mbp.stopRecording();
+                    typeof(InputDataModuleView).GetMethod("collectProperties", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+
+                    session.RealValues = new List<PointF> { new PointF(1, 1), new PointF(2, 2) };
+                    session.InputDataStorage = Module.InputDataStorage;
+                    session.InputDataViewProperties = Module.Properties;
+                    Assert.True(DBManager.saveSession(ref session, 0));
+                });
+                float[] recorded = values(mbp, "MBP001");
+                Assert.Equal(3, recorded.Length);
+
+                ReadingSession stored = ReadingSession.FromDataRow(DBManager.getSessions(null, "SESSION_ID=" + session.ID).Data.Rows[0]);
+                InputDataStorageChannel channel = stored.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001");
+                Assert.True(stored.InputDataStorage.IsLocked);
+                Assert.Equal(recorded, Enumerable.Range(0, channel.NbSamples).Select(channel.getSampleValue));
+                Assert.Equal(Module.Properties.InputDataPropertyList.Count, stored.InputDataViewProperties.InputDataPropertyList.Count);
+            }
+            finally
+            {
+                DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
+                ProgramFixture.Ui(() =>
+                {
+                    Program.MainWnd.ActiveClient = previous;
+                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNone;
+                });
             }
         }
     }
