@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using NormeZo.DeviceInput;
+using NormeZo.HEG;
+using NormeZo.MbpDevice;
+using Xunit;
+
+namespace NormeZo.Tests
+{
+    /// <summary>
+    /// The program's input-data module (built at load, its window hidden: the Input data button
+    /// needs a service subscription, which this program never has) and the connections it holds.
+    /// </summary>
+    [Collection("Program")]
+    public class InputDataModuleTests
+    {
+        private static InputDataModuleView Module => Program.MainWnd.InputDataModule;
+
+        private static InputDataConnectionView connection(string prefix) =>
+            ((List<InputDataConnectionView>)typeof(InputDataModuleView)
+                .GetField("_inputDataConnectionList", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(Module)).Single(c => c.Manager.Prefix == prefix);
+
+        private static float[] values(InputDataConnectionManager manager, string id) =>
+            Enumerable.Range(0, manager.getChannelByUniqueID(id).NbSamples).Select(i => manager.getChannelByUniqueID(id).getSampleValue(i)).ToArray();
+
+        private static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
+            connection(manager.Prefix).getVisualPropertiesOfChannel(id)._cmbGraphicStyle;
+
+        private static void waitFor(Func<bool> condition, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
+        }
+
+        [Fact]
+        public void WithoutSubscriptionTheHiddenModuleNeitherRecordsNorHoldsUpReadings()
+        {
+            ProgramFixture.Ui(() =>
+            {
+                Assert.False(Module.IsUsed);
+                Assert.True(Module.isReadyForMeasurement());
+                Assert.Null(Module.prepareRecording(10));
+                Assert.Null(Module.getCurrentViewProperties());
+                Module.startRecording();
+                Module.stopRecording();
+            });
+        }
+
+        [Fact]
+        public void MbpChannelsFollowTheBoardSamplesAt125Hz()
+        {
+            MbpDeviceManager board = Program.MainWnd.BalanceBoard;
+            PointF origin = board.Origin;
+            bool mirrorX = board._mirrorX, mirrorY = board._mirrorY;
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            try
+            {
+                board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
+                board._mirrorX = board._mirrorY = false;
+                ProgramFixture.Ui(() =>
+                {
+                    mbp.prepareRecording();
+                    mbp.startRecording();
+                    // board centre, 10 mm to one side, then 10 mm forward as well
+                    foreach (var (x, y) in new[] { (32767, 32767), (32867, 32767), (32867, 32667) })
+                        board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs((ushort)x, (ushort)y));
+                    mbp.stopRecording();
+                });
+
+                Assert.Equal(125.0, mbp.getChannelByUniqueID("MBP001").Frequency);
+                Assert.Equal(new[] { 0f, -10f, -10f }, values(mbp, "MBP001"));
+                Assert.Equal(new[] { 0f, 0f, 10f }, values(mbp, "MBP002"));
+                Assert.Equal(new[] { 0f, 10f, 10f }, values(mbp, "MBP003"));
+                Assert.Equal(new[] { 0f, 10f, (float)Math.Sqrt(200) }, values(mbp, "MBP004"));
+            }
+            finally
+            {
+                board.Origin = origin;
+                board._mirrorX = mirrorX;
+                board._mirrorY = mirrorY;
+            }
+        }
+
+        [Fact]
+        public void HegTabConnectsToTheSensorAndRecordsRatioValues()
+        {
+            InputDataConnectionManager heg = connection("HEG").Manager;
+            HegConnectionManager manager = (HegConnectionManager)heg;
+            // the module's HEG tab searched at start and connected to the sensor with the most battery
+            waitFor(() => heg.isReadyForMeasurement(), 20);
+            Assert.True(manager.IsSensorConnected);
+            Assert.StartsWith("HEG", manager.ActiveSensor.SensorName);
+
+            ProgramFixture.Ui(() => { heg.prepareRecording(); heg.startRecording(); });
+            waitFor(() => heg.getChannelByUniqueID("HEG002").NbSamples >= 64, 5);
+            ProgramFixture.Ui(() => heg.stopRecording());
+
+            Assert.Equal(64.0, heg.getChannelByUniqueID("HEG002").Frequency);
+            float[] red = values(heg, "HEG003"), ir = values(heg, "HEG004"), ratio = values(heg, "HEG002"), damped = values(heg, "HEG001");
+            Assert.True(ratio.Length >= 64);
+            for (int i = 0; i < ratio.Length; i++)
+                Assert.Equal(red[i] / ir[i] * 200.0f, ratio[i], 3);
+            // the damper averages the ratios of the last 4 s: the first equals the first ratio
+            Assert.Equal(ratio[0], damped[0], 3);
+            Assert.Equal(ratio.Take(10).Average(), damped[9], 2);
+        }
+        [Fact]
+        public void PresetExportedToDatComesBackThroughImportPresetFolderAndDatabase()
+        {
+            InputDataModuleView.ViewProperties preset = ProgramFixture.Ui(() =>
+            {
+                typeof(InputDataModuleView).GetMethod("collectProperties", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                InputDataModuleView.ViewProperties p = Module.Properties.Clone();
+                p.Name = "Test preset " + Guid.NewGuid();
+                return p;
+            });
+            // the export writes the preset as DialogViewPropertyPresets._btnExport_Click does
+            string dir = Path.Combine(Program.MainWnd.WorkingDir, "data", "presets");
+            string file = Path.Combine(dir, preset.Name + ".dat");
+            Directory.CreateDirectory(dir);
+            using (var stream = File.Create(file)) new BinaryFormatter().Serialize(stream, preset);
+            List<InputDataModuleView.ViewProperties> dbPresets = DBManager.getInputDataViewPropertiesPresets();
+            try
+            {
+                // import with the dialog's binder, which only lets the preset's own types through
+                var binder = (SerializationBinder)Activator.CreateInstance(typeof(DialogViewPropertyPresets).GetNestedType("PresetSerializationBinder", BindingFlags.NonPublic));
+                InputDataModuleView.ViewProperties imported;
+                using (var stream = File.OpenRead(file)) imported = (InputDataModuleView.ViewProperties)new BinaryFormatter { Binder = binder }.Deserialize(stream);
+                Assert.Equal(preset.Name, imported.Name);
+                Assert.Equal(preset.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId + c.LineColor),
+                             imported.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId + c.LineColor));
+                Assert.Contains("MBP001", imported.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId));
+
+                // presets in data\presets are offered beside those of the database
+                List<InputDataModuleView.ViewProperties> list = ProgramFixture.Ui(() =>
+                {
+                    typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+                });
+                Assert.Contains(list, p => p.Name == preset.Name);
+
+                // the module keeps its list in the database
+                DBManager.setInputDataViewPropertiesPresets(list);
+                Assert.Contains(DBManager.getInputDataViewPropertiesPresets(), p => p.Name == preset.Name);
+            }
+            finally
+            {
+                File.Delete(file);
+                DBManager.setInputDataViewPropertiesPresets(dbPresets);
+                ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+            }
+        }
+        [Fact]
+        public void RecordedChannelsAreStoredWithTheSessionAndReadBack()
+        {
+            MbpDeviceManager board = Program.MainWnd.BalanceBoard;
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            const int clientId = 990417;
+            DBManager clients = DBManager.getClients();
+            System.Data.DataRow row = clients.Data.NewRow();
+            row["CLIENTID"] = clientId;
+            row["LASTNAME"] = "Input data test";
+            row["WEIGHT"] = 700;
+            row["HEIGHT"] = 1700;
+            clients.Data.Rows.Add(row);
+            clients.UpdateDB();
+            Client previous = Program.MainWnd.ActiveClient;
+            ReadingSession session = new ReadingSession { ClientID = clientId, Duration = TimeSpan.FromSeconds(1) };
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    Program.MainWnd.ActiveClient = new Client(clientId);
+                    // the user shows channel X as a number: only displayed channels are recorded
+                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical;
+                    Assert.Equal("Default", Module.Properties.Name);
+                    // as the module's prepareRecording, startRecording and stopRecording do for each connection
+                    mbp.prepareRecording();
+                    Module.InputDataStorage = new InputDataStorage();
+                    typeof(InputDataModuleView).GetMethod("addUsedChannelsToInputDataStorage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    mbp.startRecording();
+                    foreach (ushort x in new ushort[] { 32000, 32100, 32200 })
+                        board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(x, 32767));
+                    mbp.stopRecording();
+                    typeof(InputDataModuleView).GetMethod("collectProperties", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+
+                    session.RealValues = new List<PointF> { new PointF(1, 1), new PointF(2, 2) };
+                    session.InputDataStorage = Module.InputDataStorage;
+                    session.InputDataViewProperties = Module.Properties;
+                    Assert.True(DBManager.saveSession(ref session, 0));
+                });
+                float[] recorded = values(mbp, "MBP001");
+                Assert.Equal(3, recorded.Length);
+
+                ReadingSession stored = ReadingSession.FromDataRow(DBManager.getSessions(null, "SESSION_ID=" + session.ID).Data.Rows[0]);
+                InputDataStorageChannel channel = stored.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001");
+                Assert.True(stored.InputDataStorage.IsLocked);
+                Assert.Equal(recorded, Enumerable.Range(0, channel.NbSamples).Select(channel.getSampleValue));
+                Assert.Equal(Module.Properties.InputDataPropertyList.Count, stored.InputDataViewProperties.InputDataPropertyList.Count);
+            }
+            finally
+            {
+                DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
+                ProgramFixture.Ui(() =>
+                {
+                    Program.MainWnd.ActiveClient = previous;
+                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNone;
+                });
+            }
+        }
+    }
+}
