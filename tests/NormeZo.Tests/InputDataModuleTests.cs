@@ -209,13 +209,14 @@ namespace NormeZo.Tests
             }
             finally
             {
-                DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
-                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
+                // the client logs out (the modules save its options) before it is deleted
                 ProgramFixture.Ui(() =>
                 {
                     Program.MainWnd.ActiveClient = previous;
                     graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNone;
                 });
+                DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
             }
         }
     }
