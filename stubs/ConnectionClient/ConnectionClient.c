@@ -87,7 +87,6 @@ static int parseRecords(void)
             for (int i = 0; i < n; i++)
                 if (nbSamples[ix] < MAX_SAMPLES) memcpy(&samples[ix][nbSamples[ix]++], r + 9 + 4 * i, 4);
                 else nbLost[ix]++;
-            flags |= GOT_NEW_STATE;
         }
         else return E_ERROR;
         used += size;
@@ -111,6 +110,8 @@ int cxcGetStates(unsigned char *buffer, short *n, short ixStart)
     }
     int flags = parseRecords();
     if (flags < 0) return flags;
+    /* samples that came before their channel's format are announced once the format is there */
+    for (int ix = 0; ix < nbChannels; ix++) if (nbSamples[ix] > 0) flags |= GOT_NEW_STATE;
     for (int ix = ixStart; ix < nbChannels; ix++, buffer += 16) {
         float last = 0, min = 0, max = 0;
         for (int i = 0; i < nbSamples[ix]; i++) {
