@@ -58,6 +58,7 @@ namespace NormeZo.Tests
                 ComboBox favorites = view.Controls.OfType<ComboBox>().Single();
                 Assert.False(favorites.Enabled);
                 Assert.Empty(favorites.Items);
+                Assert.Equal(Resource.S_WeldezoConnectionView004, ((TextBox)typeof(InputDataConnectionView).GetField("_ctrlStatusMessage", Field).GetValue(view)).Text);
             });
         }
 

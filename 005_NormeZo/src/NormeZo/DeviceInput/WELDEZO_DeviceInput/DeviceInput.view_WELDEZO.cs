@@ -33,6 +33,7 @@ namespace NormeZo.DeviceInput.WELDEZO_DeviceInput {
 
       _cbFavorites.Enabled = (WeldezoConnectionManager.IsWeldezoInstalled);
       _checkBoxFavoriteLock.Enabled = (WeldezoConnectionManager.IsWeldezoInstalled);
+      setStatusMessage();
 
       Properties = new WeldezoConnectionView.ViewProperties(Properties);
       // init favname with sth valid ... only can load valid fav from list
