@@ -52,6 +52,7 @@ int cxcConnectA(const char *host)
     sock = s;
     nbChannels = sessionState = nbPending = 0;
     memset(nbSamples, 0, sizeof nbSamples);
+    memset(nbLost, 0, sizeof nbLost);
     return 1;
 }
 

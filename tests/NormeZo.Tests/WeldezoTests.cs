@@ -105,6 +105,16 @@ namespace NormeZo.Tests
                     // The host program's windows are not there, which decides the manager's state.
                     Assert.Equal(WeldezoManager.TConnectionState.BiographNotRunning, weldezo.ConnectionState);
                 }
+                // The host drops the link: the instrument connects again by itself and reads the new formats.
+                var accept = host.AcceptSocketAsync();
+                Assert.True(accept.Wait(TimeSpan.FromSeconds(5)), "no reconnect");
+                using (Socket peer = accept.Result)
+                {
+                    peer.Send(record('F', 1, 1, 1, 2, 0f, 0f, 0f, 0f).Concat(record('D', 0, 1, 42f)).ToArray());
+                    waitFor(() => weldezo.NbChannels == 1 && weldezo.MsgChannelNewSamples(0));
+                    Assert.True(weldezo.isChannelFormat_Percentage(0));
+                    Assert.Equal(42.0, weldezo.getReceivedSamples(0).Single().Value);
+                }
             }
             finally
             {
