@@ -498,6 +498,7 @@ namespace NormeZo
             if (clientData == null)
             {
                 Program.MainWnd.ActiveClient = null;
+                _changingClient = false;
                 return;
             }
 
@@ -509,6 +510,7 @@ namespace NormeZo
                 if (confirmation != DialogResult.OK)
                 {
                     setClient(Program.MainWnd.ActiveClient);
+                    _changingClient = false;
                     return;
                 }
                 else
@@ -1417,9 +1419,6 @@ namespace NormeZo
         /// <param name="e">Arguments for the event</param>
         protected virtual void OnStartMeasurement(EventArgs e)
         {
-            if (_isRunningScript || _isRunningSession)
-                return;
-
             // Copy to a temporary variable to be thread-safe.
             EventHandler startMeasurement = StartMeasurement;
             if (startMeasurement != null)
@@ -2091,6 +2090,7 @@ namespace NormeZo
                     _bgImage = new Bitmap(_panelDraw.DisplayRectangle.Width, _panelDraw.DisplayRectangle.Width);
             }
 
+            if (splitContainer1.Panel2.Width <= 0) return; // Mono lays out the split container's panels after the first Resize: keep the anchored widths
             _tabControlBasic.Height = splitContainer1.Panel2.Height - _tabControlBasic.Location.Y - 16;
             _tabControlBasic.Width = splitContainer1.Panel2.Width - _tabControlBasic.Location.X - 16;
             _pbTimeLeft.Width = splitContainer1.Panel2.Width - _pbTimeLeft.Location.X - 16;

@@ -39,7 +39,6 @@ namespace NormeZo
 
             session.ClientID = (int)row["CLIENT_ID"];
             session.ID = (int)row["SESSION_ID"];
-            session.Notes = (string)row["NOTES"];
             session.StartTime = DateTime.FromBinary((long)row["STARTTIME"]);
             if (NormeZo.Properties.Settings.Default.ShowMeasurementTypeAsDepictedInScript &&
                 row.Table.Columns.Contains("SESSIONTYPENAME") &&
@@ -118,7 +117,8 @@ namespace NormeZo
                 session.ScriptID = 0;
 
             session.DeviceID = row["DEVICEID"].ToString();
-            session.SysCalList = new float[10];
+            session.SysCalList = DBManager.getSystemCalibrationValues(session.DeviceID);
+            if (!row.IsNull("MX")) {
             session.SysCalList[0] = (float)row["MX"];
             session.SysCalList[1] = (float)row["MY"];
             session.SysCalList[2] = (float)row["LTX"];
@@ -129,6 +129,7 @@ namespace NormeZo
             session.SysCalList[7] = (float)row["RTY"];
             session.SysCalList[8] = (float)row["RBX"];
             session.SysCalList[9] = (float)row["RBY"];
+            }
             session.SysCal = MbpDeviceManager.calcSysCal(session.SysCalList);
 
             if(dbc == null)
@@ -390,12 +391,12 @@ namespace NormeZo
             else if (line.Contains(")messdauer="))
             {
                 int a = line.IndexOf('=');
-                Duration = TimeSpan.FromSeconds(double.Parse(line.Substring(a + 1)));
+                Duration = TimeSpan.FromSeconds(double.Parse(line.Substring(a + 1), System.Globalization.CultureInfo.InvariantCulture));
             }
             else if (line.Contains(")selbststart="))
             {
                 int a = line.IndexOf('=');
-                CountDown = TimeSpan.FromSeconds(double.Parse(line.Substring(a + 1)));
+                CountDown = TimeSpan.FromSeconds(double.Parse(line.Substring(a + 1), System.Globalization.CultureInfo.InvariantCulture));
             }
             else if (line.Contains(")signalton="))
             {

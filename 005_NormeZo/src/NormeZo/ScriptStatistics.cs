@@ -629,11 +629,6 @@ namespace NormeZo
             {
                 _worker.Dispose();
             }
-
-            for (int i = 0; i < Script.Sessions.Count; i++)
-            {
-                Script.Sessions[i].reset();
-            }
         }
 
         public SessionStatistics getSession(int ixSession)
