@@ -200,6 +200,10 @@ namespace NormeZo.Tests
             var combo = control<ComboBox>("_cbScripts");
             ReadingScript script = ProgramFixture.Ui(() => combo.Items.Cast<ReadingScript>().Single(s => s.RealName == "#MTS#001"));
             object previous = ProgramFixture.Ui(() => combo.SelectedItem);
+            string[] pdfs;
+            string handshake = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "normezo-dm-" + _clientId)).FullName;
+            Program.ConnectorToDiagnosticManager.HandshakeDirectory = handshake;
+            Program.ConnectorToDiagnosticManager.IsLogging = true;
             try
             {
                 foreach (ReadingSession s in script.Sessions)
@@ -212,9 +216,17 @@ namespace NormeZo.Tests
                 });
 
                 feedUntil(() => noticed(Resource.S_ReadModule_SaveSuccessful), 60);
+                // The logging diagnostic manager then gets the four-step result as a PDF in its folder.
+                var watch = Stopwatch.StartNew();
+                while (Directory.GetFiles(handshake, "*.pdf").Length == 0 && watch.Elapsed.TotalSeconds < 30)
+                    Thread.Sleep(100);
+                pdfs = Directory.GetFiles(handshake, "*.pdf");
             }
             finally
             {
+                Program.ConnectorToDiagnosticManager.IsLogging = false;
+                Program.ConnectorToDiagnosticManager.HandshakeDirectory = null;
+                Directory.Delete(handshake, true);
                 foreach (ReadingSession s in script.Sessions)
                 {
                     s.Duration = TimeSpan.FromSeconds(20);
@@ -229,6 +241,8 @@ namespace NormeZo.Tests
             Assert.DoesNotContain(-1, instructions);
             Assert.Equal(instructions.OrderBy(i => i), instructions);
 
+            Assert.Single(pdfs);
+
             ReadingScript current = ProgramFixture.Ui(() => _module.getCurrentScript());
             ReadingScript saved = ReadingScript.FromDataRow(row("select * from BB_READING_SCRIPT where SCRIPT_ID=@0", current.ID));
             Assert.Equal("#MTS#001", saved.RealName);
@@ -238,10 +252,10 @@ namespace NormeZo.Tests
                 assertFedInOrder(s.RealValues);
 
             var stats = new ScriptStatistics(saved);
-            var watch = Stopwatch.StartNew();
+            var watchStats = Stopwatch.StartNew();
             while (!stats.IsReady)
             {
-                Assert.True(watch.Elapsed.TotalSeconds < 30);
+                Assert.True(watchStats.Elapsed.TotalSeconds < 30);
                 Thread.Sleep(50);
             }
             for (int d = 0; d < 4; d++)
