@@ -165,6 +165,7 @@ namespace NormeZo.Tests
             MbpDeviceManager board = Program.MainWnd.BalanceBoard;
             InputDataConnectionManager mbp = connection("MBP").Manager;
             const int clientId = 990417;
+            DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId); // left over by an aborted run
             DBManager clients = DBManager.getClients();
             System.Data.DataRow row = clients.Data.NewRow();
             row["CLIENTID"] = clientId;

@@ -60,6 +60,8 @@ namespace NormeZo.Tests
                 ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Private).Invoke(_board, null));
             typeof(MbpDeviceManagerUSB).GetField("_comPortName", Private).SetValue(_board, null);
             _board.Origin = _origin;
+            // the client logs out (the modules save its options) before it is deleted
+            ProgramFixture.Ui(() => Program.MainWnd.ActiveClient = null);
             var db = new DBManager();
             db.fillData("select SESSION_ID from BB_READING_SESSION where CLIENT_ID=@0", _clientId);
             foreach (DataRow r in db.Data.Rows)
@@ -68,11 +70,7 @@ namespace NormeZo.Tests
             foreach (DataRow r in db.Data.Rows)
                 DBManager.deleteRowFromTable("BB_READING_SCRIPT", "SCRIPT_ID", r[0]);
             DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", _clientId);
-            ProgramFixture.Ui(() =>
-            {
-                Program.MainWnd.ActiveClient = null;
-                _module.getClients();
-            });
+            ProgramFixture.Ui(_module.getClients);
         }
 
         private T control<T>(string name) => (T)typeof(ReadModule).GetField(name, Private).GetValue(_module);
@@ -270,7 +268,11 @@ namespace NormeZo.Tests
             // Closing statistics of the module's current script keeps its notes and times.
             current.Sessions[0].Notes = "kept";
             var quick = new ScriptStatistics(current);
-            while (!quick.IsReady) Thread.Sleep(50);
+            while (!quick.IsReady)
+            {
+                Assert.True(watchStats.Elapsed.TotalSeconds < 60);
+                Thread.Sleep(50);
+            }
             quick.Dispose();
             Assert.Equal("kept", current.Sessions[0].Notes);
         }
