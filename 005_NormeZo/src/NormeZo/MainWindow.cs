@@ -505,12 +505,14 @@ namespace NormeZo
         {
             foreach (Form childForm in MdiChildren)
             {
-                // The four module windows are only hidden so that their instances can be reused,
-                // while every other child window is closed.
+                // The four module windows, and the windows the main window keeps (a hidden form
+                // without a handle is disposed by Close), are only hidden so that their instances
+                // can be reused, while every other child window is closed.
                 if (childForm == ClientModule ||
                     childForm == ReadModule ||
                     childForm == TrainingsModule ||
-                    childForm == StatisticsModule)
+                    childForm == StatisticsModule ||
+                    childForm == InputDataModule || childForm == OptionsDialog || childForm == DatabaseImportProgress)
                     childForm.Hide();
                 else
                     childForm.Close();

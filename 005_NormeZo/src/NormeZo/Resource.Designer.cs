@@ -2136,7 +2136,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The error file could not be created..
+        ///   Looks up a localized string similar to The error file was created..
         /// </summary>
         internal static string S_MainWindow_ErrorLogCopy {
             get {
@@ -3189,7 +3189,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Game add-on 1 (not licensed).
+        ///   Looks up a localized string similar to (not licensed).
         /// </summary>
         internal static string S_SplashScreen_labelAddon1_Unlicensed_Text {
             get {
@@ -3207,7 +3207,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Game add-on 2 (not licensed).
+        ///   Looks up a localized string similar to (not licensed).
         /// </summary>
         internal static string S_SplashScreen_labelAddon2_Unlicensed_Text {
             get {
@@ -3216,7 +3216,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Network (not licensed).
+        ///   Looks up a localized string similar to (not licensed).
         /// </summary>
         internal static string S_SplashScreen_labelNetwork_Unlicensed_Text {
             get {
