@@ -836,9 +836,14 @@ namespace NormeZo
                 TreeNode oldNode = (TreeNode)_refreshingNodesByWorker[(BackgroundWorker)sender];
                 TreeNode newNode = (TreeNode)e.Result;
                 int index = _rootNode.Nodes.IndexOf(oldNode);
+                // A full reload meanwhile has built a new root without the old node: it already
+                // holds the client as it is now.
+                if (index >= 0)
+                {
                 oldNode.Remove();
                 _rootNode.Nodes.Insert(index, newNode);
                 newNode.Expand();                
+                }
                 EndUpdate();
             }
             

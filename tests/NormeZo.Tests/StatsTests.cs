@@ -1,0 +1,253 @@
+using System;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace NormeZo.Tests
+{
+    /// <summary>
+    /// A client made through the client module, with one single session and one four-step script
+    /// saved through DBManager as the reading module saves them; all removed again afterwards.
+    /// Every session is a square sway path of half side h (in tenths of the stored units) around
+    /// the plate centre, walked twice in 10 s: path 7·2h, velocity 0.07·2h, fluctuation h·√2,
+    /// area (2h)² / 100 cm².
+    /// </summary>
+    public class StatsData : IDisposable
+    {
+        public Client Client;
+        public long SessionID;
+        public long ScriptID;
+        public static readonly int[] ScriptHalfSides = { 20, 40, 20, 60 };
+
+        public StatsData()
+        {
+            ProgramFixture.Ui(() =>
+            {
+                // the database keeps the weight in tenths of a kilogram
+                Client = new Client(0) { FirstName = "Stat", LastName = "Tester", Weight = 800, Height = 180,
+                    BirthDay = new DateTime(1970, 1, 1), ZipCode = "", Street = "", Housenumber = "", City = "", CustomClientID = "" };
+                Program.MainWnd.ClientModule.CreateNewClient(Client, false);
+                int id = Program.MainWnd.ClientModule.FindClientID(Client);
+                Client = new Client(DBManager.getClients(null, "CLIENTID = " + id).Data.Rows[0]);
+                Program.MainWnd.ActiveClient = Client;
+                Program.MainWnd.ReadModule.setClient(Client);
+                SessionID = Save(Square(50, "Session"), 0);
+
+                DBManager manager = DBManager.getScripts();
+                DataRow row = manager.Data.NewRow();
+                ScriptID = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
+                var ids = ScriptHalfSides.Select((h, i) => Save(Square(h, "Step " + (i + 1)), ScriptID));
+                row["SCRIPT_ID"] = ScriptID;
+                row["NBSESSIONS"] = 4;
+                row["NOTES"] = "";
+                row["SESSION_IDS"] = ids.SelectMany(BitConverter.GetBytes).ToArray();
+                row["CLIENT_ID"] = Client.ID;
+                row["NAME"] = "#MTS#001";
+                row["STARTTIME"] = DateTime.Now.ToBinary();
+                manager.Data.Rows.Add(row);
+                manager.UpdateDB();
+                Program.MainWnd.refreshDB();
+            });
+        }
+
+        private ReadingSession Square(int h, string type)
+        {
+            var session = new ReadingSession { ClientID = Client.ID, ClientName = Client.LastName + ", " + Client.FirstName,
+                Duration = TimeSpan.FromSeconds(10), RealBounds = new Rectangle(0, 0, 4000, 4000), Type = type,
+                DeviceID = "TEST", SysCalList = new float[10] };
+            for (int round = 0; round < 2; round++)
+                foreach (var corner in new[] { new PointF(-1, -1), new PointF(1, -1), new PointF(1, 1), new PointF(-1, 1) })
+                    session.addValue(new PointF(2000 + corner.X * h * 10, 2000 + corner.Y * h * 10));
+            return session;
+        }
+
+        private static long Save(ReadingSession session, long scriptID)
+        {
+            Assert.True(DBManager.saveSession(ref session, scriptID));
+            return session.ID;
+        }
+
+        public ReadingSession LoadSession() =>
+            ReadingSession.FromDataRow(DBManager.getSessions(null, "SESSION_ID = " + SessionID).Data.Rows[0]);
+
+        public ReadingScript LoadScript() =>
+            ReadingScript.FromDataRow(DBManager.getScripts(null, "SCRIPT_ID = " + ScriptID).Data.Rows[0]);
+
+        /// <summary>The client's node in the statistics tree, once the tree has been built.</summary>
+        public TreeNode ClientNode(DBTreeView tree)
+        {
+            var watch = Stopwatch.StartNew();
+            while (ProgramFixture.Ui(() => tree.IsBusy) && watch.Elapsed < TimeSpan.FromSeconds(30))
+                Thread.Sleep(100);
+            return ProgramFixture.Ui(() => tree.Nodes.Cast<TreeNode>().SelectMany(root => root.Nodes.Cast<TreeNode>())
+                .First(n => n.Tag is DataRow r && (int)r["CLIENTID"] == Client.ID));
+        }
+
+        public void Dispose()
+        {
+            ProgramFixture.Ui(() =>
+            {
+                DBManager.deleteRowFromTable("BB_READING_SCRIPT", "SCRIPT_ID", ScriptID);
+                var db = new DBManager();
+                db.fillData("delete from BB_READING_SESSION where CLIENT_ID=@0", Client.ID);
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", Client.ID);
+                Program.MainWnd.ActiveClient = null;
+                Program.MainWnd.ReadModule.setClientIndex(-1);
+                Program.MainWnd.refreshDB(true);
+            });
+        }
+    }
+
+    [Collection("Program")]
+    public class StatsTests : IClassFixture<StatsData>
+    {
+        private readonly StatsData _data;
+        private DBTreeView Tree => (DBTreeView)typeof(StatsModule).GetField("_dbTreeViewData", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Program.MainWnd.StatisticsModule);
+
+        public StatsTests(StatsData data) { _data = data; }
+
+        private static void Wait(Func<bool> condition, string what)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), what);
+                Thread.Sleep(50);
+            }
+        }
+
+        [Fact]
+        public void TheTreeShowsTheClientWithItsSessionAndScript()
+        {
+            TreeNode client = _data.ClientNode(Tree);
+            ProgramFixture.Ui(() => client.Expand());
+            _data.ClientNode(Tree);
+
+            string[] names = ProgramFixture.Ui(() => client.Nodes.Cast<TreeNode>().SelectMany(g => g.Nodes.Cast<TreeNode>()
+                .Select(n => g.Name + "/" + (n.Tag is ReadingSession s ? s.ID.ToString() : n.Tag is DataRow r ? r["SCRIPT_ID"].ToString() : "")))
+                .ToArray());
+
+            Assert.Contains("##SESSIONSNODE##/" + _data.SessionID, names);
+            Assert.Contains(names, n => n.StartsWith("##SCRIPTSNODE##") && n.EndsWith("/" + _data.ScriptID));
+        }
+
+        [Fact]
+        public void SessionStatisticsComputeTheDataScreenValues()
+        {
+            var stats = new SessionStatistics(_data.LoadSession());
+            Wait(() => stats.IsReady, "session statistics");
+
+            Assert.Equal(8, stats.NbPoints);
+            Assert.Equal(700, stats.TotalDistanceBoth, 3);
+            Assert.Equal(7, stats.AvgVelocity, 3);
+            Assert.Equal(50 * Math.Sqrt(2), stats.AvgFluctBoth, 3);
+            Assert.Equal(100, stats.DataArea, 3);
+            // centred: the weight (80 kg) splits evenly
+            Assert.Equal(40, stats.WeightMeanRight, 3);
+            Assert.Equal(40, stats.WeightMeanLeft, 3);
+        }
+
+        [Fact]
+        public void FourStepAnalysisGivesTheRombergQuotientsAndFallRisk()
+        {
+            var stats = new ScriptStatistics(_data.LoadScript());
+            Wait(() => stats.IsReady, "script statistics");
+
+            // areas 16, 64, 16, 144 cm²
+            Assert.Equal(4, stats.PRS_RombergQuotient01.Value, 3);
+            Assert.Equal(9, stats.PRS_RombergQuotient02.Value, 3);
+            Assert.InRange(stats.TumbleRisk.Value, 0, 10);
+        }
+    
+        [Fact]
+        public void TheFourStepComparisonOfTwoScriptsHoldsEachSessionsValues()
+        {
+            var parameters = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters
+            {
+                m_inputType = Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.InputType.Scripts,
+                m_scripts = new[] { _data.LoadScript(), _data.LoadScript() },
+                m_scriptType = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.ScriptType { RealName = "#MTS#001", Name = "4" },
+                parentNode = ProgramFixture.Ui(() => _data.ClientNode(Tree).Nodes[0]),
+                m_chartParameter = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.ChartParameter[3, 4],
+            };
+            ProgramFixture.Ui(() => Program.MainWnd.StatisticsModule.showScriptComparison(parameters));
+            var window = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<Analyse.ScriptFourStepComparisonDisplay>().Last());
+            Wait(() => parameters.m_chartParameter[2, 3] != null, "comparison values");
+            ProgramFixture.Ui(() => window.Close());
+
+            // velocity 0.14·h mm/s and area 0.04·h² cm² of the fourth session (h = 60), in metric units
+            Assert.Equal(new[] { 8.4, 8.4 }, parameters.m_chartParameter[1, 3].m_resultList.Select(v => Math.Round(v, 3)));
+            Assert.Equal(new[] { 144.0, 144.0 }, parameters.m_chartParameter[2, 3].m_resultList.Select(v => Math.Round(v, 3)));
+        }
+
+        [Fact]
+        public void TheExcelExportWritesTheSessionValuesOfTheCheckedClient()
+        {
+            string xlsx = Path.Combine(Path.GetTempPath(), "normezo-export.xlsx");
+            File.Delete(xlsx);
+            TreeNode client = _data.ClientNode(Tree);
+            ProgramFixture.Ui(() => client.Checked = true);
+            try
+            {
+                var dialog = ProgramFixture.Ui(() => new Analyse.ExcelExportDialog(Tree));
+                // as the start button sets it before the export runs
+                ((System.ComponentModel.BackgroundWorker)typeof(Analyse.ExcelExportDialog).GetField("_backgroundWorker1",
+                    BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).WorkerReportsProgress = true;
+                typeof(Analyse.ExcelExportDialog).GetMethod("collectDataAndExport", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(dialog, new object[] { true, true, true, false, true, 1 });
+                var workbook = (Microsoft.Office.Interop.Excel.Workbook)typeof(Analyse.ExcelExportDialog)
+                    .GetField("workbook", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                workbook.Close(true, xlsx, Type.Missing);
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => client.Checked = false);
+            }
+
+            using (var package = new OfficeOpenXml.ExcelPackage(new FileInfo(xlsx)))
+            {
+                var sheet = package.Workbook.Worksheets[Resource.S_ExcelExport_SingleMeasurement];
+                var values = sheet.Cells[sheet.Dimension.Address].Select(c => c.Value?.ToString()).ToList();
+                Assert.Contains("Tester", values);
+                Assert.Contains(values, v => double.TryParse(v, out double d) && Math.Abs(d - 7) < 1e-3);   // velocity
+                Assert.Contains(values, v => double.TryParse(v, out double d) && Math.Abs(d - 100) < 1e-3); // area
+            }
+        }
+
+        [Fact]
+        public void TheCsvExportOfASessionWritesItsResults()
+        {
+            string folder = Program.CommonAppFolderPath + "Export";
+            DateTime before = DateTime.Now.AddSeconds(-1);
+            ProgramFixture.Ui(() => MelvariaConnector.Exporter.exportSession(_data.LoadSession(), true, false));
+
+            var files = Directory.GetFiles(folder, "*.csv").Where(f => File.GetLastWriteTime(f) >= before).ToList();
+            try
+            {
+                Assert.Contains(files, f => f.EndsWith("Samples.csv"));
+                Assert.Contains(files, f => File.ReadAllText(f).Contains("700"));
+            }
+            finally
+            {
+                foreach (string f in Directory.GetFiles(folder).Where(f => File.GetLastWriteTime(f) >= before)) File.Delete(f);
+            }
+        }
+
+        [Fact]
+        public void WithoutSubscriptionTheTreeOffersNeitherCsvExportNorComparison()
+        {
+            var menus = typeof(DBTreeView).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                .Where(f => f.FieldType == typeof(ContextMenuStrip)).Select(f => (ContextMenuStrip)f.GetValue(Tree));
+
+            Assert.False(menus.Single(m => m.Items.Count == 2).Items[1].Enabled);
+            Assert.False(menus.Single(m => m.Items.Count == 1).Items[0].Enabled);
+        }
+    }
+}
