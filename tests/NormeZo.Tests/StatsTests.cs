@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -123,6 +124,9 @@ namespace NormeZo.Tests
             }
         }
 
+        private static int PdfPages(string file) =>
+            Regex.Matches(File.ReadAllText(file, System.Text.Encoding.GetEncoding("ISO-8859-1")), @"/Type\s*/Page[^s]").Count;
+
         [Fact]
         public void TheTreeShowsTheClientWithItsSessionAndScript()
         {
@@ -166,6 +170,58 @@ namespace NormeZo.Tests
             Assert.InRange(stats.TumbleRisk.Value, 0, 10);
         }
     
+        [Fact]
+        public void TheSessionWindowShowsItsScreensAndWritesThemAsPdf()
+        {
+            uint saved = Properties.Settings.Default.SM_SDScreens;
+            string pdf = Path.Combine(Path.GetTempPath(), "normezo-session.pdf");
+            File.Delete(pdf);
+            Properties.Settings.Default.SM_SDScreens = 255;
+            try
+            {
+                StatsDisplay window = ProgramFixture.Ui(() =>
+                {
+                    typeof(StatsModule).GetMethod("showStatsDisplaySession", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(Program.MainWnd.StatisticsModule, new object[] { _data.LoadSession() });
+                    return Program.MainWnd.MdiChildren.OfType<StatsDisplay>().Last();
+                });
+                Assert.True(window.IsCompletelyLoaded);
+                // Symmetry needs the full licence: seven of the eight screens
+                Assert.Equal(7, ProgramFixture.Ui(() => window.Controls.Find("_tableLayoutLeft", true)[0].Controls.Count
+                                                       + window.Controls.Find("_tableLayoutRight", true)[0].Controls.Count));
+                // as the user sees them: each screen has drawn its session
+                Wait(() => ProgramFixture.Ui(() => window.Controls.Find("_tableLayoutLeft", true)[0].Controls.Cast<Control>()
+                    .Concat(window.Controls.Find("_tableLayoutRight", true)[0].Controls.Cast<Control>())
+                    .All(box => ((StatScreen)box.Controls[0]).IsReady)), "screens loaded");
+                ProgramFixture.Ui(() => window.printPdf(pdf));
+                ProgramFixture.Ui(() => window.Close());
+
+                Assert.Equal(2, PdfPages(pdf));
+            }
+            finally
+            {
+                Properties.Settings.Default.SM_SDScreens = saved;
+            }
+        }
+
+        [Fact]
+        public void TheScriptWindowWritesItsTwoPagesAsPdfAndLeavesTheSessionScreensAlone()
+        {
+            uint saved = Properties.Settings.Default.SM_SDScreens;
+            string pdf = Path.Combine(Path.GetTempPath(), "normezo-script.pdf");
+            File.Delete(pdf);
+            ProgramFixture.Ui(() =>
+            {
+                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
+                window.Show();
+                window.printPdf(pdf);
+                window.Close();
+            });
+
+            Assert.Equal(2, PdfPages(pdf));
+            Assert.Equal(saved, Properties.Settings.Default.SM_SDScreens);
+        }
+
         [Fact]
         public void TheFourStepComparisonOfTwoScriptsHoldsEachSessionsValues()
         {

@@ -163,7 +163,7 @@ namespace NormeZo
             catch { }
 
             GC.Collect();
-            GC.WaitForFullGCComplete();
+            try { GC.WaitForFullGCComplete(); } catch (NotImplementedException) { } // Mono has no full-GC notification
         }
         // For creating image out of the page so that it can be printed
         internal Bitmap createBitMap(int width, int height)

@@ -900,7 +900,7 @@ namespace NormeZo
                 Controls[0].Dispose();
             }
 
-            GC.WaitForFullGCComplete();
+            try { GC.WaitForFullGCComplete(); } catch (NotImplementedException) { } // Mono has no full-GC notification
 
             // GetTotalMemory(true) collects before measuring. The number is only written to the
             // trace.
@@ -1023,7 +1023,7 @@ namespace NormeZo
                 {
                     Session = null;
                 }
-                GC.WaitForFullGCComplete();
+                try { GC.WaitForFullGCComplete(); } catch (NotImplementedException) { } // Mono has no full-GC notification
             }
             if (disposing && (components != null))
             {

@@ -893,7 +893,7 @@ namespace NormeZo {
             while (this.Controls.Count > 0) {
                 this.Controls[0].Dispose();
             }
-            GC.WaitForFullGCComplete();
+            try { GC.WaitForFullGCComplete(); } catch (NotImplementedException) { } // Mono has no full-GC notification
 
             var memory = GC.GetTotalMemory(true);
 
