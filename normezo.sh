@@ -16,6 +16,10 @@ if ! gsec -user SYSDBA -password masterkey -display >/dev/null 2>&1; then
   gsec -user SYSDBA -password "$ISC_PASSWORD" -modify SYSDBA -pw masterkey
 fi
 
+# A virtual PDF printer (CUPS with cups-pdf) for printing and print preview, which need a printer.
+if ! pgrep -x cupsd >/dev/null; then /etc/init.d/cups start >/dev/null; sleep 1; fi
+lpstat -p PDF >/dev/null 2>&1 || { lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null; lpadmin -d PDF; }
+
 # create_db FILE SCHEMA: makes a Firebird database from a schema file when it is missing.
 create_db() {
   [ -f "$1" ] && return

@@ -194,7 +194,17 @@ namespace NormeZo.Tests
                     .Concat(window.Controls.Find("_tableLayoutRight", true)[0].Controls.Cast<Control>())
                     .All(box => ((StatScreen)box.Controls[0]).IsReady)), "screens loaded");
                 ProgramFixture.Ui(() => window.printPdf(pdf));
+                // what the print preview shows, drawn for the (virtual) printer
+                int previewPages = ProgramFixture.Ui(() =>
+                {
+                    var preview = new System.Drawing.Printing.PreviewPrintController();
+                    window.PrintEngine.PrintController = preview;
+                    window.PrintEngine.Print();
+                    return preview.GetPreviewPageInfo().Length;
+                });
                 ProgramFixture.Ui(() => window.Close());
+
+                Assert.Equal(2, previewPages);
 
                 Assert.Equal(2, PdfPages(pdf));
             }
