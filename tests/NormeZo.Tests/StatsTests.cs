@@ -307,6 +307,27 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void ClickingASessionNodeOffersItsActionsAsButtons()
+        {
+            TreeNode client = _data.ClientNode(Tree);
+            ProgramFixture.Ui(() => client.Expand());
+            TreeNode session = ProgramFixture.Ui(() => client.Nodes.Find("##SESSIONSNODE##", false)[0].Nodes[0]);
+            var click = typeof(StatsModule).GetMethod("treeNodeClicked", BindingFlags.NonPublic | BindingFlags.Instance);
+            Button[] buttons = ProgramFixture.Ui(() =>
+            {
+                // twice: the second click first clears the handlers of the first
+                for (int i = 0; i < 2; i++)
+                    click.Invoke(Program.MainWnd.StatisticsModule, new object[] { Tree, new TreeNodeMouseClickEventArgs(session, MouseButtons.Left, 1, 0, 0) });
+                return ((Button[])typeof(StatsModule).GetField("_nodeActionButtons", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Program.MainWnd.StatisticsModule)).Take(3).ToArray();
+            });
+
+            Assert.Equal(Resource.S_StatsModule_ContextMenu_Delete, buttons[0].Text);
+            Assert.Equal(Resource.S_CSV_Export, buttons[1].Text);
+            Assert.False(buttons[1].Enabled); // without a service subscription
+        }
+
+        [Fact]
         public void WithoutSubscriptionTheTreeOffersNeitherCsvExportNorComparison()
         {
             var menus = typeof(DBTreeView).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)

@@ -526,7 +526,8 @@ namespace NormeZo
             void RemoveClickEvent(Button i)
             {
                 // Fetch the Event Click property
-                object fieldInfo = typeof(Control).GetField("EventClick", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(i);
+                // (Mono names the key ClickEvent)
+                object fieldInfo = (typeof(Control).GetField("EventClick", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic) ?? typeof(Control).GetField("ClickEvent", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)).GetValue(i);
 
                 System.Reflection.PropertyInfo propInfo = i.GetType().GetProperty("Events", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 EventHandlerList list = (EventHandlerList)propInfo.GetValue(i, null);
