@@ -94,11 +94,12 @@ namespace NormeZo.Tests
         {
             ProgramFixture.Ui(() =>
             {
+                // the client logs out (the modules save its options) before it is deleted
+                Program.MainWnd.ActiveClient = null;
                 DBManager.deleteRowFromTable("BB_READING_SCRIPT", "SCRIPT_ID", ScriptID);
                 var db = new DBManager();
                 db.fillData("delete from BB_READING_SESSION where CLIENT_ID=@0", Client.ID);
                 DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", Client.ID);
-                Program.MainWnd.ActiveClient = null;
                 Program.MainWnd.ReadModule.setClientIndex(-1);
                 Program.MainWnd.refreshDB(true);
             });
