@@ -1184,6 +1184,7 @@ namespace NormeZo.MelvariaConnector
 					Settings.Default.Save();
 				}
 			}
+			Directory.CreateDirectory(path); // the default Export folder is made nowhere else
 			return path;
 		}
 
