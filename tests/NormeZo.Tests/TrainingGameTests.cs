@@ -97,6 +97,35 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void PongPaddleHeldAtTheBallReturnsEveryBall()
+        {
+            PongGame pong = game<PongGame>();
+            configureAndStart(pong, panel => { });
+            try
+            {
+                Size size = new Size(640, 480);
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var ball = (GameEntity)typeof(PongGame).GetField("_ball", flags).GetValue(pong);
+                int enemy() => (int)typeof(PongGame).GetField("_enemyScore", flags).GetValue(pong);
+                int returns = 0;
+                for (int frame = 0; frame < 1200; frame++)
+                {
+                    float towardsPlayer = ball.Direction.X;
+                    // The board follows the ball's height (the game stretches board Y by 1.1).
+                    hold(pong, new PointF(0.5f, ball.Position.Y / 1.1f));
+                    ProgramFixture.Ui(() => pong.update(size, TimeSpan.FromMilliseconds(50)));
+                    if (towardsPlayer < 0 && ball.Direction.X > 0) returns++;
+                }
+                Assert.Equal(0, enemy());
+                Assert.True(returns > 1);
+            }
+            finally
+            {
+                ProgramFixture.Ui(pong.stop);
+            }
+        }
+
+        [Fact]
         public void StartIsRefusedWithoutABoard()
         {
             TrainingsModule module = Program.MainWnd.TrainingsModule;

@@ -24,12 +24,13 @@ namespace NormeZo.Tests
         private readonly TrainingsModule _module = Program.MainWnd.TrainingsModule;
         private readonly PointF _origin;
         private readonly Client _client;
+        private static readonly FieldInfo PortName = typeof(MbpDeviceManagerUSB).GetField("_comPortName", Hidden);
 
         public TrainingSessionTests()
         {
             // DeviceInsertedEvent: findOurMbpComPort names the board's port, then ConnectToMbpDevice
             // makes the port object that IsDevicePresent asks for (its Open fails here, which the code allows).
-            typeof(MbpDeviceManagerUSB).GetField("_comPortName", Hidden).SetValue(_board, "/dev/ttyACM-normezo-test");
+            PortName.SetValue(_board, "/dev/ttyACM-normezo-test");
             ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("ConnectToMbpDevice", Hidden).Invoke(_board, null));
             _origin = _board.Origin;
             _board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
@@ -44,7 +45,7 @@ namespace NormeZo.Tests
                 row["LASTNAME"] = "TrainingSessionTest";
                 row["FIRSTNAME"] = "Ada";
                 row["BIRTHDAY"] = new DateTime(1980, 1, 2);
-                row["GENDER"] = 0;
+                row["GENDER"] = row["ZIPCODE"] = row["HEIGHT"] = row["WEIGHT"] = row["DBPISVISIBLE"] = 0;
                 clients.Data.Rows.Add(row);
                 clients.UpdateDB();
                 Program.MainWnd.refreshDB(true);
@@ -65,6 +66,7 @@ namespace NormeZo.Tests
                 DBManager.deleteRowFromTable(DBManager.TableClients, "CLIENTID", _client.ID);
                 Program.MainWnd.refreshDB(true);
                 typeof(MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Hidden).Invoke(_board, null);
+                PortName.SetValue(_board, null); // as findOurMbpComPort leaves it with no board
             });
             _board.Origin = _origin;
         }

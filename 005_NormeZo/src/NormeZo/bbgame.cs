@@ -263,6 +263,7 @@ namespace NormeZo
             GatherData = true;
 
             this._isRunning = true;
+            EndingScore = 0; // not the last game's score, which saveGame would store for a game stopped before it scores
             _allActors.reset();
         }
 

@@ -142,6 +142,7 @@ namespace NormeZo.Games
                 _player_Sprite_Width = _player.Sprite.Width;
 
                 _gameTime = new GameTime();
+                _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                 _gameTime.changeFormat(false, true, true);
 
                 // Rings

@@ -110,6 +110,7 @@ namespace NormeZo.Games
                 Sensitivity = (AdvancedOptions as GameMetaAdvancedOptions).getSensitivityValue();
 
                 _gameTime = new GameTime();
+                _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                 _gameTime.changeFormat(false, true, true);
                 _firstSpawnSpawned = false;
 

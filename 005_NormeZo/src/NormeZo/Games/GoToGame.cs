@@ -141,6 +141,7 @@ namespace NormeZo.Games
                 _ringRolled = -1;
                 _ringActivated.AddRange((AdvancedOptions as GoToAdvancedOptions).activatedRings());
                 _gameTime = new GameTime();
+                _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                 _gameTime.changeFormat(false, true, true);
 
                 _imageHeight = 100;

@@ -132,6 +132,7 @@ namespace NormeZo.Games
                 _opponent.Position = new PointF(.90f, .5f);
 
                 _gameTime = new GameTime();
+                _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                 _gameTime.changeFormat(false, true, true);
 
                 _ball = new GameEntity(new Bitmap(Resources.tennisball, new Size(32, 32)));

@@ -585,6 +585,7 @@ namespace NormeZo.Games
                 {
                     //Time Timer starts
                     _gameTime = new GameTime();
+                    _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                     _gameTime.changeFormat(false, true, true);
 
                     //Initialization

@@ -170,6 +170,7 @@ namespace NormeZo.Games
                 _jumpToCenterValue = (this.AdvancedOptions as SectorsAdvancedOptions)._ringJumpCounter.SelectedIndex;
 
                 _gameTime = new GameTime();
+                _gameEndTimer = new GameTime(0, 0, 0); // each game gets its own ending screen
                 _gameTime.changeFormat(false, true, true);
 
                 _smallerSideLength = 640;
