@@ -74,11 +74,12 @@ namespace NormeZo.Tests
             try
             {
                 Size size = new Size(640, 640);
-                // The centres of the 3 rings x 8 sectors, clockwise on the screen from the right.
-                for (int ring = 0; ring < 3 && sectors.EndingScore == 0; ring++)
+                // The centre circle (a target after a jump to the centre), then the centres of the
+                // 3 rings x 8 sectors, clockwise on the screen from the right.
+                for (int ring = -1; ring < 3 && sectors.EndingScore == 0; ring++)
                     for (int k = 0; k < 8 && sectors.EndingScore == 0; k++)
                     {
-                        double r = 0.15 + 0.1 * ring, phi = (k + 0.5) * Math.PI / 4;
+                        double r = ring < 0 ? 0 : 0.15 + 0.1 * ring, phi = (k + 0.5) * Math.PI / 4;
                         hold(sectors, new PointF((float)(0.5 + r * Math.Cos(phi)), (float)(0.5 + r * Math.Sin(phi))));
                         ProgramFixture.Ui(() => { for (int f = 0; f < 5; f++) sectors.update(size, TimeSpan.FromMilliseconds(100)); });
                     }

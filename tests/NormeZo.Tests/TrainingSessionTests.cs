@@ -46,6 +46,7 @@ namespace NormeZo.Tests
                 row["FIRSTNAME"] = "Ada";
                 row["BIRTHDAY"] = new DateTime(1980, 1, 2);
                 row["GENDER"] = row["ZIPCODE"] = row["HEIGHT"] = row["WEIGHT"] = row["DBPISVISIBLE"] = 0;
+                row["SENSITIVITY"] = 24f;
                 clients.Data.Rows.Add(row);
                 clients.UpdateDB();
                 Program.MainWnd.refreshDB(true);
@@ -99,8 +100,10 @@ namespace NormeZo.Tests
                 _board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs((ushort)raw.X, (ushort)raw.Y));
         }
 
-        /// <summary>Start enabled again: the module has stopped the game and no notice is open (it disables the window).</summary>
-        private bool stopped() => ProgramFixture.Ui(() => control<Button>("_buttonStart").Enabled);
+        /// <summary>The module's stopGame has run to its end (Start's state is no sign: the input module's ready event enables it).</summary>
+        private bool stopped() => ProgramFixture.Ui(() => !flag("_isGameRunning") && !flag("_isStopping"));
+
+        private bool flag(string name) => (bool)typeof(TrainingsModule).GetField(name, Hidden).GetValue(_module);
 
         [Fact]
         public void AGamePlayedToItsEndIsSavedForTheActiveClient()
