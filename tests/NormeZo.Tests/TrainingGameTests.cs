@@ -74,11 +74,12 @@ namespace NormeZo.Tests
             try
             {
                 Size size = new Size(640, 640);
-                // The centres of the 3 rings x 8 sectors, clockwise on the screen from the right.
-                for (int ring = 0; ring < 3 && sectors.EndingScore == 0; ring++)
+                // The centre circle (a target after a jump to the centre), then the centres of the
+                // 3 rings x 8 sectors, clockwise on the screen from the right.
+                for (int ring = -1; ring < 3 && sectors.EndingScore == 0; ring++)
                     for (int k = 0; k < 8 && sectors.EndingScore == 0; k++)
                     {
-                        double r = 0.15 + 0.1 * ring, phi = (k + 0.5) * Math.PI / 4;
+                        double r = ring < 0 ? 0 : 0.15 + 0.1 * ring, phi = (k + 0.5) * Math.PI / 4;
                         hold(sectors, new PointF((float)(0.5 + r * Math.Cos(phi)), (float)(0.5 + r * Math.Sin(phi))));
                         ProgramFixture.Ui(() => { for (int f = 0; f < 5; f++) sectors.update(size, TimeSpan.FromMilliseconds(100)); });
                     }
@@ -93,6 +94,35 @@ namespace NormeZo.Tests
             finally
             {
                 ProgramFixture.Ui(sectors.stop);
+            }
+        }
+
+        [Fact]
+        public void PongPaddleHeldAtTheBallReturnsEveryBall()
+        {
+            PongGame pong = game<PongGame>();
+            configureAndStart(pong, panel => { });
+            try
+            {
+                Size size = new Size(640, 480);
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                var ball = (GameEntity)typeof(PongGame).GetField("_ball", flags).GetValue(pong);
+                int enemy() => (int)typeof(PongGame).GetField("_enemyScore", flags).GetValue(pong);
+                int returns = 0;
+                for (int frame = 0; frame < 1200; frame++)
+                {
+                    float towardsPlayer = ball.Direction.X;
+                    // The board follows the ball's height (the game stretches board Y by 1.1).
+                    hold(pong, new PointF(0.5f, ball.Position.Y / 1.1f));
+                    ProgramFixture.Ui(() => pong.update(size, TimeSpan.FromMilliseconds(50)));
+                    if (towardsPlayer < 0 && ball.Direction.X > 0) returns++;
+                }
+                Assert.Equal(0, enemy());
+                Assert.True(returns > 1);
+            }
+            finally
+            {
+                ProgramFixture.Ui(pong.stop);
             }
         }
 
