@@ -639,7 +639,9 @@ namespace NormeZo {
             if(MessageBox.Show(Program.Resource.GetString("S_ClientModule_NotifyFormDeleteText", Program.Culture), Program.Resource.GetString("S_ClientModule_NotifyFormDeleteAcceptText", Program.Culture), MessageBoxButtons.OKCancel) != DialogResult.OK)
                 return;
 
+            List<int> deletedIDs = new List<int>();
             foreach(DataGridViewRow row in _dgvProbands.SelectedRows) {
+                deletedIDs.Add((int)row.Cells["CLIENTID"].Value);
                 // Each selected client is removed from the client database by DBPISID before local
                 // removal. A sender of type StatsModule skips the statistics deletion, which
                 // prevents that module being called back while it is deleting.
@@ -677,6 +679,11 @@ namespace NormeZo {
                     numRemovedDelete++;
                 }
             trainings.UpdateDB();
+            // The results tree deletes only the sessions and games of client nodes it has expanded.
+            foreach(int id in deletedIDs) {
+                DBManager.deleteRowFromTable(DBManager.TableSessions, "CLIENT_ID", id);
+                DBManager.deleteRowFromTable(DBManager.TableGames, "CLIENT_ID", id);
+            }
             Program.MainWnd.refreshDB(true);
         }
 
@@ -854,7 +861,10 @@ namespace NormeZo {
             // copies its ID to newClient, and the row is not updated.
             if(!this.IsClientExisting(newClient)) {
                 newClient.setNextFreeID();
+                // The table holds tenths; a client from outside holds whole units.
+                newClient.Height *= 10; newClient.Weight *= 10;
                 this.CreateNewClient(newClient, doActivate);
+                newClient.Height /= 10; newClient.Weight /= 10;
             } else {
                 newClient.ID = this.FindClientID(newClient);
             }
@@ -884,8 +894,8 @@ namespace NormeZo {
             ((DataRowView)_bsData[index]).Row["HOUSENUMBER"] = client.Housenumber;
             ((DataRowView)_bsData[index]).Row["ZIPCODE"] = !string.IsNullOrEmpty(client.ZipCode) ? int.Parse(client.ZipCode) : 0;
             ((DataRowView)_bsData[index]).Row["CITY"] = client.City;
-            ((DataRowView)_bsData[index]).Row["HEIGHT"] = client.Height;
-            ((DataRowView)_bsData[index]).Row["WEIGHT"] = client.Weight;
+            ((DataRowView)_bsData[index]).Row["HEIGHT"] = client.Height * 10;
+            ((DataRowView)_bsData[index]).Row["WEIGHT"] = client.Weight * 10;
             ((DataRowView)_bsData[index]).Row["DBPISVISIBLE"] = client.IsExportable;
             _dbCommonData.UpdateDB();
             DBManager.getClients();

@@ -420,7 +420,8 @@ namespace NormeZo
             // bound as their string form and left to the provider to convert.
             if (_type == Type.STRING)
             {
-                statement.Parameters.Add(id, toUtf8(_strValue));
+                // A column the local table lacks (TEL, FAX, EMAIL) left no value: bound as NULL.
+                statement.Parameters.Add(id, _strValue == null ? (object)DBNull.Value : toUtf8(_strValue));
             }
             else
             {

@@ -142,10 +142,11 @@ namespace NormeZo
         /// <summary>Writes the client row to the shared database and keeps the id it got there.</summary>
         public static void clientsDb_UpdateDb(ref System.Data.DataRow row)
         {
-            if (row == null || _clientsDb == null)
+            if (row == null)
                 return;
-            int id = _clientsDb.updateDb(row);
-            if (id != -1)
+            // A new row gets -1 (not linked) when it is not exported, as the column's default.
+            int id = _clientsDb == null ? -1 : _clientsDb.updateDb(row);
+            if (id != -1 || row["DBPISID"] is DBNull)
                 row["DBPISID"] = id;
         }
 
