@@ -95,6 +95,7 @@ namespace NormeZo.Tests
             Assert.Equal(1750, rows.Rows[0]["HEIGHT"]);
             Assert.Equal(725, rows.Rows[0]["WEIGHT"]);
             // New clients are logged in: the active client and the window title name them.
+            lock (ProgramFixture.Notices) Assert.True(Program.MainWnd.ActiveClient != null, string.Join(" | ", ProgramFixture.Notices));
             Assert.Equal(id, Program.MainWnd.ActiveClient.ID);
             Assert.Contains("Anna " + last, ProgramFixture.Ui(() => Program.MainWnd.Text));
 
@@ -182,6 +183,30 @@ namespace NormeZo.Tests
             DBManager.checkDB();
             DataTable meta = Query("select DB_VERSION from META where PROGRAM_NAME=@0", "EvdeTia Pro");
             Assert.Equal(DBManager.NewestDatabaseVersion, ((DataRow)Assert.Single(meta.Rows))[0]);
+        }
+
+        [Fact]
+        public void CalibrationImportStoresASystemCalibrationAndOnlyANewerOneReplacesIt()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "normezo-calibration.csv");
+            string header = "Name;Startzeit;Name;" + string.Join(";", Enumerable.Range(2, 5).SelectMany(i => new[] { $"Schwerpunkt {i} X (mm)", $"Schwerpunkt {i} Y (mm)" }));
+            string device = "TEST" + Environment.TickCount;
+            File.WriteAllLines(file, new[] { header,
+                device + ";01.02.2020 10:00:00;Systemkalibrierung;1;2;3;4;5;6;7;8;9;10",
+                device + ";01.02.2019 10:00:00;Systemkalibrierung;9;9;9;9;9;9;9;9;9;9",
+                device + "X;01.02.2020 10:00:00;Messung;1;2;3;4;5;6;7;8;9;10" });
+            try
+            {
+                DBManager.ImportCalibrationData(file);
+                // Columns 2..6 are MX/MY, LTX/LTY, RBX/RBY, LBX/LBY, RTX/RTY; the older row is left out.
+                Assert.Equal(new float[] { 1, 2, 3, 4, 7, 8, 9, 10, 5, 6 }, DBManager.getSystemCalibrationValues(device));
+                Assert.Empty(Query("select * from SYSTEMCALIBRATION where DEVICEID=@0", device + "X").Rows);
+            }
+            finally
+            {
+                DBManager.deleteRowFromTable(DBManager.TableSystemCalibration, "DEVICEID", device);
+                File.Delete(file);
+            }
         }
 
         [Fact]
@@ -276,14 +301,14 @@ namespace NormeZo.Tests
                     }
                 }
 
+                clientsDb.deleteClientFromDb(sharedId);
+                Assert.DoesNotContain(clientsDb.getAllClients(), c => c.getDbClientId() == sharedId);
                 // Import: the other program's client arrives in the client module in tenths.
                 ProgramFixture.Ui(() => clientsDb.importFromAllClientsDatabase(ClientsDb.SynchronizationMode.UseOnlyUsableClients));
                 DataTable imported = Query("select CLIENTID, HEIGHT, WEIGHT from CLIENTS where LASTNAME=@0", last + "In");
                 Assert.Equal(1900, ((DataRow)Assert.Single(imported.Rows))["HEIGHT"]);
                 Assert.Equal(900, imported.Rows[0]["WEIGHT"]);
 
-                clientsDb.deleteClientFromDb(sharedId);
-                Assert.DoesNotContain(clientsDb.getAllClients(), c => c.getDbClientId() == sharedId);
                 int id = (int)imported.Rows[0]["CLIENTID"];
                 ConfirmedUi(() =>
                 {
