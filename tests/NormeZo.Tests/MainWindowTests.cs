@@ -272,8 +272,7 @@ namespace NormeZo.Tests
                     manager.ChangeClientEvent -= handler;
                     manager.StopLogging();
                     manager.Disconnect();
-                    if (W.ActiveClient != null)
-                        Shell.Control<Button>(W.ClientModule, "_buttonLogout").PerformClick();
+                    W.ActiveClient = null; // logged out before the client is deleted
                     DBManager clients = new DBManager();
                     clients.fillData("SELECT CLIENTID FROM CLIENTS WHERE FIRSTNAME = @0", "Dia");
                     foreach (System.Data.DataRow row in clients.Data.Rows)

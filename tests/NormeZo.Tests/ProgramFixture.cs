@@ -35,7 +35,7 @@ namespace NormeZo.Tests
             ui.Start();
             _dialogCloser = new System.Threading.Timer(_ =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f != Program.MainWnd).ToList())
                     form.BeginInvoke((Action)(() =>
                     {
                         lock (Notices) Notices.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));

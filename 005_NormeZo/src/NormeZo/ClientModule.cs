@@ -658,6 +658,9 @@ namespace NormeZo {
                 }
             }
 
+            // A deleted active client is logged out (its options saved) while its row still exists.
+            if(Program.MainWnd.ActiveClient != null && deletedIDs.Contains(Program.MainWnd.ActiveClient.ID))
+                Program.MainWnd.ActiveClient = null;
             _dbCommonData.UpdateDB();
 
             // remove all trainings which have no client
