@@ -33,11 +33,14 @@ namespace NormeZo.Tests
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
+            var answered = new Dictionary<Form, DateTime>(); // a dialog is answered once, though it takes a while to close
             _dialogCloser = new System.Threading.Timer(_ =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f != Program.MainWnd).ToList())
                     form.BeginInvoke((Action)(() =>
                     {
+                        if (answered.TryGetValue(form, out DateTime at) && DateTime.Now - at < TimeSpan.FromSeconds(2)) return;
+                        answered[form] = DateTime.Now;
                         lock (Notices) Notices.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)));
                         form.Close();
                     }));
@@ -45,10 +48,19 @@ namespace NormeZo.Tests
             Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "the main window did not load");
         }
 
-        /// <summary>Runs an action on the main window's thread and waits for it.</summary>
-        public static void Ui(Action action) => Program.MainWnd.Invoke(action);
+        /// <summary>
+        /// Runs an action on the main window's thread and waits for it; fails instead of waiting
+        /// for ever when the window's thread no longer answers (the program has closed).
+        /// </summary>
+        public static void Ui(Action action) => Ui<object>(() => { action(); return null; });
 
-        public static T Ui<T>(Func<T> function) => (T)Program.MainWnd.Invoke(function);
+        public static T Ui<T>(Func<T> function)
+        {
+            if (!Program.MainWnd.InvokeRequired) return function();
+            IAsyncResult call = Program.MainWnd.BeginInvoke(function);
+            Assert.True(call.AsyncWaitHandle.WaitOne(TimeSpan.FromMinutes(3)), "the main window's thread does not answer");
+            return (T)Program.MainWnd.EndInvoke(call);
+        }
 
         public void Dispose()
         {

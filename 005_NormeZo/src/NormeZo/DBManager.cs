@@ -937,6 +937,9 @@ namespace NormeZo
       _fbcsb.Password = Password;
       _fbcsb.Database = DbHost + ":" + DbPath;
       _fbcsb.Charset = CharSet;
+      // A DBManager closes its connection only when it is finalized: pooled, such connections
+      // fill the pool (100) between two garbage collections and every later open fails.
+      _fbcsb.Pooling = false;
       try
       {
         _fbc = new FbConnection(_fbcsb.ToString());
