@@ -68,9 +68,11 @@ namespace NormeZo
     static private string Username = "sysdba";
     static private string Password = "masterkey";
     static private string DbHost = "127.0.0.1";
-    static private string DbPath = "C:\\Programme\\Normefen\\database.fdb";
+    // The path a constructor works out and the flag Import sets around opening the imported file
+    // are kept per thread, so that DBManagers opened meanwhile on other threads keep the program's database.
+    [ThreadStatic] static private string DbPath = "C:\\Programme\\Normefen\\database.fdb";
     static private string CharSet = "UNICODE_FSS";
-    static private int ccc = 0;
+    [ThreadStatic] static private int ccc = 0;
     static private bool isFirstOpen = true;
 
     static private string buildAttribsString(string[] columns)
@@ -937,9 +939,6 @@ namespace NormeZo
       _fbcsb.Password = Password;
       _fbcsb.Database = DbHost + ":" + DbPath;
       _fbcsb.Charset = CharSet;
-      // A DBManager closes its connection only when it is finalized: pooled, such connections
-      // fill the pool (100) between two garbage collections and every later open fails.
-      _fbcsb.Pooling = false;
       try
       {
         _fbc = new FbConnection(_fbcsb.ToString());
