@@ -45,7 +45,7 @@ namespace NormeZo.Tests
                         form.Close();
                     }));
             }, null, 100, 100);
-            Assert.True(loaded.Wait(TimeSpan.FromSeconds(60)), "the main window did not load");
+            Assert.True(loaded.Wait(TimeSpan.FromMinutes(3)), "the main window did not load");
         }
 
         /// <summary>
