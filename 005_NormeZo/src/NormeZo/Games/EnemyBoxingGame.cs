@@ -257,9 +257,9 @@ namespace NormeZo.Games
                 {
                     enemy.Update(timeSinceLastCall);
 
-                    // An enemy pushed up into the top bar (the bar ends at 0.18) starts dying and
-                    // has its remaining life time cut to zero at once.
-                    if (enemy.Position.Y < 0.17f)
+                    // An enemy pushed up into the top bar (the bar ends at 0.18), or one that has
+                    // passed the princess and left the field, has its remaining life time cut to zero.
+                    if (enemy.Position.Y < 0.17f || enemy.Position.Y > 1.05f || enemy.Position.X < -0.2f || enemy.Position.X > 1.05f)
                     {
                         enemy.lifeEnds = true;
                         enemy.LifeTime = 0;
