@@ -41,6 +41,7 @@ namespace NormeZo.Tests
             ProgramFixture.Ui(() =>
             {
                 game.load(null, false);
+                control<CheckBox>(game.AdvancedOptions, "soundCheck").Checked = false;
                 configure(game.AdvancedOptions);
                 XElement options = ((GameMetaAdvancedOptions)game.AdvancedOptions).saveOptions(game.ShortName);
                 game.load(options, true);
@@ -444,9 +445,9 @@ namespace NormeZo.Tests
         }
 
         [Theory]
-        [InlineData(typeof(StreetPolicePlusGame), "_vehicels", 0.05f)] // streets in a cross
-        [InlineData(typeof(StreetPoliceGame), "_vehicles", 0.5f)] // streets in an X
-        public void StreetPoliceCountsStreetTimeAndScoresForTheVehiclesItSendsOff(Type type, string vehicles, float offStreetX)
+        [InlineData(typeof(StreetPolicePlusGame), "_vehicels", 0.05f, 0f)] // streets in a cross, vehicles met by their box
+        [InlineData(typeof(StreetPoliceGame), "_vehicles", 0.5f, 0.5f)] // streets in an X, vehicles met by their turned outline
+        public void StreetPoliceCountsStreetTimeAndScoresForTheVehiclesItSendsOff(Type type, string vehicles, float offStreetX, float reach)
         {
             MBP_Addon1Game police = addOnGame(type);
             configureAndStart(police, panel => pointGoal(panel, 2));
@@ -459,10 +460,11 @@ namespace NormeZo.Tests
                 Assert.Equal(500, police.TimeOffField.MilliSeconds);
                 Assert.Equal(0, police.TimeOnField.MilliSeconds);
 
-                // The policeman at the waiting vehicle: it drives off, and leaving the field scores.
+                // The policeman (his corner) at a waiting vehicle's corner or middle: it drives off, and leaving the field scores.
                 var waiting = field<System.Collections.Generic.LinkedList<GameEntity>>(police, vehicles);
-                Assert.True(playsUntilItStops(police, size, 50, 1000, () =>
-                    waiting.Where(v => v.Direction.IsEmpty).Select(v => (PointF?)v.Position).FirstOrDefault() ?? new PointF(0.5f, 0.5f)));
+                Assert.True(playsUntilItStops(police, size, 50, 1000, () => waiting.Where(v => v.Direction.IsEmpty)
+                    .Select(v => (PointF?)(v.Position + new SizeF(reach * v.Sprite.Width / size.Width, reach * v.Sprite.Height / size.Height)))
+                    .FirstOrDefault() ?? new PointF(0.5f, 0.5f)));
                 Assert.Equal(2, police.EndingScore);
                 Assert.True(police.TimeOnField.MilliSeconds > 0);
             }

@@ -696,9 +696,9 @@ namespace NormeZo.Games
             {
                 var carSize = _car.Sprite.Size;
 
-                var point1 = Program.MainWnd.PointToScreen(new Point((int)(_car.Position.X * size.Width + _car.Sprite.Size.Width / 2f), (int)(_car.Position.Y * size.Height + _car.Sprite.Size.Height / 2f)));
+                var point1 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(_car.Position.X * size.Width + _car.Sprite.Size.Width / 2f), (int)(_car.Position.Y * size.Height + _car.Sprite.Size.Height / 2f)));
 
-                checkGraph.CopyFromScreen((int)(_car.Position.X * size.Width + _car.Sprite.Size.Width / 2f), point1.Y, 0, 0, checkImage.Size, CopyPixelOperation.SourceCopy);
+                checkGraph.CopyFromScreen(point1.X, point1.Y, 0, 0, checkImage.Size, CopyPixelOperation.SourceCopy);
             }
             Color colorMiddle = checkImage.GetPixel(0, 0);
 
@@ -750,8 +750,8 @@ namespace NormeZo.Games
             {
                 var carSize = _car.Sprite.Size;
 
-                var point1 = Program.MainWnd.PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth / 2), 20));
-                var point2 = Program.MainWnd.PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth), 20));
+                var point1 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth / 2), 20));
+                var point2 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth), 20));
 
 
                 checkGraph.CopyFromScreen(point1.X, point1.Y, 0, 0, checkImage.Size, CopyPixelOperation.SourceCopy);

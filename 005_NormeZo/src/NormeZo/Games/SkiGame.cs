@@ -1278,7 +1278,7 @@ namespace NormeZo.Games
             Bitmap carPositionCapture = new Bitmap(5, 5, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             using (Graphics gr = Graphics.FromImage(carPositionCapture))
             {
-                Point screenPosition = Program.MainWnd.PointToScreen(new Point((int)(this._car.Position.X * size.Width + this._car.Sprite.Size.Width / 2f), (int)(this._car.Position.Y * size.Height + this._car.Sprite.Size.Height / 2f)));
+                Point screenPosition = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(this._car.Position.X * size.Width + this._car.Sprite.Size.Width / 2f), (int)(this._car.Position.Y * size.Height + this._car.Sprite.Size.Height / 2f)));
                 gr.CopyFromScreen(screenPosition.X, screenPosition.Y, 0, 0, carPositionCapture.Size, CopyPixelOperation.SourceCopy);
             }
             Color carPosition = carPositionCapture.GetPixel(0, 0);
@@ -1331,8 +1331,8 @@ namespace NormeZo.Games
             Bitmap carPositionCapture = new Bitmap(SpriteWidth, 5);
             using (Graphics gr = Graphics.FromImage(carPositionCapture))
             {
-                Point screenPosition1 = Program.MainWnd.PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth / 2), 20));
-                Point screenPosition2 = Program.MainWnd.PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth), 20));
+                Point screenPosition1 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth / 2), 20));
+                Point screenPosition2 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(placementX * size.Width + SpriteWidth), 20));
 
                 gr.CopyFromScreen(screenPosition1.X, screenPosition1.Y, 0, 0, carPositionCapture.Size, CopyPixelOperation.SourceCopy);
                 gr.CopyFromScreen(screenPosition2.X, screenPosition2.Y, 1, 1, carPositionCapture.Size, CopyPixelOperation.SourceCopy);
