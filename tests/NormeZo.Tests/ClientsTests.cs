@@ -85,7 +85,7 @@ namespace NormeZo.Tests
             Click(Find<Button>(dialog, "_buttonAdd"));
         });
 
-        [Fact(Skip = "Open (issue 6): after other tests rebuilt the client list, Mono's grid selects no row, so a new client is not logged in (notice: no clients).")]
+        [Fact]
         public void ClientIsCreatedLoggedInFoundChangedAndDeletedWithItsSessionsScriptsAndGames()
         {
             string last = "Lifecycle" + Environment.TickCount;
@@ -102,6 +102,9 @@ namespace NormeZo.Tests
 
             ClientModule module = Program.MainWnd.ClientModule;
             DataGridView grid = module.dgvProbands;
+            // The shown grid keeps the columns as the module arranges them (Mono binds it again when shown).
+            Assert.Equal(new[] { "LASTNAME", "FIRSTNAME", "CUSTOMPATIENTID", "BIRTHDAY", "CLIENTID" }, ProgramFixture.Ui(() =>
+                grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).Select(c => c.Name).ToArray()));
             int selected = ProgramFixture.Ui(() =>
             {
                 Find<TextBox>(module, "_textBoxFind").Text = last.ToUpper();
@@ -306,9 +309,11 @@ namespace NormeZo.Tests
                 Assert.DoesNotContain(clientsDb.getAllClients(), c => c.getDbClientId() == sharedId);
                 // Import: the other program's client arrives in the client module in tenths.
                 ProgramFixture.Ui(() => clientsDb.importFromAllClientsDatabase(ClientsDb.SynchronizationMode.UseOnlyUsableClients));
-                DataTable imported = Query("select CLIENTID, HEIGHT, WEIGHT from CLIENTS where LASTNAME=@0", last + "In");
+                DataTable imported = Query("select CLIENTID, HEIGHT, WEIGHT, DBPISID from CLIENTS where LASTNAME=@0", last + "In");
                 Assert.Equal(1900, ((DataRow)Assert.Single(imported.Rows))["HEIGHT"]);
                 Assert.Equal(900, imported.Rows[0]["WEIGHT"]);
+                // It stays linked to its shared row.
+                Assert.Equal(clientsDb.getAllClients().Single(c => c.getLastName() == last + "In").getDbClientId(), Convert.ToInt32(imported.Rows[0]["DBPISID"]));
 
                 int id = (int)imported.Rows[0]["CLIENTID"];
                 ConfirmedUi(() =>

@@ -255,8 +255,11 @@ namespace NormeZo.Tests
                 Assert.Empty(Directory.GetFiles(folder, "mbp*.xml"));
                 Assert.Equal(changed + 1, Shell.NoticeCount(Resource.S_ChangeClient_Success));
                 DBManager clients = new DBManager();
-                clients.fillData("SELECT BIRTHDAY FROM CLIENTS WHERE FIRSTNAME = @0 AND LASTNAME = @1", "Dia", "Handshake");
+                clients.fillData("SELECT CLIENTID, BIRTHDAY FROM CLIENTS WHERE FIRSTNAME = @0 AND LASTNAME = @1", "Dia", "Handshake");
                 Assert.Equal(new DateTime(1971, 2, 3), (DateTime)clients.Data.Rows.Cast<System.Data.DataRow>().Single()["BIRTHDAY"]);
+                // The requested client is logged in.
+                int id = (int)clients.Data.Rows[0]["CLIENTID"];
+                Assert.Equal(id, ProgramFixture.Ui(() => W.ActiveClient == null ? -1 : W.ActiveClient.ID));
                 Assert.True(manager.IsLogging);
                 Assert.Contains(Resource.S_WithDiagnosticManagerConnected, ProgramFixture.Ui(() => W.Text));
 
@@ -264,6 +267,12 @@ namespace NormeZo.Tests
                 File.WriteAllText(Path.Combine(folder, "mbp20260101120100.xml"), request);
                 Assert.True(Shell.WaitFor(() => Directory.GetFiles(folder, "mbp*.xml").Length == 0), "the second request was not taken");
                 Assert.Equal(changed + 1, Shell.NoticeCount(Resource.S_ChangeClient_Success));
+
+                // A request for a client who exists but is not logged in logs that client in again.
+                ProgramFixture.Ui(() => { manager.StopLogging(); W.ActiveClient = null; });
+                File.WriteAllText(Path.Combine(folder, "mbp20260101120200.xml"), request);
+                Assert.True(Shell.WaitFor(() => Shell.NoticeCount(Resource.S_ChangeClient_Success) == changed + 2), "the third request was not taken");
+                Assert.Equal(id, ProgramFixture.Ui(() => W.ActiveClient == null ? -1 : W.ActiveClient.ID));
             }
             finally
             {

@@ -66,20 +66,10 @@ namespace NormeZo {
 
             _bsData.DataSource = _dbCommonData.Data;
             _dgvProbands.DataSource = _bsData;
-            // These indexer lookups throw if the client table lacks any of these columns.
-            _dgvProbands.Columns["CLIENTID"].Visible = true;
-            _dgvProbands.Columns["GENDER"].Visible = false;
-            _dgvProbands.Columns["HEIGHT"].Visible = false;
-            _dgvProbands.Columns["WEIGHT"].Visible = false;
-            _dgvProbands.Columns["STREET"].Visible = false;
-            _dgvProbands.Columns["HOUSENUMBER"].Visible = false;
-            _dgvProbands.Columns["ZIPCODE"].Visible = false;
-            _dgvProbands.Columns["CITY"].Visible = false;
-            _dgvProbands.Columns["CITY"].Visible = false;
-            _dgvProbands.Columns["DBPISID"].Visible = false;
-            _dgvProbands.Columns["DBPISVISIBLE"].Visible = false;
-
-            _dgvProbands.Columns["CUSTOMPATIENTID"].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+            arrangeColumns();
+            // Mono binds the grid again when its handle is created (first shown) and makes its columns anew,
+            // in the table's order and all shown; they are arranged again then.
+            _dgvProbands.DataBindingComplete += (s, e) => { if(_dgvProbands.Columns["GENDER"].Visible) arrangeColumns(); };
 
             _comboBoxGender.SelectedIndex = 0;
 
@@ -143,6 +133,35 @@ namespace NormeZo {
             bd = new Binding("Checked", _bsData, "DBPISVISIBLE", true);
             bd.DataSourceUpdateMode = DataSourceUpdateMode.Never;
             _checkBoxExport.DataBindings.Add(bd);
+
+            _NewPatient = new NewClient(this);
+            _NewPatient.Hide();
+
+            // Only direct child controls get the font here; nested controls inherit it from their
+            // parent.
+            Font = Program.StandardFont;
+            foreach(Control c in Controls) {
+                c.Font = Program.StandardFont;
+            }
+
+            Trace.WriteLine(string.Format("{0}: ClientModule.ctor 999", DateTime.Now));
+        }
+
+        private void arrangeColumns() {
+            // These indexer lookups throw if the client table lacks any of these columns.
+            _dgvProbands.Columns["CLIENTID"].Visible = true;
+            _dgvProbands.Columns["GENDER"].Visible = false;
+            _dgvProbands.Columns["HEIGHT"].Visible = false;
+            _dgvProbands.Columns["WEIGHT"].Visible = false;
+            _dgvProbands.Columns["STREET"].Visible = false;
+            _dgvProbands.Columns["HOUSENUMBER"].Visible = false;
+            _dgvProbands.Columns["ZIPCODE"].Visible = false;
+            _dgvProbands.Columns["CITY"].Visible = false;
+            _dgvProbands.Columns["CITY"].Visible = false;
+            _dgvProbands.Columns["DBPISID"].Visible = false;
+            _dgvProbands.Columns["DBPISVISIBLE"].Visible = false;
+
+            _dgvProbands.Columns["CUSTOMPATIENTID"].AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
 
             foreach(DataGridViewColumn dgvc in _dgvProbands.Columns) {
                 switch(dgvc.DataPropertyName) {
@@ -212,18 +231,8 @@ namespace NormeZo {
             column = (DataGridViewColumn)_dgvProbands.Columns[0].Clone();
             _dgvProbands.Columns.Insert(4, column);
             _dgvProbands.Columns.RemoveAt(0);
-
-            _NewPatient = new NewClient(this);
-            _NewPatient.Hide();
-
-            // Only direct child controls get the font here; nested controls inherit it from their
-            // parent.
-            Font = Program.StandardFont;
-            foreach(Control c in Controls) {
-                c.Font = Program.StandardFont;
-            }
-
-            Trace.WriteLine(string.Format("{0}: ClientModule.ctor 999", DateTime.Now));
+            // Mono's Clone copies the column's display position, so each column is shown where it stands.
+            foreach(DataGridViewColumn c in _dgvProbands.Columns) c.DisplayIndex = c.Index;
         }
 
         private void stopMeasurementEvent(object sender, EventArgs e) {
@@ -450,6 +459,9 @@ namespace NormeZo {
             // Selects the new row before login, because _buttonLogin_Click activates the selected
             // client.
             _bsData.Position = _bsData.Find("CLIENTID", newData["CLIENTID"]);
+            // Mono's grid misses the move to the first row of an empty list (the position moves before
+            // the grid has the row), so the row is also selected by its ID.
+            selectClient((int)newData["CLIENTID"]);
             Program.MainWnd.ReadModule.getClients();
             if(doActivate) _buttonLogin_Click(this, new EventArgs());
             Program.MainWnd.refreshDB(true);
@@ -479,6 +491,8 @@ namespace NormeZo {
             newRow["HEIGHT"] = client.Height;
             newRow["WEIGHT"] = client.Weight;
             newRow["DBPISVISIBLE"] = client.IsExportable;
+            // The link to the shared client database (-1: none) stays with a client taken from there.
+            newRow["DBPISID"] = client.DbPisID > 0 ? client.DbPisID : -1;
             return newRow;
         }
 
@@ -836,9 +850,8 @@ namespace NormeZo {
         }
 
         internal void ChangeClientFromExtern(Client newClient) {
-            // Calls from other threads are marshalled to the UI thread. Only the marshalled path
-            // also calls ActivateClient; the direct path only adds the client, with activation
-            // left to AddClientFromExtern.
+            // Calls from other threads are marshalled to the UI thread. Both paths activate the
+            // client after adding it: AddClientFromExtern logs in only a client it creates.
             if(this.InvokeRequired) {
                 this.Invoke(new MethodInvoker(() => {
                     this.AddClientFromExtern(newClient, true);
@@ -847,6 +860,7 @@ namespace NormeZo {
                 return;
             }
             this.AddClientFromExtern(newClient, true);
+            this.ActivateClient(newClient);
         }
 
         internal void AddClientFromExtern(Client newClient, bool doActivate) {
