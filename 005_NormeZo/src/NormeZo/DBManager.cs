@@ -67,8 +67,10 @@ namespace NormeZo
     #region database utility functions
     static private string Username = "sysdba";
     static private string Password = "masterkey";
-    static private string DbHost = "127.0.0.1";
-    static private string DbPath = "C:\\Programme\\Normefen\\database.fdb";
+    // Per thread: DBManagers made at once on other threads (the statistics tree's workers) set
+    // these between another's registry read and its open, which then opened the fallback path.
+    [ThreadStatic] static private string DbHost = "127.0.0.1";
+    [ThreadStatic] static private string DbPath = "C:\\Programme\\Normefen\\database.fdb";
     static private string CharSet = "UNICODE_FSS";
     static private int ccc = 0;
     static private bool isFirstOpen = true;
