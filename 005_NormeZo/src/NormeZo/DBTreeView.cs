@@ -125,6 +125,7 @@ namespace NormeZo
         /// </summary>
         public void deleteClient(long clientID, TreeNode clientNode)
         {
+            if (clientNode == null) return; // not in the tree (it is being built again): nothing to delete here
             foreach (TreeNode node1 in clientNode.Nodes)
             {
                 foreach (TreeNode node2 in node1.Nodes)
