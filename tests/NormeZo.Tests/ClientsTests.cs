@@ -216,7 +216,7 @@ namespace NormeZo.Tests
         [Fact]
         public void ImportOfASecondDatabaseAddsItsClientWithSessionAndGameAndReportsIt()
         {
-            string file = "/tmp/normezo-import.fdb";
+            string file = "/tmp/normezo-import-" + Guid.NewGuid().ToString("N") + ".fdb"; // not shared with another run on this machine
             CreateDatabase(file, RepoFile("005_NormeZo/database.sql"));
             string last = "Imported" + Environment.TickCount;
             using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
@@ -267,7 +267,7 @@ namespace NormeZo.Tests
             Assert.False(Program.License.IsServiceSubscriptionLicenseValid);
             Assert.False(ProgramFixture.Ui(() => Find<CheckBox>(new NewClient(Program.MainWnd.ClientModule), "_checkBoxExport").Enabled));
 
-            string file = "/tmp/normezo-allclients.fdb";
+            string file = "/tmp/normezo-allclients-" + Guid.NewGuid().ToString("N") + ".fdb";
             CreateDatabase(file, RepoFile("005_NormeZo/clientsdb.sql"));
             string last = "Shared" + Environment.TickCount;
             using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
