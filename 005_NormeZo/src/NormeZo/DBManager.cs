@@ -67,9 +67,11 @@ namespace NormeZo
     #region database utility functions
     static private string Username = "sysdba";
     static private string Password = "masterkey";
-    static private string DbHost = "127.0.0.1";
-    // The path a constructor works out and the flag Import sets around opening the imported file
-    // are kept per thread, so that DBManagers opened meanwhile on other threads keep the program's database.
+    // The host and path a constructor works out and the flag Import sets around opening the
+    // imported file are kept per thread: DBManagers made at once on other threads (the statistics
+    // tree's workers) set them between another's registry read and its open, which then opened
+    // the fallback path or the imported file.
+    [ThreadStatic] static private string DbHost = "127.0.0.1";
     [ThreadStatic] static private string DbPath = "C:\\Programme\\Normefen\\database.fdb";
     static private string CharSet = "UNICODE_FSS";
     [ThreadStatic] static private int ccc = 0;
