@@ -71,13 +71,15 @@ namespace NormeZo.Tests
         [InlineData(typeof(SkiGame))]
         public void RacingCountsItsTimeOffAndOnTheTrackAsTheCarIsSteered(Type type)
         {
+            // The other windows open in the main window (the reading window since the start, and those
+            // other tests left open) are hidden for the game: Mono's MDI can leave them above the training
+            // window, whose panel they would then cover (the game reads its own drawing from the screen).
+            Form[] others = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.Where(f => f != _module && f.Visible).ToArray());
             var racing = (MBP_Addon1Game)ProgramFixture.Ui(() =>
             {
                 BBGame game = _module.createAndGetGameList().First(g => g.GetType() == type);
-                // Opened with the main window's Training button. The reading window, open since the start,
-                // is closed for the game: Mono's MDI can leave it above the training window, whose panel
-                // it would then cover (the game reads its own drawing from the screen).
-                Program.MainWnd.ReadModule.Hide();
+                foreach (Form other in others) other.Hide();
+                // Opened with the main window's Training button.
                 ((ToolStripItem)typeof(MainWindow).GetField("_btnModTraining", Hidden).GetValue(Program.MainWnd)).PerformClick();
                 control<ComboBox>("_comboBoxGame").SelectedItem = game;
                 ((CheckBox)game.AdvancedOptions.Controls.Find("TimeCheckBox", true)[0]).Checked = false;
@@ -119,7 +121,7 @@ namespace NormeZo.Tests
                 var clock = Stopwatch.StartNew();
                 while ((ProgramFixture.Ui(() => flag("_isGameRunning") || flag("_isStopping"))) && clock.Elapsed < TimeSpan.FromSeconds(60))
                     System.Threading.Thread.Sleep(100);
-                ProgramFixture.Ui(() => { _module.Hide(); Program.MainWnd.ReadModule.Show(); });
+                ProgramFixture.Ui(() => { _module.Hide(); foreach (Form other in others) other.Show(); });
             }
         }
     }
