@@ -57,7 +57,7 @@ namespace NormeZo.Tests
             });
         }
 
-        private ReadingSession Square(int h, string type)
+        public ReadingSession Square(int h, string type)
         {
             var session = new ReadingSession { ClientID = Client.ID, ClientName = Client.LastName + ", " + Client.FirstName,
                 Duration = TimeSpan.FromSeconds(10), RealBounds = new Rectangle(0, 0, 4000, 4000), Type = type,
@@ -68,7 +68,7 @@ namespace NormeZo.Tests
             return session;
         }
 
-        private static long Save(ReadingSession session, long scriptID)
+        public static long Save(ReadingSession session, long scriptID)
         {
             Assert.True(DBManager.saveSession(ref session, scriptID));
             return session.ID;
@@ -90,14 +90,29 @@ namespace NormeZo.Tests
                 .First(n => n.Tag is DataRow r && (int)r["CLIENTID"] == Client.ID));
         }
 
+        /// <summary>The client's group node (scripts, sessions or games), once the client is expanded.</summary>
+        public TreeNode Group(DBTreeView tree, string name)
+        {
+            var watch = Stopwatch.StartNew();
+            while (true)
+            {
+                TreeNode client = ClientNode(tree);
+                TreeNode[] found = ProgramFixture.Ui(() => { if (client.Nodes.Count == 1) client.Expand(); return client.Nodes.Find(name, false); });
+                if (found.Length > 0) return found[0];
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), name);
+                Thread.Sleep(100);
+            }
+        }
+
         public void Dispose()
         {
             ProgramFixture.Ui(() =>
             {
                 // the client logs out (the modules save its options) before it is deleted
                 Program.MainWnd.ActiveClient = null;
-                DBManager.deleteRowFromTable("BB_READING_SCRIPT", "SCRIPT_ID", ScriptID);
                 var db = new DBManager();
+                db.fillData("delete from BB_READING_SCRIPT where CLIENT_ID=@0", Client.ID);
+                db.fillData("delete from BB_THERAPY_GAME where CLIENT_ID=@0", Client.ID);
                 db.fillData("delete from BB_READING_SESSION where CLIENT_ID=@0", Client.ID);
                 DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", Client.ID);
                 Program.MainWnd.ReadModule.setClientIndex(-1);
@@ -336,6 +351,160 @@ namespace NormeZo.Tests
 
             Assert.False(menus.Single(m => m.Items.Count == 2).Items[1].Enabled);
             Assert.False(menus.Single(m => m.Items.Count == 1).Items[0].Enabled);
+        }
+
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>The reading module's last reading, as a finished reading leaves it.</summary>
+        private static void LastReading(ReadingScript script, ReadingSession session)
+        {
+            typeof(ReadModule).GetField("_currentScript", Private).SetValue(Program.MainWnd.ReadModule, script);
+            typeof(ReadModule).GetField("_currentSession", Private).SetValue(Program.MainWnd.ReadModule, session);
+        }
+
+        private static void ClickQuickButton(string name) =>
+            ProgramFixture.Ui(() => ((Button)typeof(MainWindow).GetField(name, Private).GetValue(Program.MainWnd)).PerformClick());
+
+        [Fact]
+        public void QuickStatisticsShowTheLastScriptElseTheLastSession()
+        {
+            try
+            {
+                LastReading(null, _data.LoadSession());
+                ClickQuickButton("_buttonQuickStatistics");
+                StatsDisplay session = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<StatsDisplay>().Last());
+                LastReading(_data.LoadScript(), _data.LoadSession());
+                ClickQuickButton("_buttonQuickStatistics");
+                var script = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<StatsDisplayScriptFourStep>().Last());
+                long[] shown = { session.Session.ID, script.Script.ID };
+                ProgramFixture.Ui(() => { session.Close(); script.Close(); });
+
+                Assert.Equal(new[] { _data.SessionID, _data.ScriptID }, shown);
+            }
+            finally
+            {
+                LastReading(null, null);
+            }
+        }
+
+        [Fact]
+        public void QuickPrintPreviewsTheLastScriptAndRefusesASingleSession()
+        {
+            string noReading = Program.Resource.GetString("S_QuickStatistics_ErrorNoSession", Program.Culture);
+            int before;
+            lock (ProgramFixture.Notices) before = ProgramFixture.Notices.Count;
+            try
+            {
+                LastReading(null, _data.LoadSession());
+                ClickQuickButton("_buttonQuickPrint");
+                LastReading(_data.LoadScript(), null);
+                ClickQuickButton("_buttonQuickPrint");
+            }
+            finally
+            {
+                LastReading(null, null);
+            }
+
+            // the session alone is refused; the script's print preview opens (and is closed as a notice)
+            string[] shown;
+            lock (ProgramFixture.Notices) shown = ProgramFixture.Notices.Skip(before).ToArray();
+            Assert.Equal(2, shown.Length);
+            Assert.Contains(noReading, shown[0]);
+            Assert.DoesNotContain(noReading, shown[1]);
+        }
+
+        [Fact]
+        public void WithoutSubscriptionASessionWithInputDataOpensOnlyItsStatistics()
+        {
+            TreeNode sessions = _data.Group(Tree, "##SESSIONSNODE##");
+            TreeNode node = ProgramFixture.Ui(() => sessions.Nodes.Find("##SESSION##" + _data.SessionID, false)[0]);
+            int viewers = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<InputDataModuleView>().Count(v => v.Visible));
+            StatsDisplay window = ProgramFixture.Ui(() =>
+            {
+                ((ReadingSession)node.Tag).InputDataStorage = new DeviceInput.InputDataStorage();
+                Tree.SelectedNode = node;
+                typeof(StatsModule).GetMethod("_dbTreeViewData_NodeMouseDoubleClick", Private).Invoke(Program.MainWnd.StatisticsModule,
+                    new object[] { Tree, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
+                return Program.MainWnd.MdiChildren.OfType<StatsDisplay>().Last();
+            });
+            int viewersAfter = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<InputDataModuleView>().Count(v => v.Visible));
+            long shown = window.Session.ID;
+            ProgramFixture.Ui(() => window.Close());
+
+            Assert.Equal(_data.SessionID, shown);
+            Assert.Equal(viewers, viewersAfter);
+        }
+
+        [Fact]
+        public void WithoutSubscriptionTheScriptsAndGamesNodesOfferTheComparisonGreyedOut()
+        {
+            var click = typeof(StatsModule).GetMethod("treeNodeClicked", Private);
+            foreach (string group in new[] { "##SCRIPTSNODE##", "##GAMESNODE##" })
+            {
+                TreeNode node = _data.Group(Tree, group);
+                Button compare = ProgramFixture.Ui(() =>
+                {
+                    click.Invoke(Program.MainWnd.StatisticsModule, new object[] { Tree, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0) });
+                    return ((Button[])typeof(StatsModule).GetField("_nodeActionButtons", Private).GetValue(Program.MainWnd.StatisticsModule))[0];
+                });
+
+                Assert.Equal(Resource.S_Compare_Session6, compare.Text);
+                Assert.False(compare.Enabled);
+            }
+        }
+
+        [Fact]
+        public void DeleteFromTheTreeRemovesASessionAGameAndAScriptButNoSessionOfAScript()
+        {
+            long session = 0, game = 0, played = 0, script = 0;
+            ProgramFixture.Ui(() =>
+            {
+                session = StatsData.Save(_data.Square(10, "Single"), 0);
+                ReadingSession playedSession = _data.Square(10, Resource.S_TypeModifier_Game);
+                var gameSession = new Games.GameSession { ClientID = _data.Client.ID, Type = "Deleted", Points = 1, PlayedTime = new Games.GameTime(0, 0, 10), Options = "" };
+                DBManager.saveGameSession(ref playedSession, gameSession);
+                game = gameSession.ID;
+                played = playedSession.ID;
+                DBManager manager = DBManager.getScripts();
+                DataRow row = manager.Data.NewRow();
+                script = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
+                row["SCRIPT_ID"] = script;
+                row["NBSESSIONS"] = 1;
+                row["NOTES"] = "";
+                row["SESSION_IDS"] = BitConverter.GetBytes(StatsData.Save(_data.Square(10, "Step 1"), script));
+                row["CLIENT_ID"] = _data.Client.ID;
+                row["NAME"] = "Standardmessung";
+                row["STARTTIME"] = DateTime.Now.ToBinary();
+                manager.Data.Rows.Add(row);
+                manager.UpdateDB();
+                Program.MainWnd.refreshDB();
+            });
+            TreeNode scripts = _data.Group(Tree, "##SCRIPTSNODE##"), sessions = _data.Group(Tree, "##SESSIONSNODE##"), games = _data.Group(Tree, "##GAMESNODE##");
+            TreeNode[] delete = ProgramFixture.Ui(() =>
+            {
+                TreeNode scriptNode = scripts.Nodes.Cast<TreeNode>().First(n => (int)((DataRow)n.Tag)["SCRIPT_ID"] == script);
+                return new[] { scriptNode.Nodes[0], sessions.Nodes.Find("##SESSION##" + session, false)[0],
+                               games.Nodes.Cast<TreeNode>().First(n => n.Name.StartsWith("##GAME##" + game + "##")), scriptNode };
+            });
+            int before;
+            lock (ProgramFixture.Notices) before = ProgramFixture.Notices.Count;
+            Func<string, string, object, int> count = (table, key, id) => { var db = new DBManager(); db.fillData("select count(*) from " + table + " where " + key + "=@0", id); return Convert.ToInt32(db.Data.Rows[0][0]); };
+            var sessionOfScript = ((ReadingSession)delete[0].Tag).ID;
+            // as the user does: right-click (selects the node), then Delete
+            ProgramFixture.Ui(() => { Tree.SelectedNode = delete[0]; delete[0].ContextMenuStrip.Items[0].PerformClick(); });
+            Assert.Equal(1, count("BB_READING_SESSION", "SESSION_ID", sessionOfScript));
+            // the error box (its text is drawn, not a control's)
+            lock (ProgramFixture.Notices) Assert.Single(ProgramFixture.Notices.Skip(before));
+
+            foreach (TreeNode node in delete.Skip(1))
+                ProgramFixture.Ui(() => { Tree.SelectedNode = node; node.ContextMenuStrip.Items[0].PerformClick(); });
+
+            Assert.Equal(0, count("BB_READING_SESSION", "SESSION_ID", session));
+            Assert.Equal(0, count("BB_THERAPY_GAME", "GAME_ID", game));
+            Assert.Equal(0, count("BB_READING_SESSION", "SESSION_ID", played));
+            Assert.Equal(0, count("BB_READING_SCRIPT", "SCRIPT_ID", script));
+            Assert.Equal(0, count("BB_READING_SESSION", "SESSION_ID", sessionOfScript));
+            Assert.All(delete, node => Assert.Null(ProgramFixture.Ui(() => node.TreeView)));
         }
     }
 }

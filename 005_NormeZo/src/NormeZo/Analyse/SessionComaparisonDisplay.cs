@@ -255,26 +255,6 @@ namespace NormeZo.Analyse
                         }
                     }
                 }
-                if (m_sessionComparisonParameters.parentNode.Parent.Text == "Demo, David")
-                {
-                    var ts = m_sessionComparisonParameters.m_sessions[i].StartTime.ToString();
-                    if (ts == "12.03.2021 14:48:42")
-                        gamePoints = 1.0;
-                    if (ts == "12.03.2021 14:48:47")
-                        gamePoints = 1.20;
-                    if (ts == "12.03.2021 14:48:52")
-                        gamePoints = 1.35;
-                    if (ts == "12.03.2021 14:48:55")
-                        gamePoints = 1.45;
-                    if (ts == "12.03.2021 14:49:03")
-                        gamePoints = 1.50;
-                    if (ts == "12.03.2021 14:49:05")
-                        gamePoints = 1.55;
-                    if (ts == "12.03.2021 14:49:07")
-                        gamePoints = 1.57;
-                    if (ts == "12.03.2021 14:49:17")
-                        gamePoints = 1.58;
-                }
                 // The Y maximum starts at 0, so it is the largest value across all sessions, or 0
                 // if every value is 0.
                 _maxY = Math.Max(_maxY, gamePoints);
