@@ -505,6 +505,8 @@ namespace NormeZo.Tests
             Assert.Equal(0, count("BB_READING_SCRIPT", "SCRIPT_ID", script));
             Assert.Equal(0, count("BB_READING_SESSION", "SESSION_ID", sessionOfScript));
             Assert.All(delete, node => Assert.Null(ProgramFixture.Ui(() => node.TreeView)));
+            // the emptied games group went with its last game: the client's node is rebuilt for the other tests
+            ProgramFixture.Ui(() => Program.MainWnd.refreshDB());
         }
     }
 }
