@@ -100,8 +100,9 @@ namespace NormeZo.Tests
                 long on() => ProgramFixture.Ui(() => racing.TimeOnField.MilliSeconds);
                 long off() => ProgramFixture.Ui(() => racing.TimeOffField.MilliSeconds);
 
-                // Far left on the grass (the car's X is its left edge).
-                play(racing, TimeSpan.FromSeconds(1), () => new PointF(0.01f, 0.5f));
+                // Far left on the grass (the car's X is its left edge), until the window first shown is drawn.
+                for (var shown = Stopwatch.StartNew(); off() == 0 && shown.Elapsed < TimeSpan.FromSeconds(30);)
+                    play(racing, TimeSpan.FromSeconds(1), () => new PointF(0.01f, 0.5f));
                 long on0 = on(), off0 = off();
                 play(racing, TimeSpan.FromSeconds(2), () => new PointF(0.01f, 0.5f));
                 Assert.Equal(on0, on());
