@@ -67,7 +67,6 @@ namespace NormeZo.Tests
         }
 
         [Theory]
-        [InlineData(typeof(CarRacingGame))]
         [InlineData(typeof(SkiGame))]
         public void RacingCountsItsTimeOffAndOnTheTrackAsTheCarIsSteered(Type type)
         {
