@@ -287,10 +287,7 @@ namespace NormeZo.Analyse
             m_tableLayoutPanel.Width = b.Width;
             m_tableLayoutPanel.Height = b.Height;
             Rectangle drawArea = new Rectangle(0, 0, b.Width, b.Height);
-            // Paints the panel and its children; Mono's DrawToBitmap paints no child controls.
-            void paint(Graphics g, Control c) { var r = new Rectangle(Point.Empty, c.Size); g.IntersectClip(r); InvokePaintBackground(c, new PaintEventArgs(g, r)); InvokePaint(c, new PaintEventArgs(g, r));
-                for (int i = c.Controls.Count - 1; i >= 0; i--) { var s = g.Save(); g.TranslateTransform(c.Controls[i].Left, c.Controls[i].Top); paint(g, c.Controls[i]); g.Restore(s); } }
-            using (Graphics gr = Graphics.FromImage(b)) paint(gr, m_tableLayoutPanel);
+            using (Graphics gr = Graphics.FromImage(b)) ChildPainter.Paint(gr, m_tableLayoutPanel);
             m_tableLayoutPanel.Width = oldW;
             m_tableLayoutPanel.Height = oldH;
             return b;

@@ -242,10 +242,7 @@ namespace NormeZo.Analyse {
             var oldHeight = tableLayoutPanel1.Height;
             tableLayoutPanel1.Width = bm.Width;
             tableLayoutPanel1.Height = bm.Height;
-            // Paints the panel and its children; Mono's DrawToBitmap paints no child controls.
-            void paint(Graphics g, Control c) { var r = new Rectangle(Point.Empty, c.Size); g.IntersectClip(r); InvokePaintBackground(c, new PaintEventArgs(g, r)); InvokePaint(c, new PaintEventArgs(g, r));
-                for (int i = c.Controls.Count - 1; i >= 0; i--) { var s = g.Save(); g.TranslateTransform(c.Controls[i].Left, c.Controls[i].Top); paint(g, c.Controls[i]); g.Restore(s); } }
-            using (Graphics gr = Graphics.FromImage(bm)) paint(gr, tableLayoutPanel1);
+            using (Graphics gr = Graphics.FromImage(bm)) ChildPainter.Paint(gr, tableLayoutPanel1);
             tableLayoutPanel1.Width = oldWidth;
             tableLayoutPanel1.Height = oldHeight;
             return bm;
