@@ -20,7 +20,6 @@ namespace NormeZo.Tests
     public class GameFamilyTests : IDisposable
     {
         private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
-        private static readonly FieldInfo PortName = typeof(MbpDeviceManagerUSB).GetField("_comPortName", Hidden);
         private readonly MbpDeviceManager _board = Program.MainWnd.BalanceBoard;
         private readonly TrainingsModule _module = Program.MainWnd.TrainingsModule;
         private readonly PointF _origin;
@@ -28,8 +27,7 @@ namespace NormeZo.Tests
 
         public GameFamilyTests()
         {
-            PortName.SetValue(_board, "/dev/ttyACM-normezo-test");
-            ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("ConnectToMbpDevice", Hidden).Invoke(_board, null));
+            ProgramFixture.BoardArrives();
             _origin = _board.Origin;
             _board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
             _board._mirrorX = _board._mirrorY = false;
@@ -39,11 +37,7 @@ namespace NormeZo.Tests
         public void Dispose()
         {
             Properties.Settings.Default.ShowNoClientWarning = _noClientWarning;
-            ProgramFixture.Ui(() =>
-            {
-                typeof(MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Hidden).Invoke(_board, null);
-                PortName.SetValue(_board, null);
-            });
+            ProgramFixture.BoardLeaves();
             _board.Origin = _origin;
         }
 

@@ -62,6 +62,28 @@ namespace NormeZo.Tests
             return (T)Program.MainWnd.EndInvoke(call);
         }
 
+        private const System.Reflection.BindingFlags Hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        private static readonly System.Reflection.FieldInfo PortName = typeof(MbpDevice.MbpDeviceManagerUSB).GetField("_comPortName", Hidden);
+
+        /// <summary>
+        /// The board arrives as its USB arrival path makes it: findOurMbpComPort names its port, then
+        /// ConnectToMbpDevice makes the port object that IsDevicePresent asks for (its Open fails here,
+        /// which the code allows).
+        /// </summary>
+        public static void BoardArrives()
+        {
+            PortName.SetValue(Program.MainWnd.BalanceBoard, "/dev/ttyACM-normezo-test");
+            Ui(() => typeof(MbpDevice.MbpDeviceManager).GetMethod("ConnectToMbpDevice", Hidden).Invoke(Program.MainWnd.BalanceBoard, null));
+        }
+
+        /// <summary>The board leaves: disconnected if present, and no port named, as findOurMbpComPort leaves it.</summary>
+        public static void BoardLeaves()
+        {
+            if (Program.MainWnd.BalanceBoard.IsDevicePresent)
+                Ui(() => typeof(MbpDevice.MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Hidden).Invoke(Program.MainWnd.BalanceBoard, null));
+            PortName.SetValue(Program.MainWnd.BalanceBoard, null);
+        }
+
         public void Dispose()
         {
             _dialogCloser.Dispose();

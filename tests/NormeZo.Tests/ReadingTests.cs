@@ -56,9 +56,7 @@ namespace NormeZo.Tests
 
         public void Dispose()
         {
-            if (_board.IsDevicePresent)
-                ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Private).Invoke(_board, null));
-            typeof(MbpDeviceManagerUSB).GetField("_comPortName", Private).SetValue(_board, null);
+            ProgramFixture.BoardLeaves();
             _board.Origin = _origin;
             // the client logs out (the modules save its options) before it is deleted
             ProgramFixture.Ui(() => Program.MainWnd.ActiveClient = null);
@@ -78,8 +76,7 @@ namespace NormeZo.Tests
         /// <summary>The board's arrival path: a port name was found, then the manager connects.</summary>
         private void boardArrives()
         {
-            typeof(MbpDeviceManagerUSB).GetField("_comPortName", Private).SetValue(_board, "/dev/ttyNormeZoTest");
-            ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("ConnectToMbpDevice", Private).Invoke(_board, null));
+            ProgramFixture.BoardArrives();
             Assert.True(_board.IsDevicePresent);
         }
 

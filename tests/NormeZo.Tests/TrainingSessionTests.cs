@@ -24,14 +24,10 @@ namespace NormeZo.Tests
         private readonly TrainingsModule _module = Program.MainWnd.TrainingsModule;
         private readonly PointF _origin;
         private readonly Client _client;
-        private static readonly FieldInfo PortName = typeof(MbpDeviceManagerUSB).GetField("_comPortName", Hidden);
 
         public TrainingSessionTests()
         {
-            // DeviceInsertedEvent: findOurMbpComPort names the board's port, then ConnectToMbpDevice
-            // makes the port object that IsDevicePresent asks for (its Open fails here, which the code allows).
-            PortName.SetValue(_board, "/dev/ttyACM-normezo-test");
-            ProgramFixture.Ui(() => typeof(MbpDeviceManager).GetMethod("ConnectToMbpDevice", Hidden).Invoke(_board, null));
+            ProgramFixture.BoardArrives();
             _origin = _board.Origin;
             _board.Origin = new PointF(MbpDeviceManager.MbpDeviceMiddleValue, MbpDeviceManager.MbpDeviceMiddleValue);
             _board._mirrorX = _board._mirrorY = false;
@@ -66,8 +62,7 @@ namespace NormeZo.Tests
                 }
                 DBManager.deleteRowFromTable(DBManager.TableClients, "CLIENTID", _client.ID);
                 Program.MainWnd.refreshDB(true);
-                typeof(MbpDeviceManager).GetMethod("DisconnectFromMbpDevice", Hidden).Invoke(_board, null);
-                PortName.SetValue(_board, null); // as findOurMbpComPort leaves it with no board
+                ProgramFixture.BoardLeaves();
             });
             _board.Origin = _origin;
         }
