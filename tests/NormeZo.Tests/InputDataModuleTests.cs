@@ -220,5 +220,64 @@ namespace NormeZo.Tests
                 DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
             }
         }
+
+        private static T field<T>(string name) =>
+            (T)typeof(InputDataModuleView).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+
+        private static void click(System.Windows.Forms.Control button) =>
+            typeof(System.Windows.Forms.Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(button, new object[] { EventArgs.Empty });
+
+        /// <summary>Opens the presets dialog from the module and lets <paramref name="use"/> work it, as a user would.</summary>
+        private static void presetsDialog(Action<System.Windows.Forms.Form> use) => ProgramFixture.Ui(() =>
+        {
+            Module.BeginInvoke((Action)(() => use(System.Windows.Forms.Application.OpenForms.OfType<DialogViewPropertyPresets>().Single())));
+            click(field<System.Windows.Forms.Button>("_btnPresets"));
+        });
+
+        private static T inDialog<T>(System.Windows.Forms.Form dialog, string name) => (T)(object)dialog.Controls.Find(name, true)[0];
+
+        [Fact]
+        public void PresetsAddedInTheDialogAreChosenFromTheListAndDeletedAgain()
+        {
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            string numeric = "Numeric " + Guid.NewGuid(), none = "None " + Guid.NewGuid();
+            System.Windows.Forms.ComboBox choose = field<System.Windows.Forms.ComboBox>("_cmbChoosePreset");
+            foreach (var (name, style) in new[] { (none, Resource.S_GraphicStyleNone), (numeric, Resource.S_GraphicStyleNumerical) })
+            {
+                ProgramFixture.Ui(() => graphicStyle(mbp, "MBP001").SelectedItem = style);
+                presetsDialog(dialog =>
+                {
+                    inDialog<System.Windows.Forms.TextBox>(dialog, "_txtPresetName").Text = name;
+                    inDialog<System.Windows.Forms.Button>(dialog, "_btnAdd").PerformClick();
+                    inDialog<System.Windows.Forms.Button>(dialog, "_btnClose").PerformClick();
+                });
+                Assert.Equal(name, Module.Properties.Name);
+                Assert.Equal(name, ProgramFixture.Ui(() => choose.SelectedItem));
+            }
+            try
+            {
+                // choosing the first preset brings its display of channel X back
+                ProgramFixture.Ui(() => choose.SelectedItem = none);
+                Assert.Equal(Resource.S_GraphicStyleNone, ProgramFixture.Ui(() => graphicStyle(mbp, "MBP001").SelectedItem));
+                Assert.Equal(none, Module.Properties.Name);
+            }
+            finally
+            {
+                presetsDialog(dialog =>
+                {
+                    var list = inDialog<System.Windows.Forms.ListBox>(dialog, "_listBoxPresets");
+                    list.SelectedItems.Add(none);
+                    list.SelectedItems.Add(numeric);
+                    // the confirmation is answered Yes
+                    dialog.BeginInvoke((Action)(() => System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Last().DialogResult = System.Windows.Forms.DialogResult.Yes));
+                    inDialog<System.Windows.Forms.Button>(dialog, "_btnDelete").PerformClick();
+                    inDialog<System.Windows.Forms.Button>(dialog, "_btnClose").PerformClick();
+                });
+                ProgramFixture.Ui(() => graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNone);
+            }
+            Assert.Equal("Default", Module.Properties.Name);
+            Assert.DoesNotContain(none, ProgramFixture.Ui(() => choose.Items.Cast<string>().ToList()));
+            Assert.DoesNotContain(field<List<InputDataModuleView.ViewProperties>>("PropertiesPresetList"), p => p.Name == numeric);
+        }
     }
 }

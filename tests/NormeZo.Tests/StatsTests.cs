@@ -249,6 +249,27 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void TheFourStepComparisonOfTwoScriptsHoldsEachSessionsValues()
+        {
+            var parameters = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters
+            {
+                m_inputType = Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.InputType.Scripts,
+                m_scripts = new[] { _data.LoadScript(), _data.LoadScript() },
+                m_scriptType = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.ScriptType { RealName = "#MTS#001", Name = "4" },
+                parentNode = ProgramFixture.Ui(() => _data.ClientNode(Tree).Nodes[0]),
+                m_chartParameter = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters.ChartParameter[3, 4],
+            };
+            ProgramFixture.Ui(() => Program.MainWnd.StatisticsModule.showScriptComparison(parameters));
+            var window = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.OfType<Analyse.ScriptFourStepComparisonDisplay>().Last());
+            Wait(() => parameters.m_chartParameter[2, 3] != null, "comparison values");
+            ProgramFixture.Ui(() => window.Close());
+
+            // velocity 0.14·h mm/s and area 0.04·h² cm² of the fourth session (h = 60), in metric units
+            Assert.Equal(new[] { 8.4, 8.4 }, parameters.m_chartParameter[1, 3].m_resultList.Select(v => Math.Round(v, 3)));
+            Assert.Equal(new[] { 144.0, 144.0 }, parameters.m_chartParameter[2, 3].m_resultList.Select(v => Math.Round(v, 3)));
+        }
+
+        [Fact]
         public void TheExcelExportWritesTheSessionValuesOfTheCheckedClient()
         {
             string xlsx = Path.Combine(Path.GetTempPath(), "normezo-export.xlsx");
