@@ -593,7 +593,7 @@ namespace NormeZo
                     Properties = newProps.Clone();
                     Auxiliary.logprint(1, "InputDataModule._cmbChoosePreset_SelectedIndexChanged 070 : Properties.Name:" + this.Properties.Name);
                 }
-                if (InputDataStorage.IsLocked)
+                if ((InputDataStorage != null) && (InputDataStorage.IsLocked))
                 {
                     Auxiliary.logprint(11, "InputDataModule._cmbChoosePreset_SelectedIndexChanged 200 : InputDataStorage is locked");
                     createUsedChannelsFromInputDataStorage();
@@ -1709,6 +1709,11 @@ namespace NormeZo
         {
             if (_chkFreeWindow.Checked)
             {
+                // Mono's MDI window manager (none on Windows) leaves its handlers on a form taken out of MDI, where they throw
+                object manager = typeof(Form).GetField("window_manager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(this);
+                if (manager != null)
+                    foreach (string name in new[] { "Location", "Size", "Visible", "Text" })
+                        GetType().GetEvent(name + "Changed").RemoveEventHandler(this, Delegate.CreateDelegate(typeof(EventHandler), manager, "Form" + name + "ChangedHandler"));
                 MdiParent = null;
             }
             else
