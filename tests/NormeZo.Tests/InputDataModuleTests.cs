@@ -159,8 +159,66 @@ namespace NormeZo.Tests
                 ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
             }
         }
+        /// <summary>
+        /// Opens the module as the Input data button does (its handler, behind the subscription gate), lets
+        /// <paramref name="use"/> work it, then shows every channel as None again and closes it as the user does.
+        /// </summary>
+        private static void withOpenedModule(Action use)
+        {
+            ProgramFixture.Ui(() => typeof(MainWindow).GetMethod("_btnModDeviceInput_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainWnd, new object[] { null, EventArgs.Empty }));
+            try
+            {
+                Assert.True(Module.IsUsed);
+                use();
+            }
+            finally
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkSecondaryYAxis.Checked = false;
+                    foreach (string id in new[] { "MBP001", "MBP002" }) graphicStyle(connection("MBP").Manager, id).SelectedItem = Resource.S_GraphicStyleNone;
+                    field<System.Windows.Forms.CheckBox>("_chkFreeWindow").Checked = false;
+                    Module.Close();
+                });
+            }
+        }
+
         [Fact]
-        public void RecordedChannelsAreStoredWithTheSessionAndReadBack()
+        public void TheOpenedModuleDrawsEachChannelAsItsRowSaysAndResetsAndFreesItsGraphic()
+        {
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            var main = field<System.Windows.Forms.DataVisualization.Charting.Chart>("_mainChart");
+            var numerical = field<System.Windows.Forms.DataVisualization.Charting.Chart>("_chartNumerical");
+            withOpenedModule(() => ProgramFixture.Ui(() =>
+            {
+                graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
+                graphicStyle(mbp, "MBP002").SelectedItem = Resource.S_GraphicStyleNumerical;
+                connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkSecondaryYAxis.Checked = true;
+                // channel X a line on the second axis, channel Y a number of its own
+                var line = main.Series.Single();
+                Assert.Equal(System.Windows.Forms.DataVisualization.Charting.AxisType.Secondary, line.YAxisType);
+                Assert.Single(numerical.ChartAreas);
+                Assert.Equal("Default", Module.Properties.Name);
+
+                click(field<System.Windows.Forms.Button>("_btnGraphicReset"));
+                Assert.NotSame(line, main.Series.Single());
+                Assert.Equal(System.Windows.Forms.DataVisualization.Charting.AxisType.Secondary, main.Series.Single().YAxisType);
+                Assert.Single(numerical.ChartAreas);
+
+                field<System.Windows.Forms.CheckBox>("_chkFreeWindow").Checked = true;
+                Assert.Null(Module.MdiParent);
+                Module.Location = new Point(10, 10);
+                Assert.True(Module.Visible);
+                field<System.Windows.Forms.CheckBox>("_chkFreeWindow").Checked = false;
+                Assert.Same(Program.MainWnd, Module.MdiParent);
+            }));
+            // closing only hides the module, which the main window keeps
+            Assert.False(Module.Visible);
+            Assert.False(Module.IsDisposed);
+        }
+
+        [Fact]
+        public void RecordedChannelsAreStoredWithTheSessionAndShownByTheViewer()
         {
             MbpDeviceManager board = Program.MainWnd.BalanceBoard;
             InputDataConnectionManager mbp = connection("MBP").Manager;
@@ -178,44 +236,62 @@ namespace NormeZo.Tests
             ReadingSession session = new ReadingSession { ClientID = clientId, Duration = TimeSpan.FromSeconds(1) };
             try
             {
-                ProgramFixture.Ui(() =>
+                withOpenedModule(() =>
                 {
+                    // the reading's Start waits until every used connection is ready: the board present, the HEG sensor connected
+                    ProgramFixture.BoardArrives();
+                    waitFor(() => ProgramFixture.Ui(Module.isReadyForMeasurement), 20);
+                    ProgramFixture.Ui(() =>
+                    {
                     Program.MainWnd.ActiveClient = new Client(clientId);
                     // the user shows channel X as a number: only displayed channels are recorded
                     graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical;
-                    Assert.Equal("Default", Module.Properties.Name);
-                    // as the module's prepareRecording, startRecording and stopRecording do for each connection
-                    mbp.prepareRecording();
-                    Module.InputDataStorage = new InputDataStorage();
-                    typeof(InputDataModuleView).GetMethod("addUsedChannelsToInputDataStorage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
-                    mbp.startRecording();
+                    // as the reading module records beside its session
+                    session.InputDataStorage = Module.prepareRecording(session.Duration.TotalSeconds);
+                    session.InputDataViewProperties = Module.getCurrentViewProperties();
+                    Module.startRecording();
                     foreach (ushort x in new ushort[] { 32000, 32100, 32200 })
                         board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(x, 32767));
-                    mbp.stopRecording();
-                    typeof(InputDataModuleView).GetMethod("collectProperties", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    Module.stopRecording();
 
                     session.RealValues = new List<PointF> { new PointF(1, 1), new PointF(2, 2) };
-                    session.InputDataStorage = Module.InputDataStorage;
-                    session.InputDataViewProperties = Module.Properties;
                     Assert.True(DBManager.saveSession(ref session, 0));
+                    });
                 });
-                float[] recorded = values(mbp, "MBP001");
-                Assert.Equal(3, recorded.Length);
+                // X in mm from the board centre, as recorded
+                float[] recorded = values(mbp, "MBP001").Take(3).ToArray();
+                Assert.Equal(new[] { 76.7f, 66.7f, 56.7f }, recorded.Select(v => (float)Math.Round(v, 1)));
 
                 ReadingSession stored = ReadingSession.FromDataRow(DBManager.getSessions(null, "SESSION_ID=" + session.ID).Data.Rows[0]);
                 InputDataStorageChannel channel = stored.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001");
                 Assert.True(stored.InputDataStorage.IsLocked);
-                Assert.Equal(recorded, Enumerable.Range(0, channel.NbSamples).Select(channel.getSampleValue));
-                Assert.Equal(Module.Properties.InputDataPropertyList.Count, stored.InputDataViewProperties.InputDataPropertyList.Count);
+                Assert.Equal(recorded, Enumerable.Range(0, 3).Select(channel.getSampleValue));
+                Assert.Contains(stored.InputDataViewProperties.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList),
+                    c => c.UniqueChannelId == "MBP001" && c.GraphicStyle == ChannelInputViewController.ViewProperties.GraphicStyleType.Numerical);
+
+                // the statistics tree opens the stored session in a viewer of its own (behind the subscription gate)
+                string shown = ProgramFixture.Ui(() =>
+                {
+                    var viewer = new InputDataModuleView(Program.MainWnd);
+                    try
+                    {
+                        viewer.fillAndOpenWith(stored);
+                        var numerical = (System.Windows.Forms.DataVisualization.Charting.Chart)typeof(InputDataModuleView)
+                            .GetField("_chartNumerical", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+                        return numerical.Annotations.OfType<System.Windows.Forms.DataVisualization.Charting.TextAnnotation>().Single(a => a.Name.StartsWith("NUM_Value")).Text;
+                    }
+                    finally
+                    {
+                        viewer.Dispose();
+                    }
+                });
+                Assert.Equal(recorded.Last().ToString("0.00"), shown);
             }
             finally
             {
+                ProgramFixture.BoardLeaves();
                 // the client logs out (the modules save its options) before it is deleted
-                ProgramFixture.Ui(() =>
-                {
-                    Program.MainWnd.ActiveClient = previous;
-                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNone;
-                });
+                ProgramFixture.Ui(() => Program.MainWnd.ActiveClient = previous);
                 DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
                 DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
             }

@@ -269,6 +269,115 @@ namespace NormeZo.Tests
             Assert.Equal(new[] { 144.0, 144.0 }, parameters.m_chartParameter[2, 3].m_resultList.Select(v => Math.Round(v, 3)));
         }
 
+        /// <summary>
+        /// Compares the entries of a group node whose IDs are in <paramref name="ids"/> as the tree's Compare item
+        /// does (its handler, behind the subscription gate): the selection dialog gets them checked and OK.
+        /// </summary>
+        private T CompareThroughTheTree<T>(TreeNode group, params long[] ids) where T : Form => ProgramFixture.Ui(() =>
+        {
+            Tree.SelectedNode = group;
+            Tree.BeginInvoke((Action)(() =>
+            {
+                var dialog = Application.OpenForms.OfType<Analyse.ComparisonSelectionDialog>().Single();
+                var list = dialog.Controls.OfType<CheckedListBox>().Single();
+                for (int i = 0; i < list.Items.Count; i++)
+                {
+                    var row = (DataRow)((TreeNode)list.Items[i].GetType().GetField("Node").GetValue(list.Items[i])).Tag;
+                    list.SetItemChecked(i, ids.Contains(Convert.ToInt64(row[row.Table.Columns.Contains("GAME_ID") ? "GAME_ID" : "SCRIPT_ID"])));
+                }
+                typeof(Analyse.ComparisonSelectionDialog).GetMethod("updateOK", Private).Invoke(dialog, null);
+                dialog.AcceptButton.PerformClick();
+            }));
+            Tree.showComparison(null, EventArgs.Empty);
+            return Program.MainWnd.MdiChildren.OfType<T>().Last();
+        });
+
+        /// <summary>Draws the window's print document as the print preview does and counts its pages.</summary>
+        private static int PreviewPages(Form window) => ProgramFixture.Ui(() =>
+        {
+            var document = (System.Drawing.Printing.PrintDocument)window.GetType().GetField("m_printDocument", Private).GetValue(window);
+            var preview = new System.Drawing.Printing.PreviewPrintController();
+            document.PrintController = preview;
+            document.Print();
+            return preview.GetPreviewPageInfo().Length;
+        });
+
+        [Fact]
+        public void TwoScriptsOfOneNameComparedThroughTheTreeShowEachScriptsValuesOnOnePage()
+        {
+            long[] scripts = ProgramFixture.Ui(() => new[] { 10, 30 }.Select(h =>
+            {
+                DBManager manager = DBManager.getScripts();
+                DataRow row = manager.Data.NewRow();
+                long id = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
+                row["SCRIPT_ID"] = id;
+                row["NBSESSIONS"] = 1;
+                row["NOTES"] = "";
+                row["SESSION_IDS"] = BitConverter.GetBytes(StatsData.Save(_data.Square(h, "Step 1"), id));
+                row["CLIENT_ID"] = _data.Client.ID;
+                row["NAME"] = "Standardmessung";
+                row["STARTTIME"] = DateTime.Now.AddMinutes(h).ToBinary();
+                manager.Data.Rows.Add(row);
+                manager.UpdateDB();
+                return id;
+            }).ToArray());
+            ProgramFixture.Ui(() => Program.MainWnd.refreshDB());
+            try
+            {
+                TreeNode group = _data.Group(Tree, "##SCRIPTSNODE##");
+                Wait(() => ProgramFixture.Ui(() => group.Nodes.Cast<TreeNode>().Count(n => scripts.Contains(Convert.ToInt64(((DataRow)n.Tag)["SCRIPT_ID"])))) == 2, "scripts in the tree");
+                var window = CompareThroughTheTree<Analyse.ScriptGeneralComparisonDisplay>(group, scripts);
+                var parameters = window.m_scriptComparisonParameters;
+                Wait(() => parameters.m_chartParameter[2, 0] != null, "comparison values");
+                int pages = PreviewPages(window);
+                ProgramFixture.Ui(() => window.Close());
+
+                // area (2h)² / 100 cm² of each script's session, oldest first, in metric units
+                Assert.Equal(new[] { 4.0, 36.0 }, parameters.m_chartParameter[2, 0].m_resultList.Select(v => Math.Round(v, 3)));
+                Assert.Equal(1, pages);
+            }
+            finally
+            {
+                foreach (long id in scripts) DBManager.deleteRowFromTable("BB_READING_SCRIPT", "SCRIPT_ID", id);
+            }
+        }
+
+        [Fact]
+        public void TwoGamesComparedThroughTheTreeScoreTheirPointsPerSecondAndExportThePicture()
+        {
+            long[] games = ProgramFixture.Ui(() => new[] { 10, 20 }.Select(points =>
+            {
+                ReadingSession played = _data.Square(10, Resource.S_TypeModifier_Game);
+                var game = new Games.GameSession { ClientID = _data.Client.ID, Type = "Compared", Points = points, PlayedTime = new Games.GameTime(0, 0, 10), Options = "" };
+                DBManager.saveGameSession(ref played, game);
+                return game.ID;
+            }).ToArray());
+            ProgramFixture.Ui(() => Program.MainWnd.refreshDB());
+            string export = Program.CommonAppFolderPath + "Export";
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            try
+            {
+                TreeNode group = _data.Group(Tree, "##GAMESNODE##");
+                Wait(() => ProgramFixture.Ui(() => group.Nodes.Cast<TreeNode>().Count(n => n.Name.Contains("##Compared"))) == 2, "games in the tree");
+                var window = CompareThroughTheTree<Analyse.GameComparisonDisplay>(group, games);
+                Wait(() => ProgramFixture.Ui(() => ((ToolStripMenuItem)typeof(Analyse.GameComparisonDisplay).GetField("m_druckenToolStripMenuItem", Private).GetValue(window)).Enabled), "comparison values");
+                int pages = PreviewPages(window);
+                // the export's folder choice is cancelled: the program's Export folder
+                ProgramFixture.Ui(() => typeof(Analyse.GameComparisonDisplay).GetMethod("exportPictureToolStripMenuItem_Click", Private).Invoke(window, new object[] { null, EventArgs.Empty }));
+                ProgramFixture.Ui(() => window.Close());
+
+                Assert.Equal(new[] { 1.0, 2.0 }, window.Parameter.m_chartParameter[0, 0].m_resultList.Select(v => Math.Round(v, 3)));
+                Assert.Equal(1, pages);
+                string xml = File.ReadAllText(new DirectoryInfo(export).GetFiles("*_GameComparison.xml").Single(f => f.LastWriteTime >= start).FullName);
+                Assert.Contains("<GameSuccess value=\"2\"", xml);
+                Assert.Contains("History", xml);
+            }
+            finally
+            {
+                new DBManager().fillData("delete from BB_THERAPY_GAME where TYPE=@0", "Compared");
+            }
+        }
+
         [Fact]
         public void TheExcelExportWritesTheSessionValuesOfTheCheckedClient()
         {
