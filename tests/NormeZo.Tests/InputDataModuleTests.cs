@@ -114,6 +114,38 @@ namespace NormeZo.Tests
             Assert.Equal(ratio.Take(10).Average(), damped[9], 2);
         }
         [Fact]
+        public void HegTabDisconnectsConnectsToTheChosenSensorAndLightsItsLedAsSet()
+        {
+            InputDataConnectionView view = connection("HEG");
+            var manager = (HegConnectionManager)view.Manager;
+            T control<T>(string name) => (T)typeof(HegConnectionView).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+            var led = control<System.Windows.Forms.TrackBar>("_ledValueTrackBar");
+            waitFor(() => manager.isReadyForMeasurement(), 20);
+            withOpenedModule(() =>
+            {
+                ProgramFixture.Ui(() => click(control<System.Windows.Forms.Button>("_disconnectButton")));
+                Assert.False(manager.IsSensorConnected);
+                ProgramFixture.Ui(() =>
+                {
+                    // the user shows the HEG tab and chooses the sensor in its list
+                    var tabs = field<System.Windows.Forms.TabControl>("_tabControl1");
+                    tabs.SelectedTab = tabs.TabPages.Cast<System.Windows.Forms.TabPage>().Single(t => t.Contains(view));
+                    control<System.Windows.Forms.ListView>("_sensorsListView").Items[0].Selected = true;
+                    click(control<System.Windows.Forms.Button>("_connectButton"));
+                });
+                waitFor(() => manager.isReadyForMeasurement(), 20);
+                Assert.True(manager.IsSensorConnected);
+
+                // the stand-in sensor's infrared level follows its LED brightness (20000 a step)
+                ProgramFixture.Ui(() => { led.Value = 7; manager.prepareRecording(); manager.startRecording(); });
+                waitFor(() => manager.getChannelByUniqueID("HEG004").NbSamples >= 10, 5);
+                ProgramFixture.Ui(() => manager.stopRecording());
+                Assert.InRange(values(manager, "HEG004").Last(), 7 * 20000 * 0.9, 7 * 20000 * 1.1);
+                ProgramFixture.Ui(() => led.Value = 4);
+            });
+        }
+
+        [Fact]
         public void PresetExportedToDatComesBackThroughImportPresetFolderAndDatabase()
         {
             InputDataModuleView.ViewProperties preset = ProgramFixture.Ui(() =>
