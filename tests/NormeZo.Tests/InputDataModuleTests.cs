@@ -18,6 +18,7 @@ namespace NormeZo.Tests
     /// <summary>
     /// The program's input-data module (built at load, its window hidden: the Input data button
     /// needs a service subscription, which this program never has) and the connections it holds.
+    /// Tests that need its window open it as the button's handler does, behind that gate.
     /// </summary>
     [Collection("Program")]
     public class InputDataModuleTests
@@ -208,6 +209,7 @@ namespace NormeZo.Tests
                 ProgramFixture.Ui(() =>
                 {
                     connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkSecondaryYAxis.Checked = false;
+                    connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkShowValue.Checked = false;
                     foreach (string id in new[] { "MBP001", "MBP002" }) graphicStyle(connection("MBP").Manager, id).SelectedItem = Resource.S_GraphicStyleNone;
                     field<System.Windows.Forms.CheckBox>("_chkFreeWindow").Checked = false;
                     Module.Close();
@@ -226,9 +228,11 @@ namespace NormeZo.Tests
                 graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
                 graphicStyle(mbp, "MBP002").SelectedItem = Resource.S_GraphicStyleNumerical;
                 connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkSecondaryYAxis.Checked = true;
-                // channel X a line on the second axis, channel Y a number of its own
+                connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkShowValue.Checked = true;
+                // channel X a line on the second axis with its value beside it, channel Y a number of its own
                 var line = main.Series.Single();
                 Assert.Equal(System.Windows.Forms.DataVisualization.Charting.AxisType.Secondary, line.YAxisType);
+                Assert.Single(main.Annotations.OfType<System.Windows.Forms.DataVisualization.Charting.RectangleAnnotation>());
                 Assert.Single(numerical.ChartAreas);
                 Assert.Equal("Default", Module.Properties.Name);
 
