@@ -39,22 +39,31 @@ namespace NormeZo.Tests
                 Program.MainWnd.ActiveClient = Client;
                 Program.MainWnd.ReadModule.setClient(Client);
                 SessionID = Save(Square(50, "Session"), 0);
-
-                DBManager manager = DBManager.getScripts();
-                DataRow row = manager.Data.NewRow();
-                ScriptID = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
-                var ids = ScriptHalfSides.Select((h, i) => Save(Square(h, "Step " + (i + 1)), ScriptID));
-                row["SCRIPT_ID"] = ScriptID;
-                row["NBSESSIONS"] = 4;
-                row["NOTES"] = "";
-                row["SESSION_IDS"] = ids.SelectMany(BitConverter.GetBytes).ToArray();
-                row["CLIENT_ID"] = Client.ID;
-                row["NAME"] = "#MTS#001";
-                row["STARTTIME"] = DateTime.Now.ToBinary();
-                manager.Data.Rows.Add(row);
-                manager.UpdateDB();
+                ScriptID = SaveScript("#MTS#001", DateTime.Now, id => ScriptHalfSides.Select((h, i) => Save(Square(h, "Step " + (i + 1)), id)));
                 Program.MainWnd.refreshDB();
             });
+        }
+
+        /// <summary>
+        /// Saves a script of the client, as the reading module does, over the sessions that
+        /// <paramref name="sessions"/> saves with the script's new ID.
+        /// </summary>
+        public long SaveScript(string name, DateTime start, Func<long, System.Collections.Generic.IEnumerable<long>> sessions)
+        {
+            DBManager manager = DBManager.getScripts();
+            DataRow row = manager.Data.NewRow();
+            long id = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
+            long[] ids = sessions(id).ToArray();
+            row["SCRIPT_ID"] = id;
+            row["NBSESSIONS"] = ids.Length;
+            row["NOTES"] = "";
+            row["SESSION_IDS"] = ids.SelectMany(BitConverter.GetBytes).ToArray();
+            row["CLIENT_ID"] = Client.ID;
+            row["NAME"] = name;
+            row["STARTTIME"] = start.ToBinary();
+            manager.Data.Rows.Add(row);
+            manager.UpdateDB();
+            return id;
         }
 
         public ReadingSession Square(int h, string type)
@@ -306,21 +315,7 @@ namespace NormeZo.Tests
         public void TwoScriptsOfOneNameComparedThroughTheTreeShowEachScriptsValuesOnOnePage()
         {
             long[] scripts = ProgramFixture.Ui(() => new[] { 10, 30 }.Select(h =>
-            {
-                DBManager manager = DBManager.getScripts();
-                DataRow row = manager.Data.NewRow();
-                long id = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
-                row["SCRIPT_ID"] = id;
-                row["NBSESSIONS"] = 1;
-                row["NOTES"] = "";
-                row["SESSION_IDS"] = BitConverter.GetBytes(StatsData.Save(_data.Square(h, "Step 1"), id));
-                row["CLIENT_ID"] = _data.Client.ID;
-                row["NAME"] = "Standardmessung";
-                row["STARTTIME"] = DateTime.Now.AddMinutes(h).ToBinary();
-                manager.Data.Rows.Add(row);
-                manager.UpdateDB();
-                return id;
-            }).ToArray());
+                _data.SaveScript("Standardmessung", DateTime.Now.AddMinutes(h), id => new[] { StatsData.Save(_data.Square(h, "Step 1"), id) })).ToArray());
             ProgramFixture.Ui(() => Program.MainWnd.refreshDB());
             try
             {
@@ -574,18 +569,7 @@ namespace NormeZo.Tests
                 DBManager.saveGameSession(ref playedSession, gameSession);
                 game = gameSession.ID;
                 played = playedSession.ID;
-                DBManager manager = DBManager.getScripts();
-                DataRow row = manager.Data.NewRow();
-                script = manager.getGeneratorValue("GEN_BB_READING_SCRIPT_ID");
-                row["SCRIPT_ID"] = script;
-                row["NBSESSIONS"] = 1;
-                row["NOTES"] = "";
-                row["SESSION_IDS"] = BitConverter.GetBytes(StatsData.Save(_data.Square(10, "Step 1"), script));
-                row["CLIENT_ID"] = _data.Client.ID;
-                row["NAME"] = "Standardmessung";
-                row["STARTTIME"] = DateTime.Now.ToBinary();
-                manager.Data.Rows.Add(row);
-                manager.UpdateDB();
+                script = _data.SaveScript("Standardmessung", DateTime.Now, id => new[] { StatsData.Save(_data.Square(10, "Step 1"), id) });
                 Program.MainWnd.refreshDB();
             });
             TreeNode scripts = _data.Group(Tree, "##SCRIPTSNODE##"), sessions = _data.Group(Tree, "##SESSIONSNODE##"), games = _data.Group(Tree, "##GAMESNODE##");
