@@ -354,6 +354,8 @@ namespace NormeZo.Tests
             InputDataConnectionManager mbp = connection("MBP").Manager;
             string numeric = "Numeric " + Guid.NewGuid(), none = "None " + Guid.NewGuid();
             System.Windows.Forms.ComboBox choose = field<System.Windows.Forms.ComboBox>("_cmbChoosePreset");
+            // a reading ran while the module was hidden: it holds no storage
+            ProgramFixture.Ui(() => Module.prepareRecording(10));
             foreach (var (name, style) in new[] { (none, Resource.S_GraphicStyleNone), (numeric, Resource.S_GraphicStyleNumerical) })
             {
                 ProgramFixture.Ui(() => graphicStyle(mbp, "MBP001").SelectedItem = style);
