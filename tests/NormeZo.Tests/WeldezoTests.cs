@@ -118,8 +118,9 @@ namespace NormeZo.Tests
             }
             finally
             {
-                weldezo.disconnectServer();
+                // the host goes first: the instrument's timer, which reconnects a lost link, finds nobody to reconnect to
                 host.Stop();
+                weldezo.disconnectServer();
             }
             Assert.False(weldezo.IsConnected);
         }
