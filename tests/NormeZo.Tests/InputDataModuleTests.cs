@@ -25,7 +25,7 @@ namespace NormeZo.Tests
     {
         private static InputDataModuleView Module => Program.MainWnd.InputDataModule;
 
-        private static InputDataConnectionView connection(string prefix) =>
+        internal static InputDataConnectionView connection(string prefix) =>
             ((List<InputDataConnectionView>)typeof(InputDataModuleView)
                 .GetField("_inputDataConnectionList", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(Module)).Single(c => c.Manager.Prefix == prefix);
@@ -33,7 +33,7 @@ namespace NormeZo.Tests
         private static float[] values(InputDataConnectionManager manager, string id) =>
             Enumerable.Range(0, manager.getChannelByUniqueID(id).NbSamples).Select(i => manager.getChannelByUniqueID(id).getSampleValue(i)).ToArray();
 
-        private static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
+        internal static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
             connection(manager.Prefix).getVisualPropertiesOfChannel(id)._cmbGraphicStyle;
 
         private static void waitFor(Func<bool> condition, int seconds)
@@ -196,7 +196,7 @@ namespace NormeZo.Tests
         /// Opens the module as the Input data button does (its handler, behind the subscription gate), lets
         /// <paramref name="use"/> work it, then shows every channel as None again and closes it as the user does.
         /// </summary>
-        private static void withOpenedModule(Action use)
+        internal static void withOpenedModule(Action use)
         {
             ProgramFixture.Ui(() => typeof(MainWindow).GetMethod("_btnModDeviceInput_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Program.MainWnd, new object[] { null, EventArgs.Empty }));
             try
@@ -251,86 +251,6 @@ namespace NormeZo.Tests
             // closing only hides the module, which the main window keeps
             Assert.False(Module.Visible);
             Assert.False(Module.IsDisposed);
-        }
-
-        [Fact]
-        public void RecordedChannelsAreStoredWithTheSessionAndShownByTheViewer()
-        {
-            MbpDeviceManager board = Program.MainWnd.BalanceBoard;
-            InputDataConnectionManager mbp = connection("MBP").Manager;
-            const int clientId = 990417;
-            DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId); // left over by an aborted run
-            DBManager clients = DBManager.getClients();
-            System.Data.DataRow row = clients.Data.NewRow();
-            row["CLIENTID"] = clientId;
-            row["LASTNAME"] = "Input data test";
-            row["WEIGHT"] = 700;
-            row["HEIGHT"] = 1700;
-            clients.Data.Rows.Add(row);
-            clients.UpdateDB();
-            Client previous = Program.MainWnd.ActiveClient;
-            ReadingSession session = new ReadingSession { ClientID = clientId, Duration = TimeSpan.FromSeconds(1) };
-            try
-            {
-                withOpenedModule(() =>
-                {
-                    // the reading's Start waits until every used connection is ready: the board present, the HEG sensor connected
-                    ProgramFixture.BoardArrives();
-                    waitFor(() => ProgramFixture.Ui(Module.isReadyForMeasurement), 20);
-                    ProgramFixture.Ui(() =>
-                    {
-                    Program.MainWnd.ActiveClient = new Client(clientId);
-                    // the user shows channel X as a number: only displayed channels are recorded
-                    graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical;
-                    // as the reading module records beside its session
-                    session.InputDataStorage = Module.prepareRecording(session.Duration.TotalSeconds);
-                    session.InputDataViewProperties = Module.getCurrentViewProperties();
-                    Module.startRecording();
-                    foreach (ushort x in new ushort[] { 32000, 32100, 32200 })
-                        board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(x, 32767));
-                    Module.stopRecording();
-
-                    session.RealValues = new List<PointF> { new PointF(1, 1), new PointF(2, 2) };
-                    Assert.True(DBManager.saveSession(ref session, 0));
-                    });
-                });
-                // X in mm from the board centre, as recorded
-                float[] recorded = values(mbp, "MBP001").Take(3).ToArray();
-                Assert.Equal(new[] { 76.7f, 66.7f, 56.7f }, recorded.Select(v => (float)Math.Round(v, 1)));
-
-                ReadingSession stored = ReadingSession.FromDataRow(DBManager.getSessions(null, "SESSION_ID=" + session.ID).Data.Rows[0]);
-                InputDataStorageChannel channel = stored.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001");
-                Assert.True(stored.InputDataStorage.IsLocked);
-                Assert.Equal(recorded, Enumerable.Range(0, 3).Select(channel.getSampleValue));
-                Assert.Contains(stored.InputDataViewProperties.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList),
-                    c => c.UniqueChannelId == "MBP001" && c.GraphicStyle == ChannelInputViewController.ViewProperties.GraphicStyleType.Numerical);
-
-                // the statistics tree opens the stored session in a viewer of its own (behind the subscription gate)
-                string shown = ProgramFixture.Ui(() =>
-                {
-                    var viewer = new InputDataModuleView(Program.MainWnd);
-                    try
-                    {
-                        viewer.fillAndOpenWith(stored);
-                        var numerical = (System.Windows.Forms.DataVisualization.Charting.Chart)typeof(InputDataModuleView)
-                            .GetField("_chartNumerical", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
-                        return numerical.Annotations.OfType<System.Windows.Forms.DataVisualization.Charting.TextAnnotation>().Single(a => a.Name.StartsWith("NUM_Value")).Text;
-                    }
-                    finally
-                    {
-                        viewer.Dispose();
-                    }
-                });
-                Assert.Equal(recorded.Last().ToString("0.00"), shown);
-            }
-            finally
-            {
-                ProgramFixture.BoardLeaves();
-                // the client logs out (the modules save its options) before it is deleted
-                ProgramFixture.Ui(() => Program.MainWnd.ActiveClient = previous);
-                DBManager.deleteRowFromTable("BB_READING_SESSION", "SESSION_ID", session.ID);
-                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", clientId);
-            }
         }
 
         private static T field<T>(string name) =>

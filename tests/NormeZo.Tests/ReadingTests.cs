@@ -189,6 +189,54 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void ReadingWithTheInputModuleOpenStoresItsChannelsWithTheSessionForTheViewer()
+        {
+            boardArrives();
+            var mbp = InputDataModuleTests.connection("MBP").Manager;
+            InputDataModuleTests.withOpenedModule(() =>
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    // the user shows channel X as a number: only displayed channels are recorded
+                    InputDataModuleTests.graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical;
+                    control<TabControl>("_tabControlBasic").SelectedTab = control<TabPage>("_tpSingle");
+                    control<NumericUpDown>("_numericUpDownDuration").Value = 5;
+                    control<NumericUpDown>("_numericUpDownCountDown").Value = 1;
+                });
+                // Start waits until every used connection is ready: the board present, the HEG sensor connected
+                var watch = Stopwatch.StartNew();
+                while (!ProgramFixture.Ui(() => control<Button>("_btnStart").Enabled) && watch.Elapsed.TotalSeconds < 20) Thread.Sleep(50);
+                ProgramFixture.Ui(() => control<Button>("_btnStart").PerformClick());
+                feedUntil(() => noticed(Resource.S_ReadModule_SaveSessionSuccessful), 30);
+            });
+
+            ReadingSession session = ProgramFixture.Ui(() => _module.getCurrentSession());
+            ReadingSession back = ReadingSession.FromDataRow(row("select * from BB_READING_SESSION where SESSION_ID=@0", session.ID));
+            DeviceInput.InputDataStorageChannel channel = back.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001");
+            // recorded beside the reading: about one channel sample for each sample the reading kept
+            Assert.InRange(channel.NbSamples, session.RealValues.Count - 5, session.RealValues.Count + 5);
+            Assert.Contains(back.InputDataViewProperties.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList),
+                c => c.UniqueChannelId == "MBP001" && c.GraphicStyle == DeviceInput.ChannelInputViewController.ViewProperties.GraphicStyleType.Numerical);
+
+            // the statistics tree opens the stored session in a viewer of its own (behind the subscription gate)
+            string shown = ProgramFixture.Ui(() =>
+            {
+                var viewer = new InputDataModuleView(Program.MainWnd);
+                try
+                {
+                    viewer.fillAndOpenWith(back);
+                    var numerical = (System.Windows.Forms.DataVisualization.Charting.Chart)typeof(InputDataModuleView).GetField("_chartNumerical", Private).GetValue(viewer);
+                    return numerical.Annotations.OfType<System.Windows.Forms.DataVisualization.Charting.TextAnnotation>().Single(a => a.Name.StartsWith("NUM_Value")).Text;
+                }
+                finally
+                {
+                    viewer.Dispose();
+                }
+            });
+            Assert.Equal(channel.getSampleValue(channel.NbSamples - 1).ToString("0.00"), shown);
+        }
+
+        [Fact]
         public void FourStepScriptRunsItsSessionsInOrderAndItsStatisticsComeFromThePrsTable()
         {
             boardArrives();

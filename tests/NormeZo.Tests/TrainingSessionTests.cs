@@ -101,8 +101,18 @@ namespace NormeZo.Tests
         private bool flag(string name) => (bool)typeof(TrainingsModule).GetField(name, Hidden).GetValue(_module);
 
         [Fact]
-        public void AGamePlayedToItsEndIsSavedForTheActiveClient()
+        public void AGamePlayedToItsEndIsSavedForTheActiveClientWithTheInputChannelsRecordedBesideIt()
         {
+            InputDataModuleTests.withOpenedModule(() => playSectorsToItsEnd());
+        }
+
+        private void playSectorsToItsEnd()
+        {
+            var mbp = InputDataModuleTests.connection("MBP").Manager;
+            ProgramFixture.Ui(() => InputDataModuleTests.graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical);
+            // Start waits until every used input connection is ready (the HEG sensor connected)
+            var ready = Stopwatch.StartNew();
+            while (!ProgramFixture.Ui(Program.MainWnd.InputDataModule.isReadyForMeasurement) && ready.Elapsed.TotalSeconds < 20) Thread.Sleep(50);
             var clock = Stopwatch.StartNew();
             SectorsGame sectors = start<SectorsGame>(panel =>
             {
@@ -131,9 +141,12 @@ namespace NormeZo.Tests
             Assert.InRange(saved.PlayedTime.MilliSeconds, 1100, clock.ElapsedMilliseconds);
             Assert.Contains("<TargetTimeCollided>300</TargetTimeCollided>", saved.Options);
             var session = new DBManager();
-            session.fillData("select NBPOINTS, CLIENT_ID from BB_READING_SESSION where SESSION_ID = @0", saved.AssociatedSessionID);
+            session.fillData("select * from BB_READING_SESSION where SESSION_ID = @0", saved.AssociatedSessionID);
             Assert.Equal(_client.ID, (int)session.Data.Rows[0]["CLIENT_ID"]);
             Assert.True((int)session.Data.Rows[0]["NBPOINTS"] > 0);
+            // channel X of the board, recorded while the game ran, is stored with its session
+            ReadingSession played = ReadingSession.FromDataRow(session.Data.Rows[0]);
+            Assert.True(played.InputDataStorage.getChannelList().Single(c => c.UniqueID == "MBP001").NbSamples >= 30);
             ProgramFixture.Ui(_module.Hide);
         }
 
