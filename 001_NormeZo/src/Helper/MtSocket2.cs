@@ -14,6 +14,7 @@ namespace Helper
 		private TcpClient _clientTcp;
 		private NetworkStream _networkStream;
 		private volatile bool _isSocketOpen;
+		private readonly object _exitLock = new object();
         
         //Socket type
         public enum Type
@@ -58,6 +59,10 @@ namespace Helper
         public void Exit()
         {
             TraceLog("Exit 000 ----------------------------------------");
+            // The reading thread exits when the peer closes, often while the owner exits too;
+            // TcpListener.Stop leaves Server null for a moment, which the other caller met.
+            lock (_exitLock)
+            {
             // Close and its SocketClosed event happen only while a connection is open.
             if (_isSocketOpen)
             {
@@ -72,6 +77,7 @@ namespace Helper
             }
             // Cleared after the listener is closed, so the loop can wake, see false and leave.
             _doListenForClients = false;
+            }
         }
         
         //--------------------------------------------------------------------------------
