@@ -115,7 +115,7 @@ namespace NormeZo.Tests
             Assert.Equal(ratio.Take(10).Average(), damped[9], 2);
         }
         [Fact]
-        public void HegTabDisconnectsConnectsToTheChosenSensorAndLightsItsLedAsSet()
+        public void HegTabDisconnectsSearchesConnectsToTheChosenSensorAndLightsItsLedAsSet()
         {
             InputDataConnectionView view = connection("HEG");
             var manager = (HegConnectionManager)view.Manager;
@@ -126,12 +126,19 @@ namespace NormeZo.Tests
             {
                 ProgramFixture.Ui(() => click(control<System.Windows.Forms.Button>("_disconnectButton")));
                 Assert.False(manager.IsSensorConnected);
+                // a new search lists the sensor again with its battery, and connects to none by itself
+                var list = control<System.Windows.Forms.ListView>("_sensorsListView");
+                ProgramFixture.Ui(() => click(control<System.Windows.Forms.Button>("_scanButton")));
+                waitFor(() => ProgramFixture.Ui(() => list.Items.Count == 1), 10);
+                Assert.Equal(1, ProgramFixture.Ui(() => list.Items.Count));
+                Assert.EndsWith("%", ProgramFixture.Ui(() => list.Items[0].SubItems[1].Text));
+                Assert.False(manager.IsSensorConnected);
                 ProgramFixture.Ui(() =>
                 {
                     // the user shows the HEG tab and chooses the sensor in its list
                     var tabs = field<System.Windows.Forms.TabControl>("_tabControl1");
                     tabs.SelectedTab = tabs.TabPages.Cast<System.Windows.Forms.TabPage>().Single(t => t.Contains(view));
-                    control<System.Windows.Forms.ListView>("_sensorsListView").Items[0].Selected = true;
+                    list.Items[0].Selected = true;
                     click(control<System.Windows.Forms.Button>("_connectButton"));
                 });
                 waitFor(() => manager.isReadyForMeasurement(), 20);
