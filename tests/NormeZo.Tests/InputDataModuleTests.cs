@@ -36,7 +36,7 @@ namespace NormeZo.Tests
         internal static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
             connection(manager.Prefix).getVisualPropertiesOfChannel(id)._cmbGraphicStyle;
 
-        private static void waitFor(Func<bool> condition, int seconds)
+        internal static void waitFor(Func<bool> condition, int seconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);

@@ -204,8 +204,7 @@ namespace NormeZo.Tests
                     control<NumericUpDown>("_numericUpDownCountDown").Value = 1;
                 });
                 // Start waits until every used connection is ready: the board present, the HEG sensor connected
-                var watch = Stopwatch.StartNew();
-                while (!ProgramFixture.Ui(() => control<Button>("_btnStart").Enabled) && watch.Elapsed.TotalSeconds < 20) Thread.Sleep(50);
+                InputDataModuleTests.waitFor(() => ProgramFixture.Ui(() => control<Button>("_btnStart").Enabled), 20);
                 ProgramFixture.Ui(() => control<Button>("_btnStart").PerformClick());
                 feedUntil(() => noticed(Resource.S_ReadModule_SaveSessionSuccessful), 30);
             });

@@ -111,8 +111,7 @@ namespace NormeZo.Tests
             var mbp = InputDataModuleTests.connection("MBP").Manager;
             ProgramFixture.Ui(() => InputDataModuleTests.graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNumerical);
             // Start waits until every used input connection is ready (the HEG sensor connected)
-            var ready = Stopwatch.StartNew();
-            while (!ProgramFixture.Ui(Program.MainWnd.InputDataModule.isReadyForMeasurement) && ready.Elapsed.TotalSeconds < 20) Thread.Sleep(50);
+            InputDataModuleTests.waitFor(() => ProgramFixture.Ui(Program.MainWnd.InputDataModule.isReadyForMeasurement), 20);
             var clock = Stopwatch.StartNew();
             SectorsGame sectors = start<SectorsGame>(panel =>
             {
