@@ -218,6 +218,15 @@ namespace NormeZo.Tests
                 Wait(() => ProgramFixture.Ui(() => window.Controls.Find("_tableLayoutLeft", true)[0].Controls.Cast<Control>()
                     .Concat(window.Controls.Find("_tableLayoutRight", true)[0].Controls.Cast<Control>())
                     .All(box => ((StatScreen)box.Controls[0]).IsReady)), "screens loaded");
+                // the window's zoom menu sets the level of the left column's screens that zoom (the notes do not)
+                float[] zooms = ProgramFixture.Ui(() =>
+                {
+                    ((ToolStripMenuItem)typeof(StatsDisplay).GetField("_tsmiZoom", Private).GetValue(window)).DropDownItems["x200"].PerformClick();
+                    return window.Controls.Find("_tableLayoutLeft", true)[0].Controls.Cast<Control>().Select(box => (StatScreen)box.Controls[0])
+                        .Where(screen => !(screen is StatScreen_Notes)).Select(screen => screen.Zoom).ToArray();
+                });
+                Assert.Equal(5, zooms.Length);
+                Assert.All(zooms, zoom => Assert.Equal(200f, zoom));
                 ProgramFixture.Ui(() => window.printPdf(pdf));
                 // what the print preview shows, drawn for the (virtual) printer
                 int previewPages = ProgramFixture.Ui(() =>
