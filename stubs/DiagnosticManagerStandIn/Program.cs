@@ -2,7 +2,7 @@
 // file handshake (NormeZo.ExternConnectors.ConnectorToDiagnosticManager). It writes one request
 // mbp<time>.xml with the client's data into the handshake directory, then lists the answers the
 // program writes there (ifdm###.xml and the report PDFs) until a key is pressed.
-// Run: mono DiagnosticManagerStandIn.exe <dir> <first name> <last name> <birth date yyyy-MM-dd> <Male|Female> [person number]
+// Run: mono DiagnosticManagerStandIn.exe <dir> <first name> <last name> <birth date yyyy-MM-dd> <Male|Female> [person number [address1 address2 city zip code]]
 using System;
 using System.IO;
 using System.Text;
@@ -15,7 +15,7 @@ static class DiagnosticManagerStandIn
     {
         if (args.Length < 5)
         {
-            Console.WriteLine("usage: DiagnosticManagerStandIn <dir> <first name> <last name> <birth date yyyy-MM-dd> <Male|Female> [person number]");
+            Console.WriteLine("usage: DiagnosticManagerStandIn <dir> <first name> <last name> <birth date yyyy-MM-dd> <Male|Female> [person number [address1 address2 city zip code]]");
             return 1;
         }
         string dir = args[0];
@@ -31,8 +31,13 @@ static class DiagnosticManagerStandIn
             w.WriteElementString("LastName", args[2]);
             w.WriteElementString("BirthDate", args[3]);
             w.WriteElementString("Gender", args[4]);
-            if (args.Length > 5)
-                w.WriteElementString("PersonNumber", args[5]);
+            // Every element the program reads, in its order (it reads them one after the other), empty where not given.
+            string given(int i) => args.Length > i ? args[i] : "";
+            w.WriteElementString("Address1", given(6));
+            w.WriteElementString("Address2", given(7));
+            w.WriteElementString("City", given(8));
+            w.WriteElementString("ZipCode", given(9));
+            w.WriteElementString("PersonNumber", given(5));
             w.WriteEndElement();
             w.WriteEndElement();
             w.WriteEndDocument();

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Xml.Linq;
 using NormeZo.ExternConnectors;
 
 namespace TcpIpGameStandIn
@@ -10,6 +11,7 @@ namespace TcpIpGameStandIn
     /// and counts the board samples it reads. Nothing is drawn; each event is written to stdout
     /// as one line: "options XML", "start", "sample X Y", "stop", "exit".
     /// Its score is the number of samples received; the options sent back are the ones received.
+    /// With a point goal in the options (PointCheck, Points), the game stops itself when its score reaches it.
     /// </summary>
     internal static class Program
     {
@@ -19,12 +21,14 @@ namespace TcpIpGameStandIn
             ManualResetEvent exit = new ManualResetEvent(false);
             string options = "";
             int samples = 0;
+            int goal = 0; // no point goal
             object console = new object();
             Action<string> say = line => { lock (console) { Console.WriteLine(line); Console.Out.Flush(); } };
 
             client.OnNewData += (sender, args) =>
             {
-                Interlocked.Increment(ref samples);
+                if (Interlocked.Increment(ref samples) == goal)
+                    client.sendStopGame();
                 say(string.Format(System.Globalization.CultureInfo.InvariantCulture, "sample {0} {1}", args.Data.X, args.Data.Y));
             };
             client.OnCommand = (sender, args) =>
@@ -33,6 +37,8 @@ namespace TcpIpGameStandIn
                 {
                     case CommandEventArgs.Type.OptionsToClient:
                         options = args.Content;
+                        XElement given = XElement.Parse(options);
+                        goal = (bool?)given.Element("PointCheck") == true ? (int)given.Element("Points") : 0;
                         say("options " + options.Replace("\r", "").Replace("\n", ""));
                         break;
                     case CommandEventArgs.Type.Start:

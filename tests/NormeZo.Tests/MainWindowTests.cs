@@ -131,7 +131,7 @@ namespace NormeZo.Tests
                 string text = string.Join("\n", Shell.All(info).Select(c => c.Text));
                 info.Close();
                 Assert.Contains(Program.Version, text);
-                Assert.Contains(Resource.S_LicenseManager_S0001, text);
+                Assert.Contains("Light version", text);
             });
         }
 
@@ -236,8 +236,10 @@ namespace NormeZo.Tests
             string folder = Path.Combine(Path.GetTempPath(), "normezo-dm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             // The request as the diagnostic manager (stubs/DiagnosticManagerStandIn) writes it.
-            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<SaData>\n\t<ClientInfo>\n\t\t<FirstName>Dia</FirstName>\n\t\t<LastName>Handshake</LastName>\n"
-                + "\t\t<BirthDate>1971-02-03</BirthDate>\n\t\t<Gender>Female</Gender>\n\t\t<PersonNumber>DM-7</PersonNumber>\n\t</ClientInfo>\n</SaData>";
+            string written = Path.Combine(folder, "standin");
+            Process.Start(new ProcessStartInfo("mono", $"\"{TcpIpGameTests.standInPath("DiagnosticManagerStandIn")}\" \"{written}\" Dia Handshake 1971-02-03 Female DM-7")
+                { UseShellExecute = false, RedirectStandardInput = true }).WaitForExit();
+            string request = File.ReadAllText(Directory.GetFiles(written, "mbp*.xml").Single());
             var handler = (ConnectorToDiagnosticManager.ChangeClientEventHandler)Delegate.CreateDelegate(typeof(ConnectorToDiagnosticManager.ChangeClientEventHandler),
                 W, typeof(MainWindow).GetMethod("changeClientByDiagnosticManager", BindingFlags.Instance | BindingFlags.NonPublic));
             int changed = Shell.NoticeCount(Resource.S_ChangeClient_Success);
@@ -255,8 +257,9 @@ namespace NormeZo.Tests
                 Assert.Empty(Directory.GetFiles(folder, "mbp*.xml"));
                 Assert.Equal(changed + 1, Shell.NoticeCount(Resource.S_ChangeClient_Success));
                 DBManager clients = new DBManager();
-                clients.fillData("SELECT CLIENTID, BIRTHDAY FROM CLIENTS WHERE FIRSTNAME = @0 AND LASTNAME = @1", "Dia", "Handshake");
+                clients.fillData("SELECT CLIENTID, BIRTHDAY, CUSTOMPATIENTID FROM CLIENTS WHERE FIRSTNAME = @0 AND LASTNAME = @1", "Dia", "Handshake");
                 Assert.Equal(new DateTime(1971, 2, 3), (DateTime)clients.Data.Rows.Cast<System.Data.DataRow>().Single()["BIRTHDAY"]);
+                Assert.Equal("DM-7", clients.Data.Rows[0]["CUSTOMPATIENTID"]);
                 // The requested client is logged in.
                 int id = (int)clients.Data.Rows[0]["CLIENTID"];
                 Assert.Equal(id, ProgramFixture.Ui(() => W.ActiveClient == null ? -1 : W.ActiveClient.ID));

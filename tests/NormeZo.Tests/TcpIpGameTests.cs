@@ -23,14 +23,14 @@ namespace NormeZo.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
-        private static string standInPath()
+        internal static string standInPath(string name)
         {
             for (DirectoryInfo dir = new FileInfo(typeof(TcpIpGameTests).Assembly.Location).Directory; dir != null; dir = dir.Parent)
             {
-                string path = Path.Combine(dir.FullName, "stubs", "TcpIpGameStandIn", "bin", "Debug", "net48", "TcpIpGameStandIn.exe");
+                string path = Path.Combine(dir.FullName, "stubs", name, "bin", "Debug", "net48", name + ".exe");
                 if (File.Exists(path)) return path;
             }
-            throw new FileNotFoundException("TcpIpGameStandIn.exe");
+            throw new FileNotFoundException(name + ".exe");
         }
 
         private static string waitFor(BlockingCollection<string> lines, string prefix)
@@ -49,24 +49,28 @@ namespace NormeZo.Tests
             Assert.Equal("TcpIpTest", game.ShortName);
 
             var lines = new BlockingCollection<string>();
-            var peer = Process.Start(new ProcessStartInfo("mono", "\"" + standInPath() + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            var peer = Process.Start(new ProcessStartInfo("mono", "\"" + standInPath("TcpIpGameStandIn") + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
             peer.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             peer.BeginOutputReadLine();
             try
             {
-                ProgramFixture.Ui(() => { game.load(null, true); game.start(); });
+                ProgramFixture.Ui(() =>
+                {
+                    game.load(null, true);
+                    var options = (GameMetaAdvancedOptions)game.AdvancedOptions;
+                    options.TimeCheckBox.Checked = false;
+                    options.PointCheckBox.Checked = true;
+                    options.PointEdit.Value = 5;
+                    game.start();
+                });
                 Assert.StartsWith("options <TcpIpTest>", waitFor(lines, "options"));
                 waitFor(lines, "start");
 
+                // The outside game applies the point goal it was sent and stops itself at 5 points.
                 MbpDeviceManager board = Program.MainWnd.BalanceBoard;
                 for (int i = 0; i < 5; i++)
                     board._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(30000, 31000));
-                for (int i = 0; i < 5; i++)
-                    waitFor(lines, "sample");
-
-                ProgramFixture.Ui(game.stop);
-                waitFor(lines, "stop");
-                Assert.Equal(5, game.EndingScore);
+                Assert.True(Shell.WaitFor(() => game.EndingScore == 5), "the game did not end with the score of its point goal");
             }
             finally
             {

@@ -1974,7 +1974,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Full version.
+        ///   Looks up a localized string similar to Light version.
         /// </summary>
         internal static string S_LicenseManager_S0001 {
             get {
@@ -1983,7 +1983,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The licence is not valid..
+        ///   Looks up a localized string similar to Full version.
         /// </summary>
         internal static string S_LicenseManager_S0003 {
             get {
@@ -4287,7 +4287,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Time.
+        ///   Looks up a localized string similar to X (left-right).
         /// </summary>
         internal static string S_TimeChart_X_Legend {
             get {
@@ -4305,7 +4305,7 @@ namespace NormeZo {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Value.
+        ///   Looks up a localized string similar to Y (front-back).
         /// </summary>
         internal static string S_TimeChart_Y_Legend {
             get {
