@@ -59,6 +59,10 @@ namespace NormeZo.Tests
         {
             var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("_dialogCloser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_fixture);
             closer.Change(Timeout.Infinite, Timeout.Infinite);
+            // A tick of the closer that the busy thread pool still holds runs before the action's boxes open.
+            var drained = new ManualResetEventSlim();
+            System.Threading.Tasks.Task.Factory.StartNew(drained.Set, System.Threading.Tasks.TaskCreationOptions.PreferFairness);
+            drained.Wait();
             var answerer = new System.Threading.Timer(_ =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
@@ -152,6 +156,31 @@ namespace NormeZo.Tests
             Assert.Null(Program.MainWnd.ActiveClient);
             foreach (string table in new[] { "CLIENTS where CLIENTID", "BB_READING_SESSION where CLIENT_ID", "BB_READING_SCRIPT where CLIENT_ID", "BB_THERAPY_GAME where CLIENT_ID" })
                 Assert.True(Query("select * from " + table + "=@0", id).Rows.Count == 0, table);
+        }
+
+        [Fact]
+        public void UpdateOfARestoredClientChangesThatClientOnly()
+        {
+            string last = "Restored" + Environment.TickCount;
+            AddClient(last, "Ada", 2, "160", "60");
+            AddClient(last, "Bea", 2, "170", "70");
+            int[] ids = Query("select CLIENTID from CLIENTS where LASTNAME=@0 order by CLIENTID", last).Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray();
+            ClientModule module = Program.MainWnd.ClientModule;
+            ConfirmedUi(() =>
+            {
+                module.selectClient(ids[0]); // as MainWindow_Load restores the last session's client
+                Click(Find<Button>(module, "_buttonUpdate"));
+                Form edit = Program.MainWnd.MdiChildren.OfType<ChangedPatient>().Last();
+                Find<TextBox>(edit, "_textBoxWeight").Text = "65";
+                Click(Find<Button>(edit, "_buttonAdd"));
+            });
+            DataTable rows = Query("select FIRSTNAME, WEIGHT from CLIENTS where LASTNAME=@0 order by CLIENTID", last);
+            Assert.Equal(new object[] { "Ada", 650, "Bea", 700 }, rows.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
+            ConfirmedUi(() =>
+            {
+                Click(Find<Button>(module, "_buttonLogout"));
+                foreach (int id in ids) { module.selectClient(id); Click(Find<Button>(module, "_buttonDelete")); }
+            });
         }
 
         [Fact]

@@ -987,6 +987,7 @@ namespace NormeZo {
         }
 
         public void selectClient(int clientID) {
+            _bsData.Position = _bsData.Find("CLIENTID", clientID);
             _dgvProbands.ClearSelection();
             for(int i = 0; i < _dgvProbands.Rows.Count; i++) {
                 if(_dgvProbands.Rows[i].Cells["CLIENTID"].Value != null &&
