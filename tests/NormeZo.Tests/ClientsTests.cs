@@ -52,10 +52,10 @@ namespace NormeZo.Tests
         }
 
         /// <summary>
-        /// Runs a user action whose confirmation box is answered with OK, as a user would; the
-        /// fixture's own closer (which cancels) is held meanwhile.
+        /// Runs a user action whose confirmation box is answered with OK (or by answer), as a user
+        /// would; the fixture's own closer (which cancels) is held meanwhile.
         /// </summary>
-        private void ConfirmedUi(Action action)
+        private void ConfirmedUi(Action action, Action<Form> answer = null)
         {
             var closer = (System.Threading.Timer)typeof(ProgramFixture).GetField("_dialogCloser", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_fixture);
             closer.Change(Timeout.Infinite, Timeout.Infinite);
@@ -66,7 +66,7 @@ namespace NormeZo.Tests
             var answerer = new System.Threading.Timer(_ =>
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    f.BeginInvoke((Action)(() => { if (!f.IsDisposed) { f.DialogResult = DialogResult.OK; } }));
+                    f.BeginInvoke((Action)(() => { if (!f.IsDisposed) { if (answer != null) answer(f); else f.DialogResult = DialogResult.OK; } }));
             }, null, 50, 50);
             try { ProgramFixture.Ui(action); }
             finally { answerer.Dispose(); closer.Change(100, 100); }
@@ -355,6 +355,51 @@ namespace NormeZo.Tests
             {
                 clientsDb.close();
                 key.DeleteValue("AllClientsDatabasePath");
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void FirstContactWithTheSharedClientDatabaseImportsItsClientsWhenImportIsTicked()
+        {
+            string file = "/tmp/normezo-allclients-" + Guid.NewGuid().ToString("N") + ".fdb";
+            CreateDatabase(file, RepoFile("005_NormeZo/clientsdb.sql"));
+            string last = "FirstContact" + Environment.TickCount;
+            using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
+            {
+                con.Open();
+                var cmd = new FbCommand("insert into CLIENTS (LASTNAME, FIRSTNAME, BIRTHDAY, GENDER, WEIGHT, HEIGHT, ZIPCODE, MODIFY_DATE, MODIFY_PROG) values (@l, 'Frida', '1975-06-07', 2, 600, 1600, 0, '2020-01-01', 'BIA')", con);
+                cmd.Parameters.AddWithValue("@l", DbPisConverter.toUtf8(last));
+                cmd.ExecuteNonQuery();
+                new FbCommand("insert into META (ENTITY, VAL) values ('USED_BY', 'BIA')", con).ExecuteNonQuery();
+            }
+            RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Normefen\");
+            key.SetValue("AllClientsDatabasePath", file);
+            var settings = Properties.Settings.Default;
+            bool import = settings.ClientsDb_AutomaticImport, contact = settings.ClientsDb_ShouldContact;
+            try
+            {
+                // A start as the main window makes it; the user ticks the export of existing clients and the import.
+                Program.clientsDb_Initialize();
+                settings.ClientsDb_ShouldContact = true;
+                ConfirmedUi(() => { Program.clientsDb_FirstContact(); Program.clientsDb_Synchronize(true); }, f =>
+                {
+                    Find<CheckBox>(f, "_checkBoxExportOld").Checked = Find<CheckBox>(f, "_checkBoxImport").Checked = true;
+                    Click(Find<Button>(f, "_buttonOK"));
+                });
+                int id = (int)((DataRow)Assert.Single(Query("select CLIENTID from CLIENTS where LASTNAME=@0", last).Rows))["CLIENTID"];
+                ConfirmedUi(() =>
+                {
+                    Program.MainWnd.ClientModule.selectClient(id);
+                    Click(Find<Button>(Program.MainWnd.ClientModule, "_buttonDelete"));
+                });
+            }
+            finally
+            {
+                ((ClientsDb)typeof(Program).GetField("_clientsDb", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).close();
+                key.DeleteValue("AllClientsDatabasePath");
+                Program.clientsDb_Initialize(); // not connected, as the fixture started
+                settings.ClientsDb_AutomaticImport = import; settings.ClientsDb_ShouldContact = contact; settings.Save();
                 File.Delete(file);
             }
         }

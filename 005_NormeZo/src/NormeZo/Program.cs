@@ -124,8 +124,8 @@ namespace NormeZo
             using (UserChoiceClientDbWindow window = new UserChoiceClientDbWindow(true))
             {
                 window.ShowDialog();
-                if (window.doExportOldClients())
-                    _clientsDb.synchronizeWithAllClientsDatabase(ClientsDb.SynchronizationMode.UseAllClients, false);
+                if (window.doExportOldClients() || Settings.Default.ClientsDb_AutomaticImport)
+                    _clientsDb.synchronizeWithAllClientsDatabase(ClientsDb.SynchronizationMode.UseAllClients, Settings.Default.ClientsDb_AutomaticImport);
             }
             Settings.Default.ClientsDb_ShouldContact = false;
             Settings.Default.Save();
