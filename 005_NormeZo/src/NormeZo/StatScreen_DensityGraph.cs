@@ -365,6 +365,7 @@ namespace NormeZo
         {
             Point offset = new Point((int)pt.X - (CircleDiam / 2), (int)pt.Y - (CircleDiam / 2));
             int y = offset.Y - 1;
+            using (Graphics g = Graphics.FromImage(_bmp))
             foreach (Point pg in _circleBounds)
             {
                 y++;
@@ -385,7 +386,8 @@ namespace NormeZo
                     {
                         farbe = _colorGradient[(int)Math.Min(oldFarbindex + ColorStep, _colorGradient.Length - 1)];
                     }
-                    _bmp.SetPixel(x, y, farbe);
+                    using (var brush = new SolidBrush(farbe))
+                        g.FillRectangle(brush, x, y, 1, 1);
                 }
             }
         }
