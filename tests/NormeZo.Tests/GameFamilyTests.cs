@@ -60,18 +60,21 @@ namespace NormeZo.Tests
             }
         }
 
-        [Theory]
-        [InlineData(typeof(SkiGame))]
-        public void RacingCountsItsTimeOffAndOnTheTrackAsTheCarIsSteered(Type type)
+        private Form[] _others;
+
+        /// <summary>
+        /// The game started with the module's Start button, without goals or collisions. The other windows
+        /// open in the main window (the reading window since the start, and those other tests left open) are
+        /// hidden for the game: Mono's MDI can leave them above the training window, whose panel they would
+        /// then cover (the game reads its own drawing from the screen).
+        /// </summary>
+        private MBP_Addon1Game startRacing(Type type)
         {
-            // The other windows open in the main window (the reading window since the start, and those
-            // other tests left open) are hidden for the game: Mono's MDI can leave them above the training
-            // window, whose panel they would then cover (the game reads its own drawing from the screen).
-            Form[] others = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.Where(f => f != _module && f.Visible).ToArray());
-            var racing = (MBP_Addon1Game)ProgramFixture.Ui(() =>
+            _others = ProgramFixture.Ui(() => Program.MainWnd.MdiChildren.Where(f => f != _module && f.Visible).ToArray());
+            return (MBP_Addon1Game)ProgramFixture.Ui(() =>
             {
                 BBGame game = _module.createAndGetGameList().First(g => g.GetType() == type);
-                foreach (Form other in others) other.Hide();
+                foreach (Form other in _others) other.Hide();
                 // Opened with the main window's Training button.
                 ((ToolStripItem)typeof(MainWindow).GetField("_btnModTraining", Hidden).GetValue(Program.MainWnd)).PerformClick();
                 control<ComboBox>("_comboBoxGame").SelectedItem = game;
@@ -83,6 +86,23 @@ namespace NormeZo.Tests
                 Assert.True(control<Button>("_buttonStop").Enabled);
                 return game;
             });
+        }
+
+        /// <summary>The game stopped with the module's Stop button, and the windows shown again.</summary>
+        private void stopRacing()
+        {
+            ProgramFixture.Ui(() => control<Button>("_buttonStop").PerformClick());
+            var clock = Stopwatch.StartNew();
+            while ((ProgramFixture.Ui(() => flag("_isGameRunning") || flag("_isStopping"))) && clock.Elapsed < TimeSpan.FromSeconds(60))
+                System.Threading.Thread.Sleep(100);
+            ProgramFixture.Ui(() => { _module.Hide(); foreach (Form other in _others) other.Show(); });
+        }
+
+        [Theory]
+        [InlineData(typeof(SkiGame))]
+        public void RacingCountsItsTimeOffAndOnTheTrackAsTheCarIsSteered(Type type)
+        {
+            var racing = startRacing(type);
             try
             {
                 float lane(string name)
@@ -111,11 +131,24 @@ namespace NormeZo.Tests
             }
             finally
             {
-                ProgramFixture.Ui(() => control<Button>("_buttonStop").PerformClick());
-                var clock = Stopwatch.StartNew();
-                while ((ProgramFixture.Ui(() => flag("_isGameRunning") || flag("_isStopping"))) && clock.Elapsed < TimeSpan.FromSeconds(60))
-                    System.Threading.Thread.Sleep(100);
-                ProgramFixture.Ui(() => { _module.Hide(); foreach (Form other in others) other.Show(); });
+                stopRacing();
+            }
+        }
+
+        [Fact]
+        public void SkiLeanedFarBeyondTheScreenCountsOffTheTrackAndGoesOn()
+        {
+            var ski = startRacing(typeof(SkiGame));
+            try
+            {
+                // About 3000 raw units left of centre: the skier's point lies left of the screen.
+                PointF far = ProgramFixture.Ui(() => _board.normalizePoint(new PointF(MbpDeviceManager.MbpDeviceMiddleValue - 3000, MbpDeviceManager.MbpDeviceMiddleValue), ski.Sensitivity, _board.HardwareBounds, _board.SysCal));
+                play(ski, TimeSpan.FromSeconds(3), () => far);
+                Assert.True(ProgramFixture.Ui(() => ski.TimeOffField.MilliSeconds) > 1000);
+            }
+            finally
+            {
+                stopRacing();
             }
         }
     }

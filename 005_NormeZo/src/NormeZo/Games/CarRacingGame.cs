@@ -698,7 +698,7 @@ namespace NormeZo.Games
 
                 var point1 = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(_car.Position.X * size.Width + _car.Sprite.Size.Width / 2f), (int)(_car.Position.Y * size.Height + _car.Sprite.Size.Height / 2f)));
 
-                checkGraph.CopyFromScreen(point1.X, point1.Y, 0, 0, checkImage.Size, CopyPixelOperation.SourceCopy);
+                try { checkGraph.CopyFromScreen(point1.X, point1.Y, 0, 0, checkImage.Size, CopyPixelOperation.SourceCopy); } catch (InvalidOperationException) { } // Mono throws off the screen ("XGetImage returned NULL"): the pixel stays empty, off the road as on Windows
             }
             Color colorMiddle = checkImage.GetPixel(0, 0);
 

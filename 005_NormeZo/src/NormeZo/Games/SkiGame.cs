@@ -1279,7 +1279,7 @@ namespace NormeZo.Games
             using (Graphics gr = Graphics.FromImage(carPositionCapture))
             {
                 Point screenPosition = Program.MainWnd.TrainingsModule.Controls.Find("_panelDraw", true)[0].PointToScreen(new Point((int)(this._car.Position.X * size.Width + this._car.Sprite.Size.Width / 2f), (int)(this._car.Position.Y * size.Height + this._car.Sprite.Size.Height / 2f)));
-                gr.CopyFromScreen(screenPosition.X, screenPosition.Y, 0, 0, carPositionCapture.Size, CopyPixelOperation.SourceCopy);
+                try { gr.CopyFromScreen(screenPosition.X, screenPosition.Y, 0, 0, carPositionCapture.Size, CopyPixelOperation.SourceCopy); } catch (InvalidOperationException) { } // Mono throws off the screen ("XGetImage returned NULL"): the pixel stays empty, off the track as on Windows
             }
             Color carPosition = carPositionCapture.GetPixel(0, 0);
 
