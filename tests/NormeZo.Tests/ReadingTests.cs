@@ -322,6 +322,32 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void LogOutInTheClientModuleLeavesTheClientBoxEmpty()
+        {
+            // another client listed before this one (the box lists them by last name), so this one is not its first row
+            var clients = DBManager.getClients();
+            DataRow other = clients.Data.Rows.Add(clients.Data.Select("CLIENTID=" + _clientId)[0].ItemArray);
+            other["CLIENTID"] = _clientId + 1;
+            other["LASTNAME"] = "A" + _clientId;
+            clients.UpdateDB();
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    _module.getClients();
+                    Program.MainWnd.ClientModule.Show();
+                    ((Button)Program.MainWnd.ClientModule.Controls.Find("_buttonLogout", true)[0]).PerformClick();
+                });
+                Assert.Null(Program.MainWnd.ActiveClient);
+                Assert.Equal("", ProgramFixture.Ui(() => control<ComboBox>("_cbClients").Text));
+            }
+            finally
+            {
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", _clientId + 1);
+            }
+        }
+
+        [Fact]
         public void DensityGraphShowsTheReadingsSpots()
         {
             boardArrives();

@@ -1621,6 +1621,7 @@ namespace NormeZo
             else
             {
                 _cbClients.SelectedIndex = indexValue;
+                _cbClients.SelectedIndex = indexValue; // Mono: a first -1 moves the box's binding to row 0, which selects that row again; the second stays
             }
         }
 
