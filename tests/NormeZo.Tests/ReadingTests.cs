@@ -322,6 +322,65 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void LogOutInTheClientModuleLeavesTheClientBoxEmpty()
+        {
+            // another client listed before this one (the box lists them by last name), so this one is not its first row
+            var clients = DBManager.getClients();
+            DataRow other = clients.Data.Rows.Add(clients.Data.Select("CLIENTID=" + _clientId)[0].ItemArray);
+            other["CLIENTID"] = _clientId + 1;
+            other["LASTNAME"] = "A" + _clientId;
+            clients.UpdateDB();
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    _module.getClients();
+                    Program.MainWnd.ClientModule.Show();
+                    ((Button)Program.MainWnd.ClientModule.Controls.Find("_buttonLogout", true)[0]).PerformClick();
+                });
+                Assert.Null(Program.MainWnd.ActiveClient);
+                Assert.Equal("", ProgramFixture.Ui(() => control<ComboBox>("_cbClients").Text));
+            }
+            finally
+            {
+                DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", _clientId + 1);
+            }
+        }
+
+        [Fact]
+        public void DensityGraphShowsTheReadingsSpots()
+        {
+            boardArrives();
+            var mode = control<ComboBox>("_comboBoxGraphMode");
+            int saved = Settings.Default.RMDisplay;
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    mode.SelectedItem = ReadModule.GraphDisplayMode.Density;
+                    control<TabControl>("_tabControlBasic").SelectedTab = control<TabPage>("_tpSingle");
+                    control<NumericUpDown>("_numericUpDownDuration").Value = 5;
+                    control<NumericUpDown>("_numericUpDownCountDown").Value = 1;
+                    control<Button>("_btnStart").PerformClick();
+                });
+                feedUntil(() => noticed(Resource.S_ReadModule_SaveSessionSuccessful), 30);
+                var panel = control<Panel>("_panelDraw");
+                int blue = ProgramFixture.Ui(() =>
+                {
+                    var shown = new Bitmap(panel.Width, panel.Height);
+                    panel.DrawToBitmap(shown, new Rectangle(Point.Empty, shown.Size));
+                    // a spot's first hits take the gradient's first colour, blue
+                    return Enumerable.Range(0, shown.Width * shown.Height).Select(i => shown.GetPixel(i % shown.Width, i / shown.Width)).Count(c => c.B > 200 && c.R < 100 && c.G < 100);
+                });
+                Assert.True(blue > 1000, "the panel shows " + blue + " pixels of spots");
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => mode.SelectedItem = (ReadModule.GraphDisplayMode)saved);
+            }
+        }
+
+        [Fact]
         public void GraphModeTime01IsRefusedWithoutSubscriptionAndLineAndDensityAreKept()
         {
             var mode = control<ComboBox>("_comboBoxGraphMode");
