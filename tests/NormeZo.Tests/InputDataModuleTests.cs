@@ -217,7 +217,7 @@ namespace NormeZo.Tests
                 {
                     connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkSecondaryYAxis.Checked = false;
                     connection("MBP").getVisualPropertiesOfChannel("MBP001")._chkShowValue.Checked = false;
-                    foreach (string id in new[] { "MBP001", "MBP002" }) graphicStyle(connection("MBP").Manager, id).SelectedItem = Resource.S_GraphicStyleNone;
+                    foreach (string id in new[] { "MBP001", "MBP002", "MBP004" }) graphicStyle(connection("MBP").Manager, id).SelectedItem = Resource.S_GraphicStyleNone;
                     field<System.Windows.Forms.CheckBox>("_chkFreeWindow").Checked = false;
                     Module.Close();
                 });
@@ -258,6 +258,28 @@ namespace NormeZo.Tests
             // closing only hides the module, which the main window keeps
             Assert.False(Module.Visible);
             Assert.False(Module.IsDisposed);
+        }
+
+        [Fact]
+        public void ChannelsMovedToNewLineGraphsAreStillRecorded()
+        {
+            InputDataConnectionManager mbp = connection("MBP").Manager;
+            InputDataStorage storage = null;
+            withOpenedModule(() => ProgramFixture.Ui(() =>
+            {
+                // MBP 1 shows X and Y, MBP 2 the sway; then X and the sway each get a new line graph (MBP 2 goes)
+                graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
+                graphicStyle(mbp, "MBP002").SelectedItem = "MBP 1";
+                graphicStyle(mbp, "MBP004").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
+                graphicStyle(mbp, "MBP001").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
+                graphicStyle(mbp, "MBP004").SelectedItem = Resource.S_GraphicStyleNewLineGraph;
+                storage = Module.prepareRecording(10);
+                Module.startRecording();
+                Program.MainWnd.BalanceBoard._mbpComDevice_DataRecieved(this, new DataRecievedEventArgs(32867, 32767));
+                Module.stopRecording();
+            }));
+            Assert.Equal(new[] { "MBP001", "MBP002", "MBP004" }, storage.getChannelList().Select(c => c.UniqueID).OrderBy(id => id));
+            Assert.NotEqual(0, storage.getChannelList().Single(c => c.UniqueID == "MBP004").NbSamples);
         }
 
         private static T field<T>(string name) =>

@@ -32,10 +32,10 @@ namespace NormeZo.DeviceInput
         public ViewProperties Properties { get; set; } = new ViewProperties();
 
         /// <summary>
-        /// Set while setLineGraph changes the combo selection itself, so graphicStyleChanged
-        /// ignores that change and raises no event.
+        /// Set while setLineGraph (or InputDataConnectionView.removeLinegraph) changes the combo
+        /// selection itself, so graphicStyleChanged ignores that change and raises no event.
         /// </summary>
-        private bool _isInternal;
+        internal bool _isInternal;
 
         public ChannelInputViewController(InputDataConnectionView view)
         {

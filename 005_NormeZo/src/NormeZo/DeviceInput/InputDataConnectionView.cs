@@ -708,7 +708,9 @@ namespace NormeZo.DeviceInput
             {
                 // The area is taken out of every row's combo first. Then its number is freed and
                 // all channel links to it are dropped, so a later new graph can reuse that number.
+                cntrl._isInternal = true;
                 cntrl._cmbGraphicStyle.Items.Remove(areaName);
+                cntrl._isInternal = false;
             }
             int ixArea = this.getIndexFromLineGraphAreaTag(areaName);
             this._lineGraphManager.removeElement(ixArea, areaName);
