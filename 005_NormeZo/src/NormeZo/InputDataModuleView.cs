@@ -572,6 +572,7 @@ namespace NormeZo
             }
 
             _cmbChoosePreset.SelectedItem = Properties.Name;
+            dvpp.Dispose();
         }
         private void _cmbChoosePreset_SelectedIndexChanged(object sender, EventArgs e)
         {

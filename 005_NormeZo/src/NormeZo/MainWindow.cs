@@ -1041,6 +1041,7 @@ namespace NormeZo
         {
             LicenseDialog licDialog = new LicenseDialog();
             licDialog.ShowDialog();
+            licDialog.Dispose();
             if (Program.License.IsServiceSubscriptionLicenseValid)
                 _btnDeviceInput.Enabled = true;
         }

@@ -200,6 +200,7 @@ namespace NormeZo
             NotifyForm notify = new NotifyForm(message, title, doPlaceCursor);
             notify.setOneButtonLayout();
             notify.ShowDialog();
+            notify.Dispose();
         }
 
         public static void Show(string message, string title)
