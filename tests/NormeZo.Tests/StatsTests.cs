@@ -266,6 +266,41 @@ namespace NormeZo.Tests
             Assert.Equal(saved, Properties.Settings.Default.SM_SDScreens);
         }
 
+        /// <summary>Pixels darker than mid grey in a part of the page given in fractions of its size (every second one).</summary>
+        private static int DarkPixels(Bitmap page, RectangleF part)
+        {
+            int count = 0;
+            for (int x = (int)(part.Left * page.Width); x < part.Right * page.Width; x += 2)
+                for (int y = (int)(part.Top * page.Height); y < part.Bottom * page.Height; y += 2)
+                    if (page.GetPixel(x, y).GetBrightness() < 0.5f) count++;
+            return count;
+        }
+
+        [Fact]
+        public void TheScriptReportsFirstPageShowsItsHeaderAndEachSessionsGraph()
+        {
+            Bitmap page = ProgramFixture.Ui(() =>
+            {
+                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
+                window.Show();
+                // drawn for the (virtual) printer, as the print preview shows it
+                var preview = new System.Drawing.Printing.PreviewPrintController();
+                window.PrintEngine.PrintController = preview;
+                window.PrintEngine.Print();
+                window.Close();
+                Image first = preview.GetPreviewPageInfo()[0].Image;
+                var bitmap = new Bitmap(first.Width, first.Height);
+                using (Graphics g = Graphics.FromImage(bitmap)) { g.Clear(Color.White); g.DrawImage(first, 0, 0, bitmap.Width, bitmap.Height); }
+                return bitmap;
+            });
+
+            // the header line, then the four graphs two by two (a 1 inch margin on A4)
+            Assert.True(DarkPixels(page, new RectangleF(0.12f, 0.08f, 0.76f, 0.03f)) > 20);
+            foreach (float top in new[] { 0.21f, 0.52f })
+                foreach (float left in new[] { 0.13f, 0.51f })
+                    Assert.True(DarkPixels(page, new RectangleF(left, top, 0.36f, 0.25f)) > 100, $"graph at {left}, {top}");
+        }
+
         [Fact]
         public void TheFourStepComparisonOfTwoScriptsHoldsEachSessionsValues()
         {

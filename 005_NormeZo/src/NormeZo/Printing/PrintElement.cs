@@ -101,7 +101,12 @@ namespace NormeZo.Printing
             {
                 float h = primitive.CalculateHeight(engine, graphics);
                 if (h <= 0) h = freeHeight;
-                primitive.Draw(engine, y, graphics, new Rectangle(elementBounds.Left, (int)y, elementBounds.Width, (int)h));
+                Rectangle bounds = new Rectangle(elementBounds.Left, (int)y, elementBounds.Width, (int)h);
+                // Clipped to its own rectangle: a stat screen's OnPaint clears what it may draw on.
+                System.Drawing.Drawing2D.GraphicsState state = graphics.Save();
+                graphics.SetClip(bounds);
+                primitive.Draw(engine, y, graphics, bounds);
+                graphics.Restore(state);
                 y += h;
             }
         }
