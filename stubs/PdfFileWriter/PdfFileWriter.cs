@@ -130,8 +130,8 @@ namespace PdfFileWriter
                     using (Graphics g = Graphics.FromImage(bitmap))
                     {
                         g.Clear(Color.White);
-                        g.PageUnit = GraphicsUnit.Inch;
-                        g.PageScale = 0.01f;
+                        g.PageUnit = GraphicsUnit.Pixel;
+                        g.ScaleTransform((float)(dpi / 100), (float)(dpi / 100));
                         g.SmoothingMode = SmoothingMode.HighQuality;
                         g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
                         var e = new PrintPageEventArgs(g, marginBounds, pageBounds, pageSettings);

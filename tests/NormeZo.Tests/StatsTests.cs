@@ -277,6 +277,26 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void TheScriptWindowsPdfPagesShowTheReportDrawn()
+        {
+            string pdf = Path.Combine(Path.GetTempPath(), "normezo-script-drawn.pdf");
+            ProgramFixture.Ui(() =>
+            {
+                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
+                window.Show();
+                window.printPdf(pdf);
+                window.Close();
+            });
+
+            // each page is one JPEG image, found by its start marker
+            byte[] bytes = File.ReadAllBytes(pdf);
+            var pages = Enumerable.Range(0, bytes.Length - 2).Where(i => bytes[i] == 0xFF && bytes[i + 1] == 0xD8 && bytes[i + 2] == 0xFF)
+                .Select(i => new Bitmap(new MemoryStream(bytes, i, bytes.Length - i))).ToList();
+            Assert.Equal(2, pages.Count);
+            Assert.All(pages, page => Assert.True(DarkPixels(page, new RectangleF(0, 0, 1, 1)) > 5000));
+        }
+
+        [Fact]
         public void TheScriptReportsFirstPageShowsItsHeaderAndEachSessionsGraph()
         {
             Bitmap page = ProgramFixture.Ui(() =>
