@@ -110,6 +110,9 @@ namespace NormeZo.Tests
                 Assert.True(accept.Wait(TimeSpan.FromSeconds(5)), "no reconnect");
                 using (Socket peer = accept.Result)
                 {
+                    // the host waits until the instrument has reset its channels for the new link; a tick of the
+                    // timer can read the new formats before that reset, which then drops them
+                    waitFor(() => weldezo.NbChannels == 0);
                     peer.Send(record('F', 1, 1, 1, 2, 0f, 0f, 0f, 0f).Concat(record('D', 0, 1, 42f)).ToArray());
                     waitFor(() => weldezo.NbChannels == 1 && weldezo.MsgChannelNewSamples(0));
                     Assert.True(weldezo.isChannelFormat_Percentage(0));
