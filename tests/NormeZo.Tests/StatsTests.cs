@@ -322,6 +322,27 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void TheScriptReportPrintedOnThePrinterLeavesTheProgramRunningOnceItsScreensAreFinalized()
+        {
+            ProgramFixture.Ui(() =>
+            {
+                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
+                window.Show();
+                // on the default printer (CUPS PDF), as the print dialog's OK prints
+                window.PrintEngine.Print();
+                window.Close();
+            });
+
+            // what is left of the screens is finalized; the test host died here when the program did
+            for (int i = 0; i < 3; i++)
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                Thread.Sleep(1000);
+            }
+        }
+
+        [Fact]
         public void TheFourStepComparisonOfTwoScriptsHoldsEachSessionsValues()
         {
             var parameters = new Analyse.ScriptFourStepComparisonDisplay.ComparisonParameters

@@ -253,7 +253,7 @@ namespace NormeZo {
             // cleared image; a cancelled run leaves IsReady false.
             lock (_img) {
             // Draw on Img "Graph-Content"                        
-            Graphics.FromImage(_img).Clear(Color.Transparent);
+            using (Graphics g = Graphics.FromImage(_img)) g.Clear(Color.Transparent);
             int left = 0;
 
             // determine if area is left or right of graph
@@ -278,7 +278,7 @@ namespace NormeZo {
                 pt2.Y *= _img.Height;
 
                 lock (penLine) {
-                    Graphics.FromImage(_img).DrawLine(penLine, pt1, pt2);
+                    using (Graphics g = Graphics.FromImage(_img)) g.DrawLine(penLine, pt1, pt2);
                 }
 
                 incWorkStep(1);
@@ -302,7 +302,7 @@ namespace NormeZo {
                 }
 
                 lock (brushArea) {
-                    Graphics.FromImage(_img).FillPolygon(brushArea, pts);
+                    using (Graphics g = Graphics.FromImage(_img)) g.FillPolygon(brushArea, pts);
                 }
 
                 incWorkStep(1);

@@ -514,6 +514,8 @@ namespace NormeZo
       Graphics g;
       // _img is locked because OnPaint draws it on the UI thread while this runs on the worker.
       lock (_img) g = Graphics.FromImage(_img);
+      using (g)
+      {
 
       GraphicsPath MeasureLine = new GraphicsPath();
       GraphicsPath diffLine = new GraphicsPath();
@@ -604,6 +606,7 @@ namespace NormeZo
       if (_showBalancePoint)
         lock (penCenter)
           g.DrawLine(penCenter, rect.Left, FirstYHgtPos - (((float)_center.X - yMin) * ryScale), rect.Right, FirstYHgtPos - (((float)_center.X - yMin) * ryScale));
+      }
 
 
       // Values are released and the view marked ready only after a full pass. A cancelled pass

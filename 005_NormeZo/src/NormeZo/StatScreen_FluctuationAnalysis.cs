@@ -282,6 +282,7 @@ namespace NormeZo
             lock (this._img) g = Graphics.FromImage(_img);
             g.Clear(Color.Transparent);
  
+            using (g)
             if (_pts.Length > 0)
             {
                 if (_showLineGraph)

@@ -208,6 +208,7 @@ namespace NormeZo
             }
             g.Clear(Color.Transparent);
 
+            using (g)
             lock (_graphDataLocker)
             {
                 for (int i = 1; i < _graphData.Length; i++)
