@@ -26,6 +26,26 @@ namespace NormeZo.Tests
         private static string RepoFile(string name) =>
             Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(ClientsTests).Assembly.Location), "../../../../..", name));
 
+        /// <summary>
+        /// A shared client database (schema clientsdb.sql) that another program uses and that holds one client,
+        /// inserted by the given SQL with its last name as @l; the program's registry value names it.
+        /// </summary>
+        private static string SharedDatabaseHolding(string insertClient, string lastName)
+        {
+            string file = "/tmp/normezo-allclients-" + Guid.NewGuid().ToString("N") + ".fdb";
+            CreateDatabase(file, RepoFile("005_NormeZo/clientsdb.sql"));
+            using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
+            {
+                con.Open();
+                var cmd = new FbCommand(insertClient, con);
+                cmd.Parameters.AddWithValue("@l", DbPisConverter.toUtf8(lastName));
+                cmd.ExecuteNonQuery();
+                new FbCommand("insert into META (ENTITY, VAL) values ('USED_BY', 'BIA')", con).ExecuteNonQuery();
+            }
+            Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Normefen\").SetValue("AllClientsDatabasePath", file);
+            return file;
+        }
+
         private static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
 
         private static void Click(Button button) =>
@@ -296,19 +316,9 @@ namespace NormeZo.Tests
             Assert.False(Program.License.IsServiceSubscriptionLicenseValid);
             Assert.False(ProgramFixture.Ui(() => Find<CheckBox>(new NewClient(Program.MainWnd.ClientModule), "_checkBoxExport").Enabled));
 
-            string file = "/tmp/normezo-allclients-" + Guid.NewGuid().ToString("N") + ".fdb";
-            CreateDatabase(file, RepoFile("005_NormeZo/clientsdb.sql"));
             string last = "Shared" + Environment.TickCount;
-            using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
-            {
-                con.Open();
-                var cmd = new FbCommand("insert into CLIENTS (LASTNAME, FIRSTNAME, BIRTHDAY, GENDER, WEIGHT, HEIGHT, ZIPCODE) values (@l, 'Emil', '1980-03-04', 1, 900, 1900, 0)", con);
-                cmd.Parameters.AddWithValue("@l", DbPisConverter.toUtf8(last + "In"));
-                cmd.ExecuteNonQuery();
-                new FbCommand("insert into META (ENTITY, VAL) values ('USED_BY', 'BIA')", con).ExecuteNonQuery();
-            }
+            string file = SharedDatabaseHolding("insert into CLIENTS (LASTNAME, FIRSTNAME, BIRTHDAY, GENDER, WEIGHT, HEIGHT, ZIPCODE) values (@l, 'Emil', '1980-03-04', 1, 900, 1900, 0)", last + "In");
             RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Normefen\");
-            key.SetValue("AllClientsDatabasePath", file);
             var clientsDb = new ClientsDb();
             try
             {
@@ -362,19 +372,9 @@ namespace NormeZo.Tests
         [Fact]
         public void FirstContactWithTheSharedClientDatabaseImportsItsClientsWhenImportIsTicked()
         {
-            string file = "/tmp/normezo-allclients-" + Guid.NewGuid().ToString("N") + ".fdb";
-            CreateDatabase(file, RepoFile("005_NormeZo/clientsdb.sql"));
             string last = "FirstContact" + Environment.TickCount;
-            using (var con = new FbConnection($"User=sysdba;Password=masterkey;Database=127.0.0.1:{file};Charset=UNICODE_FSS"))
-            {
-                con.Open();
-                var cmd = new FbCommand("insert into CLIENTS (LASTNAME, FIRSTNAME, BIRTHDAY, GENDER, WEIGHT, HEIGHT, ZIPCODE, MODIFY_DATE, MODIFY_PROG) values (@l, 'Frida', '1975-06-07', 2, 600, 1600, 0, '2020-01-01', 'BIA')", con);
-                cmd.Parameters.AddWithValue("@l", DbPisConverter.toUtf8(last));
-                cmd.ExecuteNonQuery();
-                new FbCommand("insert into META (ENTITY, VAL) values ('USED_BY', 'BIA')", con).ExecuteNonQuery();
-            }
+            string file = SharedDatabaseHolding("insert into CLIENTS (LASTNAME, FIRSTNAME, BIRTHDAY, GENDER, WEIGHT, HEIGHT, ZIPCODE, MODIFY_DATE, MODIFY_PROG) values (@l, 'Frida', '1975-06-07', 2, 600, 1600, 0, '2020-01-01', 'BIA')", last);
             RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Normefen\");
-            key.SetValue("AllClientsDatabasePath", file);
             var settings = Properties.Settings.Default;
             bool import = settings.ClientsDb_AutomaticImport, contact = settings.ClientsDb_ShouldContact;
             try
