@@ -254,17 +254,26 @@ namespace NormeZo.Tests
             uint saved = Properties.Settings.Default.SM_SDScreens;
             string pdf = Path.Combine(Path.GetTempPath(), "normezo-script.pdf");
             File.Delete(pdf);
-            ProgramFixture.Ui(() =>
-            {
-                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
-                window.Show();
-                window.printPdf(pdf);
-                window.Close();
-            });
+            withScriptWindow(window => window.printPdf(pdf));
 
             Assert.Equal(2, PdfPages(pdf));
             Assert.Equal(saved, Properties.Settings.Default.SM_SDScreens);
+            // each page is one JPEG image, found by its start marker, and shows the report drawn
+            byte[] bytes = File.ReadAllBytes(pdf);
+            var pages = Enumerable.Range(0, bytes.Length - 2).Where(i => bytes[i] == 0xFF && bytes[i + 1] == 0xD8 && bytes[i + 2] == 0xFF)
+                .Select(i => new Bitmap(new MemoryStream(bytes, i, bytes.Length - i))).ToList();
+            Assert.Equal(2, pages.Count);
+            Assert.All(pages, page => Assert.True(DarkPixels(page, new RectangleF(0, 0, 1, 1)) > 5000));
         }
+
+        /// <summary>Runs an action on the four-step window of the saved script, shown in the main window, then closes it.</summary>
+        private void withScriptWindow(Action<StatsDisplayScriptFourStep> action) => ProgramFixture.Ui(() =>
+        {
+            var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
+            window.Show();
+            action(window);
+            window.Close();
+        });
 
         /// <summary>Pixels darker than mid grey in a part of the page given in fractions of its size (every second one).</summary>
         private static int DarkPixels(Bitmap page, RectangleF part)
@@ -277,37 +286,17 @@ namespace NormeZo.Tests
         }
 
         [Fact]
-        public void TheScriptWindowsPdfPagesShowTheReportDrawn()
-        {
-            string pdf = Path.Combine(Path.GetTempPath(), "normezo-script-drawn.pdf");
-            ProgramFixture.Ui(() =>
-            {
-                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
-                window.Show();
-                window.printPdf(pdf);
-                window.Close();
-            });
-
-            // each page is one JPEG image, found by its start marker
-            byte[] bytes = File.ReadAllBytes(pdf);
-            var pages = Enumerable.Range(0, bytes.Length - 2).Where(i => bytes[i] == 0xFF && bytes[i + 1] == 0xD8 && bytes[i + 2] == 0xFF)
-                .Select(i => new Bitmap(new MemoryStream(bytes, i, bytes.Length - i))).ToList();
-            Assert.Equal(2, pages.Count);
-            Assert.All(pages, page => Assert.True(DarkPixels(page, new RectangleF(0, 0, 1, 1)) > 5000));
-        }
-
-        [Fact]
         public void TheScriptReportsFirstPageShowsItsHeaderAndEachSessionsGraph()
         {
-            Bitmap page = ProgramFixture.Ui(() =>
+            // drawn for the (virtual) printer, as the print preview shows it
+            var preview = new System.Drawing.Printing.PreviewPrintController();
+            withScriptWindow(window =>
             {
-                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
-                window.Show();
-                // drawn for the (virtual) printer, as the print preview shows it
-                var preview = new System.Drawing.Printing.PreviewPrintController();
                 window.PrintEngine.PrintController = preview;
                 window.PrintEngine.Print();
-                window.Close();
+            });
+            Bitmap page = ProgramFixture.Ui(() =>
+            {
                 Image first = preview.GetPreviewPageInfo()[0].Image;
                 var bitmap = new Bitmap(first.Width, first.Height);
                 using (Graphics g = Graphics.FromImage(bitmap)) { g.Clear(Color.White); g.DrawImage(first, 0, 0, bitmap.Width, bitmap.Height); }
@@ -324,14 +313,8 @@ namespace NormeZo.Tests
         [Fact]
         public void TheScriptReportPrintedOnThePrinterLeavesTheProgramRunningOnceItsScreensAreFinalized()
         {
-            ProgramFixture.Ui(() =>
-            {
-                var window = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd };
-                window.Show();
-                // on the default printer (CUPS PDF), as the print dialog's OK prints
-                window.PrintEngine.Print();
-                window.Close();
-            });
+            // on the default printer (CUPS PDF), as the print dialog's OK prints
+            withScriptWindow(window => window.PrintEngine.Print());
 
             // what is left of the screens is finalized; the test host died here when the program did
             for (int i = 0; i < 3; i++)
