@@ -365,7 +365,6 @@ namespace NormeZo
         {
             Point offset = new Point((int)pt.X - (CircleDiam / 2), (int)pt.Y - (CircleDiam / 2));
             int y = offset.Y - 1;
-            using (Graphics g = Graphics.FromImage(_bmp))
             foreach (Point pg in _circleBounds)
             {
                 y++;
@@ -386,8 +385,7 @@ namespace NormeZo
                     {
                         farbe = _colorGradient[(int)Math.Min(oldFarbindex + ColorStep, _colorGradient.Length - 1)];
                     }
-                    using (var brush = new SolidBrush(farbe))
-                        g.FillRectangle(brush, x, y, 1, 1);
+                    _bmp.SetPixel(x, y, farbe);
                 }
             }
         }
@@ -396,7 +394,7 @@ namespace NormeZo
         {
             lock (_bmpLocker)
             {
-                Graphics.FromImage(_bmp).Clear(Color.Transparent);
+                using (Graphics g = Graphics.FromImage(_bmp)) g.Clear(Color.Transparent);
             }
             increaseWorkStep(1);
             if (this.Worker.CancelPending)

@@ -539,6 +539,8 @@ namespace NormeZo
         {
             Graphics g;
             lock (_img) { g = Graphics.FromImage(_img); }
+            using (g)
+            {
             // The clear to transparent is immediately replaced by the clear to white below, so the
             // bitmap always ends up with an opaque background.
             g.Clear(Color.Transparent);
@@ -649,6 +651,8 @@ namespace NormeZo
                 // each dashed line runs through the mean of its curve.
                 if (_showFrontBack) g.DrawLine(penFBC, rectangle.Left, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange);
                 if (_showLeftRight) lock (penLRC) { g.DrawLine(penLRC, rectangle.Left, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange); }
+            }
+
             }
 
             // check if the worker was canceled before finishing
