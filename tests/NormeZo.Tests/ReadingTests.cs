@@ -348,6 +348,45 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void DensityGraphShowsTheReadingsSpots()
+        {
+            boardArrives();
+            var mode = control<ComboBox>("_comboBoxGraphMode");
+            int saved = Settings.Default.RMDisplay;
+            try
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    mode.SelectedItem = ReadModule.GraphDisplayMode.Density;
+                    control<TabControl>("_tabControlBasic").SelectedTab = control<TabPage>("_tpSingle");
+                    control<NumericUpDown>("_numericUpDownDuration").Value = 5;
+                    control<NumericUpDown>("_numericUpDownCountDown").Value = 1;
+                    control<Button>("_btnStart").PerformClick();
+                });
+                feedUntil(() => noticed(Resource.S_ReadModule_SaveSessionSuccessful), 30);
+                var panel = control<Panel>("_panelDraw");
+                Func<int> blue = () => ProgramFixture.Ui(() =>
+                {
+                    using (var shown = new Bitmap(panel.Width, panel.Height))
+                    {
+                        panel.DrawToBitmap(shown, new Rectangle(Point.Empty, shown.Size));
+                        // a spot's first hits take the gradient's first colour, blue
+                        return Enumerable.Range(0, shown.Width * shown.Height).Select(i => shown.GetPixel(i % shown.Width, i / shown.Width)).Count(c => c.B > 200 && c.R < 100 && c.G < 100);
+                    }
+                });
+                int spots = blue();
+                Assert.True(spots > 1000, "the panel shows " + spots + " pixels of spots");
+                // switched to Line, the reading is drawn again as a line, without the spots
+                ProgramFixture.Ui(() => mode.SelectedItem = ReadModule.GraphDisplayMode.Line);
+                Assert.Equal(0, blue());
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => mode.SelectedItem = (ReadModule.GraphDisplayMode)saved);
+            }
+        }
+
+        [Fact]
         public void GraphModeTime01IsRefusedWithoutSubscriptionAndLineAndDensityAreKept()
         {
             var mode = control<ComboBox>("_comboBoxGraphMode");

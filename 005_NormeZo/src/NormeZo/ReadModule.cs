@@ -1018,7 +1018,10 @@ namespace NormeZo
             _rtbScript.SelectionFont = new Font(_rtbScript.Font.SystemFontName, _rtbScript.Font.Size, FontStyle.Bold);
 
             _currentSession.updateStartTime();
-            Graphics.FromImage(_fgImage).Clear(Color.Transparent);
+            // A new bitmap rather than one cleared through a Graphics: libgdiplus does not show the
+            // density graph's SetPixel writes on a bitmap once a Graphics has been made on it.
+            _fgImage.Dispose();
+            _fgImage = new Bitmap(800, 800);
             _cdValue = (int)_currentSession.CountDown.TotalSeconds;
             _timerCountDown.Start();
 
@@ -1950,7 +1953,8 @@ namespace NormeZo
             {
                 Cursor = Cursors.WaitCursor;
                 var tempCol = new List<PointF>(_currentSession.Values.Count);
-                Graphics.FromImage(_fgImage).Clear(Color.Transparent);
+                _fgImage.Dispose();
+                _fgImage = new Bitmap(800, 800);
                 _colorIndexMap = StatScreen_DensityGraph.createEmptyColorIndexMap(_fgImage.Size);
 
                 foreach (PointF point in _currentSession.Values)
