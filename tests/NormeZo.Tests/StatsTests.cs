@@ -586,6 +586,17 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void AScreenLeftToTheCollectorLeavesItsControlsToTheUiThread()
+        {
+            StatScreen dropped = ProgramFixture.Ui(() => StatsDisplay.createScreen(StatsDisplayMode.LineGraph, _data.LoadSession()));
+            // finalized as the finalizer thread does it, off the UI thread; its controls disposed there
+            // raced the UI thread building the next statistics window, and the program closed
+            typeof(object).GetMethod("Finalize", Private).Invoke(dropped, null);
+            Assert.False(dropped.ContextMenuStrip.IsDisposed);
+            ProgramFixture.Ui(() => dropped.Dispose());
+        }
+
+        [Fact]
         public void WithoutSubscriptionASessionWithInputDataOpensOnlyItsStatistics()
         {
             TreeNode sessions = _data.Group(Tree, "##SESSIONSNODE##");

@@ -180,7 +180,9 @@ namespace NormeZo
         }
         ~StatScreen()
         {
-            base.Dispose();
+            // Nothing is disposed here, on the finalizer thread: the controls belong to the UI thread,
+            // and disposing them here raced it building the next statistics window (the program
+            // closed). Component's own finalizer still calls Dispose(false).
         }
 
         #endregion
