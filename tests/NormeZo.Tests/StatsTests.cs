@@ -597,6 +597,16 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void AQuickPrintWindowLeftToTheCollectorLeavesItsControlsToTheUiThread()
+        {
+            // made as QuickPrint makes it, never shown; its finalizer disposed its menus off the UI thread, which ended the program
+            var dropped = ProgramFixture.Ui(() => { var window = new StatsDisplayScriptFourStep(_data.LoadScript()); window.Load(); return window; });
+            typeof(object).GetMethod("Finalize", Private).Invoke(dropped, null);
+            Assert.False(dropped.MainMenuStrip.IsDisposed);
+            ProgramFixture.Ui(() => dropped.Dispose());
+        }
+
+        [Fact]
         public void WithoutSubscriptionASessionWithInputDataOpensOnlyItsStatistics()
         {
             TreeNode sessions = _data.Group(Tree, "##SESSIONSNODE##");

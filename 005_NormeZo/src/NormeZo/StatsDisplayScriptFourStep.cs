@@ -151,11 +151,10 @@ namespace NormeZo {
             this.OnLoad(null);
         }
 
-        /// <summary>
-        /// Deletes all objects within this object.
-        /// </summary>
         ~StatsDisplayScriptFourStep() {
-            this.Dispose();
+            // Nothing is disposed here, on the finalizer thread: the window's menus and controls
+            // belong to the UI thread (disposing them here ended the program). Component's own
+            // finalizer still calls Dispose(false).
         } // end ~StatsDisplayScriptFourStep()
 
         private void _tsmiZoom_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e) {

@@ -391,6 +391,7 @@ namespace NormeZo
                 StatsDisplayScriptFourStep display = new StatsDisplayScriptFourStep(script);
                 display.Load();
                 display.ShowPrintPreview();
+                display.Dispose();
                 return;
             }
             else

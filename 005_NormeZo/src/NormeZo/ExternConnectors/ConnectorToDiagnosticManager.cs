@@ -370,6 +370,7 @@ namespace NormeZo.ExternConnectors
             string reference = $"{script.ClientName} - {script.Name} - {time.Year}-{time.Month:00}-{time.Day:00}_{time.Hour:00}-{time.Minute:00}-{time.Second:00}.{"pdf"}";
             string fileName = HandshakeDirectory + @"\" + reference;
             stats.printPdf(fileName);
+            stats.Dispose();
             _resultList.Add(new Result(script.StartTime, script.Name, reference));
             // Each saved result rewrites the summary at once and clears the list, so every ifdm
             // file holds the reports since the last write.
