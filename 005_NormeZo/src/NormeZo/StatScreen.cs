@@ -178,12 +178,6 @@ namespace NormeZo
             OnPaint(gr, new Rectangle(0, 0, Width, Height));
             return image;
         }
-        ~StatScreen()
-        {
-            // Nothing is disposed here, on the finalizer thread: the controls belong to the UI thread,
-            // and disposing them here raced it building the next statistics window (the program
-            // closed). Component's own finalizer still calls Dispose(false).
-        }
 
         #endregion
 

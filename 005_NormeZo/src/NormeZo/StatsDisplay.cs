@@ -177,13 +177,6 @@ namespace NormeZo
             }
         }
 
-        ~StatsDisplay()
-        {
-            // Nothing is disposed here, on the finalizer thread: the window's menus and controls
-            // belong to the UI thread (disposing them here ended the program). Component's own
-            // finalizer still calls Dispose(false).
-        }
-
         private void _tsmiZoom_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {
             ToolStripMenuItem tsmi = (ToolStripMenuItem)e.ClickedItem;

@@ -151,12 +151,6 @@ namespace NormeZo {
             this.OnLoad(null);
         }
 
-        ~StatsDisplayScriptFourStep() {
-            // Nothing is disposed here, on the finalizer thread: the window's menus and controls
-            // belong to the UI thread (disposing them here ended the program). Component's own
-            // finalizer still calls Dispose(false).
-        } // end ~StatsDisplayScriptFourStep()
-
         private void _tsmiZoom_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e) {
             var dropdownItem = (ToolStripMenuItem)e.ClickedItem;
 
