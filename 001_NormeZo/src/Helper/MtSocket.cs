@@ -106,8 +106,14 @@ namespace Helper
             {
                 TraceLog("~MtSocket 100");
                 // Runs on the finalizer thread; Disconnect on a listening socket that was never
-                // connected can throw here.
-                _listenerSocket.Disconnect(_doReuse);
+                // connected can throw here, so that error is ignored.
+                try
+                {
+                    _listenerSocket.Disconnect(_doReuse);
+                }
+                catch (Exception)
+                {
+                }
                 _listenerSocket.Close();
                 _listenerSocket = null;
             }
@@ -231,13 +237,25 @@ namespace Helper
             catch (Exception ex2)
             {
                 System.Diagnostics.Trace.WriteLine(ex2.ToString());
+                if (_listenerSocket != null)
+                {
+                    _listenerSocket.Close();
+                    _listenerSocket = null;
+                }
+                throw;
             }
         }
 
         private void onAccept(object sender, SocketAsyncEventArgs e)
         {
-            // Does not check e.SocketError; a failed accept leaves AcceptSocket unusable for the
-            // next steps.
+            // A failed accept, such as one aborted when Exit closes the listener, ends the
+            // listener loop without a connection.
+            if (e.SocketError != SocketError.Success)
+            {
+                _doListenForClients = false;
+                _acceptDone.Set();
+                return;
+            }
             _clientSocket = e.AcceptSocket;
             if (_doReuse)
             {
@@ -347,6 +365,12 @@ namespace Helper
             TraceLog("Exit 000 ----------------------------------------");
             Shutdown();
             Close();
+            _doListenForClients = false;
+            if (_listenerSocket != null)
+            {
+                _listenerSocket.Close();
+                _listenerSocket = null;
+            }
         }
 
         /// <summary>
