@@ -33,7 +33,7 @@ namespace Helper
 		private Thread _listenerThread;
 
 		/// <summary>
-		/// Exit clears it to end the listener loop; unlike MtSocket, an accepted connection does
+		/// Exit clears it to end the listener loop and the client connect loop; unlike MtSocket, an accepted connection does
 		/// not clear it.
 		/// </summary>
 		private volatile bool _doListenForClients = true;
@@ -77,6 +77,7 @@ namespace Helper
             }
             // Cleared after the listener is closed, so the loop can wake, see false and leave.
             _doListenForClients = false;
+            _listenerTcp = null;
             }
         }
         
@@ -130,6 +131,7 @@ namespace Helper
 
             // A new TcpClient for each call; the retry loop reuses this instance on every attempt.
             _clientTcp = new TcpClient();
+            _doListenForClients = true;
             
             // Create a thread
             var connectingTh = new Thread(connectClientLoop);
@@ -143,7 +145,7 @@ namespace Helper
             TraceLog("connectClientLoop 000");
             // Loop until connected
             bool retry = true;
-            while ( retry )
+            while ( retry && _doListenForClients )
             {
                 try
                 {
@@ -151,8 +153,9 @@ namespace Helper
                     establishConnection();
                     retry = false;
                 }
-                catch (Exception )
+                catch (Exception ex)
                 {
+                    System.Diagnostics.Trace.WriteLine(ex.Message);
                     retry = true;
                     Thread.Sleep(1000);
                     continue;
@@ -216,14 +219,20 @@ namespace Helper
             TraceLog("listenerLoop 000");
             TraceLog("listenerLoop 010 : Waiting for a connection...");
 
-            // Keeps accepting after a connection, and each new client replaces _clientTcp and the
-            // stream without closing the old ones.
+            // Keeps accepting after a connection; a client arriving while one is connected is
+            // closed at once.
             while (_doListenForClients)
             {
                 try
                 {
                     // Accept the client connection
-                    _clientTcp = _listenerTcp.AcceptTcpClient();
+                    var client = _listenerTcp.AcceptTcpClient();
+                    if (_isSocketOpen)
+                    {
+                        client.Close();
+                        continue;
+                    }
+                    _clientTcp = client;
                     establishConnection();
                 }
                 catch
@@ -303,6 +312,7 @@ namespace Helper
                 if (_isSocketOpen)
                 {
                     System.Diagnostics.Trace.WriteLine(e.ToString());
+                    Exit();
                 }
             }
 
