@@ -22,8 +22,8 @@ namespace DorleRio
             _id = (int)row["ClientID"];
             FirstName = row["FirstName"].ToString();
             LastName = row["LastName"].ToString();
-            // A null BirthDate in the database throws InvalidCastException here.
-            Birthday = (DateTime)row["BirthDate"];
+            // A null BirthDate in the database leaves Birthday at DateTime.MinValue.
+            if (row["BirthDate"] != DBNull.Value) Birthday = (DateTime)row["BirthDate"];
         }
 
         public BgcClient(string rowDataAsString)
@@ -45,11 +45,14 @@ namespace DorleRio
 
         public BgcClient(int id, string firstName, string lastName, DateTime? birthday)
         {
-            // Row is set only when a birthday is given. If it is null, setting ID throws
-            // NullReferenceException.
+            // Row holds the birthday only when one is given.
             if (birthday != null)
             {
                 Row = new BgcDataRow(String.Format("{0};{1};{2};{3}", id, firstName, lastName, birthday.Value.ToShortDateString()));
+            }
+            else
+            {
+                Row = new BgcDataRow(String.Format("{0};{1};{2}", id, firstName, lastName));
             }
 
             _id = id;
