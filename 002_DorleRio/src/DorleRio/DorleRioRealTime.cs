@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 
@@ -282,9 +283,9 @@ namespace  DorleRio
             var newClient2 = newClient;
             // The new client is found again by first name, last name and birthday, because the
             // insert does not return the generated id. If the same three values already exist, the
-            // first match in the list is taken. If no row matches, newClient becomes null and the
+            // match with the highest id is taken. If no row matches, newClient becomes null and the
             // next use of it throws.
-            newClient = cl.Find(cl2 => cl2.FirstName == newClient2.FirstName && cl2.LastName == newClient2.LastName && cl2.Birthday == newClient2.Birthday);
+            newClient = cl.FindAll(cl2 => cl2.FirstName == newClient2.FirstName && cl2.LastName == newClient2.LastName && cl2.Birthday == newClient2.Birthday).OrderByDescending(cl2 => cl2.ID).FirstOrDefault();
 
 
             // Create directory structure
@@ -329,9 +330,8 @@ namespace  DorleRio
             string sql = "SELECT Clientid, Firstname, Lastname, Birthdate FROM Clients";
             using (OleDbCommand command = new OleDbCommand(sql, _dbConnection.Connection))
             {
-                // This reader is not in a using block, so it stays open until garbage collection
-                // closes it.
-                OleDbDataReader dataReader = command.ExecuteReader();
+                // The reader is closed when the loop ends.
+                using (OleDbDataReader dataReader = command.ExecuteReader())
 
                 while (dataReader.Read())
                 {
