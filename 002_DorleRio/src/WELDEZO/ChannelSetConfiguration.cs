@@ -136,15 +136,14 @@ namespace WELDEZO
                     _operator = sstring.Substring(operatorStartPos + 1, operatorEndPos - (operatorStartPos + 1));
                 }
 
-                // With a constant present, no leaf element is read, even when the node has no
-                // inputs. ToString writes a constant leaf as "[{ix:id}(n)]", so its element does
-                // not survive a round trip.
+                // With a constant present, a leaf element is read only when a "{...}" element is
+                // written. ToString writes a constant leaf as "[{ix:id}(n)]".
                 if (constantStartPos != -1)
                 {
                     string nr = sstring.Substring(constantStartPos + 1, constantEndPos - (constantStartPos + 1));
                     _constant = double.Parse(nr);
                 }
-                else
+                if (constantStartPos == -1 || parenthesOpenIxList.Count > 0)
                 {
                     // A node with no inputs, no operator and no constant must hold a "{...}"
                     // element. Otherwise the list lookup below throws.
@@ -672,7 +671,7 @@ namespace WELDEZO
             /// <summary>
             /// Channels with trees are equal when their trees are equal, whatever their ids,
             /// descriptions or references. Only tree-less channels fall back to comparing id, part,
-            /// operator and references, and there a null id, operator or first reference throws.
+            /// operator and references.
             /// </summary>
             public override bool Equals(Object obj)
             {
@@ -710,7 +709,7 @@ namespace WELDEZO
 
                 if (_tree == null && otherChannel._tree == null)
                 {
-                    if (!_id.Equals(otherChannel._id))
+                    if (!string.Equals(_id, otherChannel._id))
                     {
                         return false;
                     }
@@ -718,15 +717,15 @@ namespace WELDEZO
                     {
                         return false;
                     }
-                    if (!_operator.Equals(otherChannel._operator))
+                    if (!string.Equals(_operator, otherChannel._operator))
                     {
                         return false;
                     }
-                    if (!_ref01.Equals(otherChannel._ref01))
+                    if (!string.Equals(_ref01, otherChannel._ref01))
                     {
                         return false;
                     }
-                    if (!_ref02.Equals(otherChannel._ref02))
+                    if (!string.Equals(_ref02, otherChannel._ref02))
                     {
                         return false;
                     }
