@@ -6,7 +6,8 @@
  * a small one of its own, little-endian records sent by the host:
  *   'F' int n, n x 28-byte channel formats      'S' int session state    'B' start   'R' resume
  *   'D' int channel, int n, n floats (samples)
- * Success is returned as 1 (the C# side declares bool); cxcGetStates returns a CXC_RESULT. */
+ * Success is returned as 1 (the C# side declares bool); cxcGetStates, cxcGetActionData and
+ * cxcGetClientId return a CXC_RESULT, negative on failure. */
 #include <string.h>
 #include <unistd.h>
 #include <fcntl.h>
@@ -139,7 +140,8 @@ int cxcGetFormats(unsigned char *buffer, short *n, short ixStart)
 int cxcGetActionData(short ixChannel, short maxBuffer, unsigned char *buffer, short *nRead, short *nLostOut)
 {
     *nRead = *nLostOut = 0;
-    if (sock < 0 || ixChannel < 0 || ixChannel >= nbChannels) return 0;
+    if (sock < 0) return E_NOT_CONNECTED;
+    if (ixChannel < 0 || ixChannel >= nbChannels) return E_ERROR;
     int n = nbSamples[ixChannel] < maxBuffer / 4 ? nbSamples[ixChannel] : maxBuffer / 4;
     memcpy(buffer, samples[ixChannel], 4 * n);
     *nRead = n;
@@ -152,4 +154,4 @@ int cxcGetSessionState(int *state) { if (sock < 0) return 0; *state = sessionSta
 
 int cxcGetSessionMode(int *mode) { if (sock < 0) return 0; *mode = 0; return 1; }
 
-int cxcGetClientId(int *clientId) { if (sock < 0) return 0; *clientId = 0; return 1; }
+int cxcGetClientId(int *clientId) { if (sock < 0) return E_NOT_CONNECTED; *clientId = 0; return 1; }

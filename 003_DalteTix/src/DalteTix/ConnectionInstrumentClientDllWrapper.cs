@@ -97,7 +97,7 @@ namespace DalteTix
         // [C++]: cxcGetActionData  :  CXC_RESULT CXC_EXPORT WINAPI cxcGetActionData_b(short ixChannel, short maxBuffer, byte* buffer, short* nRead, short* nLost);
         // --------------------------	-----------------------------------------------------------------------------------
         [DllImport(DllFileName, EntryPoint = "_cxcGetActionData@20", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        static private extern bool cxcGetActionData(
+        static private extern TtlCxc.CXC_RESULT cxcGetActionData(
               int ixChannel,
               int maxBuffer,
               [Out] byte[] buffer,
@@ -110,7 +110,7 @@ namespace DalteTix
         // [C++]: cxcGetGetClientId  :  CXC_RESULT CXC_EXPORT WINAPI cxcGetClientId(long* weldezoClientId);
         // --------------------------	------------------------------------------------------------------------------------
         [DllImport(DllFileName, EntryPoint = "_cxcGetClientId@4", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        static private extern bool cxcGetClientId(
+        static private extern TtlCxc.CXC_RESULT cxcGetClientId(
              out int weldezoClientId
         );
 
@@ -230,7 +230,7 @@ namespace DalteTix
             const short BufferSize = 30000;
             byte[] bufferByte = new byte[BufferSize];
 
-            bool result = cxcGetActionData(ixChannel, BufferSize, bufferByte, out nbRead, out nbLost);
+            bool result = (int)cxcGetActionData(ixChannel, BufferSize, bufferByte, out nbRead, out nbLost) >= 0;
             
             buffer = new float[nbRead];
             if (result)
@@ -251,7 +251,7 @@ namespace DalteTix
         internal static int getClientId()
         {
             int weldezoClientId = 0;
-            bool result = cxcGetClientId(out weldezoClientId);
+            bool result = (int)cxcGetClientId(out weldezoClientId) >= 0;
             if (result)
             {
                 return weldezoClientId;
