@@ -68,6 +68,7 @@ namespace DalteTix
 
         private object _lockFormatList = new object();                                                                          // [hc9]
         private object _lockMessageList = new object();                                                                         // [hc9]
+        private object _lockTick = new object();
 
         private WeldezoConnectionInstrumentChannelList _channelList = new WeldezoConnectionInstrumentChannelList();
         private List<string> _messageList = new List<string>();
@@ -254,7 +255,10 @@ namespace DalteTix
 
         public CXC.ChannelFormat getChannelFormat(int ixChannel)
         {
-            return _channelList[ixChannel].getFormat();
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].getFormat();
+            }
         }
 
         /// <summary>
@@ -263,7 +267,11 @@ namespace DalteTix
         /// </summary>
         public double getChannelScaleMax(int ixChannel)
         {
-            CXC.ChannelFormat format = _channelList[ixChannel].Format;
+            CXC.ChannelFormat format;
+            lock (_lockFormatList)
+            {
+                format = _channelList[ixChannel].Format;
+            }
             double scaleMax = 0.0;
             switch (format._eType)
             {
@@ -293,7 +301,11 @@ namespace DalteTix
         /// </summary>
         public double getChannelScaleMin(int ixChannel)
         {
-            CXC.ChannelFormat format = _channelList[ixChannel].Format;
+            CXC.ChannelFormat format;
+            lock (_lockFormatList)
+            {
+                format = _channelList[ixChannel].Format;
+            }
             double scaleMin = 0.0;
             switch (format._eType)
             {
@@ -319,7 +331,10 @@ namespace DalteTix
 
         public int getNbChannels()
         {
-            return _channelList.Count;
+            lock (_lockFormatList)
+            {
+                return _channelList.Count;
+            }
         }
 
         /// <summary>
@@ -340,37 +355,58 @@ namespace DalteTix
 
         public WELDEZO.WeldezoSampleList getReceivedSamples(int ixChannel)
         {
-            return _channelList[ixChannel].getReceivedSamples();
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].getReceivedSamples();
+            }
         }
 
         public bool isChannelEnabled(int ixChannel)
         {
-            return _channelList[ixChannel].IsEnabled;
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].IsEnabled;
+            }
         }
 
         public bool isChannelFormat_Bool(int ixChannel)
         {
-            return _channelList[ixChannel].IsFormat_Bool;
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].IsFormat_Bool;
+            }
         }
 
         public bool isChannelFormat_Full(int ixChannel)
         {
-            return _channelList[ixChannel].IsFormat_Full;
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].IsFormat_Full;
+            }
         }
 
         public bool isChannelFormat_Percentage(int ixChannel)
         {
-            return _channelList[ixChannel].IsFormat_Percentage;
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].IsFormat_Percentage;
+            }
         }
 
         public bool MsgChannelFormatChanged(int ixChannel)
         {
-            return _channelList[ixChannel].MsgChannelFormatChanged;
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].MsgChannelFormatChanged;
+            }
         }
 
         public bool MsgChannelNewSamples(int ixChannel)
         {
-            return _channelList[ixChannel].hasNewSamples();
+            lock (_lockFormatList)
+            {
+                return _channelList[ixChannel].hasNewSamples();
+            }
         }
 
         #endregion Public Class Methods for Channels
@@ -619,6 +655,8 @@ namespace DalteTix
                 else
                 {
                     ViewMessage($"Action {ixChannel}: error reading the action data array");
+                    _channelList[ixChannel]._state._nbSpan = 0;
+                    continue;
                 }
 
                 // Year 1 marks the start time as not yet set, because the field is initialised to
@@ -695,7 +733,18 @@ namespace DalteTix
 
         private void OnReceivingRateTimer(object sender, ElapsedEventArgs e)
         {
-            checkForNewData();
+            if (!Monitor.TryEnter(_lockTick))
+            {
+                return;
+            }
+            try
+            {
+                checkForNewData();
+            }
+            finally
+            {
+                Monitor.Exit(_lockTick);
+            }
         }
 
         private void resetChannels()
