@@ -648,6 +648,7 @@ namespace WeldezoManagerDll
             DateTime birthday, IntPtr parentWindowHandle, int screenWidth, int screenHeight)
         {
             Trace.WriteLine("WeldezoManager.prepareWeldezoForRecording 000");
+            Error = WeldezoManagerError.None;
 
             // The error is recorded before throwing so ErrorStateAsString reports it afterwards.
             if (favoriteFileName == null)
