@@ -209,9 +209,9 @@ namespace AreaByPath.Geometry
             double savDX = _p2.X - _p1.X;
             double savDY = _p2.Y - _p1.Y;
 
-            // Vertical edges get π/2 whatever the sign of dy, so a downward vertical edge also
-            // reads π/2.
-            _angle = savDX != 0 ? Math.Atan(savDY / savDX) : Math.PI / 2.0;
+            // Vertical edges get π/2 upward and -π/2 downward, so a downward vertical edge
+            // reads 3π/2.
+            _angle = savDX != 0 ? Math.Atan(savDY / savDX) : (savDY < 0 ? -Math.PI / 2.0 : Math.PI / 2.0);
             if (savDX < 0)
             {
                 if (savDY < 0) { _angleCW = Math.PI + _angle; }
@@ -353,8 +353,8 @@ namespace AreaByPath.Geometry
 
             if (mode == CutMode.ExcludeCutPointIsEndPoint)
             {
-                // This branch never returns, so in this mode a computed point outside either
-                // segment still counts as a cut.
+                // In this mode a computed point outside either segment is rejected by the same
+                // range check as the other modes.
                 if ( (WithEpsilon.isGreaterEqual(x, _p1.X) &&
                       WithEpsilon.isGreaterEqual(x, _p2.X))
                     ||
@@ -380,6 +380,8 @@ namespace AreaByPath.Geometry
                      WithEpsilon.isSmallerEqual(y, other._p2.Y)) 
                   )
                 {
+                    if (pointOfIntersection(other, CutMode.Normal, zero, ref cutPoint) == CutReturnMode.NoCutting_CutPointOutOfRange)
+                        return CutReturnMode.NoCutting_CutPointOutOfRange;
                     ; // ok, Cut point is end point. This case is true.
                 }
             }
@@ -430,6 +432,7 @@ namespace AreaByPath.Geometry
 
         internal bool isPointOnLine(Point pt)
         {
+            if (double.IsPositiveInfinity(_m)) return WithEpsilon.isEqual(pt.X, _p1.X);
             return(WithEpsilon.isEqual(pt.X * _m + _b, pt.Y));
         }
 
@@ -468,11 +471,11 @@ namespace AreaByPath.Geometry
 
             Point savEdgeStartPoint = new Point();
 
-            Point hsPoint = new Point();
+            Point hsPoint = point;
             Point dlPoint = new Point();
 
-            Point savIpsHsPoint = new Point();
-            Point savIpsDlPoint = new Point();
+            Point savIpsHsPoint = point;
+            Point savIpsDlPoint = point;
 
             for (int i = 0; i < polygon.Count; i++)
             {
@@ -629,7 +632,7 @@ namespace AreaByPath.Geometry
             }
             else
             {
-                _angle = savDX != 0 ? Math.Atan(savDY / savDX) : Math.PI / 2.0;
+                _angle = savDX != 0 ? Math.Atan(savDY / savDX) : (savDY < 0 ? -Math.PI / 2.0 : Math.PI / 2.0);
                 if (savDX < 0)
                 {
                     if (savDY < 0) _angleCW = Math.PI + _angle;
@@ -785,7 +788,7 @@ namespace AreaByPath.Geometry
             }
             for (int i = 0; i < 3; i++)
             {
-                // Vertical sides have infinite slope, so this check gives no match for them.
+                // Vertical sides have infinite slope and are matched on their x value.
                 if (_e[i].isPointOnLine(pt)) return false;
             }
             return isPointInTriangle(pt);
