@@ -177,6 +177,10 @@ namespace AreaByPath
 
 
             Int32 nbVertex = vertex.Length;
+            _edgeList.Clear();
+            _pointList.Clear();
+            _triangleList.Clear();
+            _gravityCenter = null; // the new centre is not measured from the last run's
             //   need a lot more, because not the same edge and point will be used in _pointList !!!
             _edgeList.Capacity = nbVertex * 2;
             _pointList.Capacity = nbVertex * 2;
