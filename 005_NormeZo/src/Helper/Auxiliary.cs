@@ -95,13 +95,16 @@ namespace Helper
 				{
 					FileName = cmdExePath,
 					Arguments = cmdOption,
-					WorkingDirectory = workingDir
+					WorkingDirectory = workingDir,
+					UseShellExecute = false,
+					RedirectStandardOutput = true
 				};
 				var process = new Process { StartInfo = processStartInfo };
 
 				// Blocks until the program exits. The exit code is not checked, so true only means
 				// it started and ended without an exception.
 				process.Start();
+				result = process.StandardOutput.ReadToEnd();
 				process.WaitForExit();
 				Console.WriteLine(result);
 
@@ -197,7 +200,7 @@ namespace Helper
 			rng.GetBytes(data);
 			// See how to convert this to a number within a range: http://stackoverflow.com/questions/3365337/getting-a-random-number-in-a-range-using-rngcryptoserviceprovider
 			// the modulo fulfills our request but the distribution is not perfectly equal any more
-			return (Math.Abs(BitConverter.ToInt32(data, 0)) % max) + min;
+			return (Math.Abs(BitConverter.ToInt32(data, 0)) % (max - min)) + min;
 		}
 		/// <summary>
 		/// Returns 0 to max - 1. A max of 0 makes the modulo throw DivideByZeroException.
