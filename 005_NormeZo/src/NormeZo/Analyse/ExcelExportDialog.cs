@@ -74,6 +74,7 @@ namespace NormeZo.Analyse
 
         private void _startButton_Click(object sender, EventArgs e)
         {
+            if (_backgroundWorker1.IsBusy) return;
             // Close stays disabled until the completion handler has saved or dropped the workbook
             // and quit Excel.
             _buttonClose.Enabled = false;
@@ -102,9 +103,9 @@ namespace NormeZo.Analyse
         private void backgroundWorker1_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             // This runs on the UI thread after DoWork ends, also after an exception in DoWork. The
-            // worker's error is not read here.
+            // worker's error is shown and the workbook is then not offered for saving.
             _progressReportMessage = string.Format(Resource.S_ExcelExport_MsgCompleted, _progressPercentage);
-            _msgText.Text = _progressReportMessage;
+            _msgText.Text = e.Error != null ? e.Error.Message : _progressReportMessage;
             // A null excelApp means no workbook was created, so there is nothing to save.
             if (excelApp == null) return;
 
@@ -137,7 +138,7 @@ namespace NormeZo.Analyse
                     InitialDirectory = initialDir,
                     FileName = fileName,
                 };
-                if (sfd.ShowDialog() == DialogResult.OK)
+                if (e.Error == null && sfd.ShowDialog() == DialogResult.OK)
                 {
                     // Closing with true saves to the chosen path. If the dialog is cancelled, the
                     // workbook is never saved and the Quit in finally discards it.
@@ -959,46 +960,57 @@ namespace NormeZo.Analyse
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).BalancePointX);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).BalancePointY);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).AvgFluctBoth);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).AvgFluctX);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).AvgFluctY);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).MaxFluctBoth);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).MaxFluctX);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).MaxFluctY);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).MaxFluctFront);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).calcAngle(scriptStats.getSession(i).MaxFluctBack);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).NeuroComEquilibrium;
                                         }
+                                        ixColumn += offset;
                                     }
                                     for (int i = 0; i < nbSessions; i++)
                                     {
@@ -1011,27 +1023,33 @@ namespace NormeZo.Analyse
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = Program.ConvertKilogramm(script.Sessions[i].ClientWeight);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = Program.ConvertKilogramm(scriptStats.getSession(i).WeightMeanLeft);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = Program.ConvertKilogramm(scriptStats.getSession(i).WeightMeanRight);
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             double factor = scriptStats.getSession(i).WeightMeanLeft > scriptStats.getSession(i).WeightMeanRight ? 1 : -1;
                                             matrix._matrix[matrix.IxRow, ixColumn++] = Program.ConvertKilogramm(scriptStats.getSession(i).WeightMeanDiff) * factor;
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).WeightMeanLeftPercent;
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             matrix._matrix[matrix.IxRow, ixColumn++] = scriptStats.getSession(i).WeightMeanRightPercent;
                                         }
+                                        ixColumn += offset;
                                         for (int i = 0; i < nbSessions; i++)
                                         {
                                             double factor = scriptStats.getSession(i).WeightMeanLeft > scriptStats.getSession(i).WeightMeanRight ? 1 : -1;
