@@ -370,10 +370,18 @@ namespace NormeZo.Analyse
         private void makePrintButtonsUsable()
         {
             // Invoke blocks the loader thread until the menu is enabled and the cursor is reset.
+            if (IsDisposed)
+                return;
             if (InvokeRequired)
             {
                 Action mtd = () => { makePrintButtonsUsable(); };
-                Invoke(mtd);
+                try
+                {
+                    Invoke(mtd);
+                }
+                catch (InvalidOperationException)
+                {
+                }
                 return;
             }
 
@@ -393,15 +401,23 @@ namespace NormeZo.Analyse
         {
             // Re-invokes itself synchronously on the chart's thread with the same arguments when
             // called from the loader thread.
+            if (chart.IsDisposed)
+                return;
             if (chart.InvokeRequired)
             {
                 SafeCallDelegate safeCall = new SafeCallDelegate(fillChart);
-                chart.Invoke(safeCall, new object[] {
-                     chart,
-                     datapoints,
-                     colors,
-                     maxY
-                });
+                try
+                {
+                    chart.Invoke(safeCall, new object[] {
+                         chart,
+                         datapoints,
+                         colors,
+                         maxY
+                    });
+                }
+                catch (InvalidOperationException)
+                {
+                }
                 return;
             }
 
@@ -538,11 +554,11 @@ namespace NormeZo.Analyse
         private void GameComparisonDisplay_FormClosing(object sender, FormClosingEventArgs e)
         {
             //Position und Größe des Fensters abspeichern
-            Settings.Default.CDBounds = Bounds;
+            Settings.Default.CDBounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             // The saved bounds and location are read back in the constructor the next time the
             // window opens.
             Settings.Default.CDStartPosition = StartPosition;
-            Settings.Default.CDLocation = Location;
+            Settings.Default.CDLocation = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
             Settings.Default.Save();
         }
 
