@@ -136,7 +136,6 @@ namespace NormeZo.Analyse {
             this.m_scriptLoaderThread = new Thread(this.scriptLoaderWork);
             this.m_scriptLoaderThread.IsBackground = true;
             this.m_scriptLoaderThread.Priority = ThreadPriority.BelowNormal;
-            this.m_scriptLoaderThread.Start();
 
             m_printPreviewDialog.Document = m_printDocument;
             m_printDocument.DefaultPageSettings.Landscape = true;
@@ -335,7 +334,13 @@ namespace NormeZo.Analyse {
             // Charts must exist before any fillChart call, because the arrays below are indexed by
             // session. prepareChartsLayout marshals to the UI thread and blocks there until the
             // layout is built.
-            prepareChartsLayout(ss);
+            try {
+                prepareChartsLayout(ss);
+            } catch (ObjectDisposedException) {
+                return;
+            } catch (InvalidOperationException) {
+                return;
+            }
 
             //fluctuation
             var num_scripts = ss.Length;
@@ -480,7 +485,11 @@ namespace NormeZo.Analyse {
         private void makePrintButtonsUsable() {
             if (this.InvokeRequired) {
                 Action safeWrite = delegate { makePrintButtonsUsable(); };
-                this.Invoke(safeWrite);
+                try {
+                    this.Invoke(safeWrite);
+                } catch (ObjectDisposedException) {
+                } catch (InvalidOperationException) {
+                }
             } else {
                 this.m_testToolStripMenuItem.Text = Resource.S_StatsModule_ContextMenu_PrintMenu;
                 this.m_testToolStripMenuItem.Enabled = true;
@@ -521,6 +530,8 @@ namespace NormeZo.Analyse {
         }
 
         protected override void OnLoad(EventArgs e) {
+            // The window handle exists here, so the worker can marshal its calls to the UI thread.
+            this.m_scriptLoaderThread.Start();
             isCompletelyLoaded = false;
             try {
                 base.OnLoad(e);
