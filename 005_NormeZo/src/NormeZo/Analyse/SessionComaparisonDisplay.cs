@@ -271,10 +271,26 @@ namespace NormeZo.Analyse
             Func<Color, float, Color> makteColorTranspa = (m, t) => { return Color.FromArgb((int)(m.A * t), (int)(m.R * t), (int)(m.G * t), (int)(m.B * t)); };
             // When called from the loader thread, the method re-enters itself on the chart's
             // thread. Invoke blocks until that call finishes.
-            if (_chart.InvokeRequired)
+            if (_chart.InvokeRequired || !_chart.IsHandleCreated)
             {
+                // Waits until the window exists. Nothing is drawn once it has been closed.
+                while (!_chart.IsHandleCreated && !_chart.IsDisposed)
+                    Thread.Sleep(50);
+                if (_chart.IsDisposed)
+                    return;
                 SafeCallDelegate method = new SafeCallDelegate(fillChart);
-                _chart.Invoke((Delegate)method, (object)_chart, (object)_datapoints, (object)_colors, (object)_maxY);
+                try
+                {
+                    _chart.Invoke((Delegate)method, (object)_chart, (object)_datapoints, (object)_colors, (object)_maxY);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+                catch (InvalidOperationException)
+                {
+                    if (_chart.IsHandleCreated && !_chart.IsDisposed)
+                        throw;
+                }
             }
             else
             {
