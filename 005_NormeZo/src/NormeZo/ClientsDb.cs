@@ -215,6 +215,11 @@ namespace NormeZo
 
         public void importFromAllClientsDatabase(SynchronizationMode mode)
         {
+            if (!isDbConnected())
+            {
+                return;
+            }
+
             DBManager mbpClients = DBManager.getClients();
             importFromAllClientsDatabase(mode, mbpClients, 1 /* verbose*/);
         }
@@ -265,7 +270,7 @@ namespace NormeZo
                     // A DBPISID of 0 or less counts as not linked, so such rows never match a
                     // shared client. The name, birthday and test client set above are not used for
                     // matching.
-                    int dbId = System.Convert.ToInt32(mbpClient["DBPISID"]);
+                    int dbId = (mbpClient["DBPISID"] is DBNull) ? -1 : System.Convert.ToInt32(mbpClient["DBPISID"]);
                     if (dbId > 0 && dbId == dbClient.getDbClientId())
                     {
                         foundRow = mbpClient;
@@ -663,9 +668,9 @@ namespace NormeZo
             string fn = row["FIRSTNAME"].ToString();
             string ln = row["LASTNAME"].ToString();
             string birthday = row["BIRTHDAY"].ToString();
-            // Throws when BIRTHDAY cannot be parsed as a date, so every caller's trace line
-            // depends on a valid birthday.
-            DateTime dt = System.DateTime.Parse(row["BIRTHDAY"].ToString());
+            // A BIRTHDAY that cannot be parsed as a date is shown as the default date.
+            DateTime dt;
+            System.DateTime.TryParse(row["BIRTHDAY"].ToString(), out dt);
             string dbpisID = row["DBPISID"].ToString();
             int id = string.IsNullOrEmpty(dbpisID) ? 0 : System.Convert.ToInt32(dbpisID);
             return string.Format("{0} {1}, {2} ({3})", fn, ln, dt, id);
