@@ -233,9 +233,15 @@ namespace NormeZo.Tests
         [Fact]
         public void CheckDbLeavesTheShippedSchemaAtTheNewestVersion()
         {
+            // a client stored with a negative id is given a free positive one
+            string last = "Negative" + Environment.TickCount;
+            Query("insert into CLIENTS (CLIENTID, FIRSTNAME, LASTNAME) values (-3, 'Neg', @0)", last);
             DBManager.checkDB();
             DataTable meta = Query("select DB_VERSION from META where PROGRAM_NAME=@0", "EvdeTia Pro");
             Assert.Equal(DBManager.NewestDatabaseVersion, ((DataRow)Assert.Single(meta.Rows))[0]);
+            int id = Convert.ToInt32(((DataRow)Assert.Single(Query("select CLIENTID from CLIENTS where LASTNAME=@0", last).Rows))[0]);
+            Assert.True(id > 0);
+            DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", id);
         }
 
         [Fact]
@@ -245,14 +251,14 @@ namespace NormeZo.Tests
             string header = "Name;Startzeit;Name;" + string.Join(";", Enumerable.Range(2, 5).SelectMany(i => new[] { $"Schwerpunkt {i} X (mm)", $"Schwerpunkt {i} Y (mm)" }));
             string device = "TEST" + Environment.TickCount;
             File.WriteAllLines(file, new[] { header,
-                device + ";01.02.2020 10:00:00;Systemkalibrierung;1;2;3;4;5;6;7;8;9;10",
+                device + ";01.02.2020 10:00:00;Systemkalibrierung;1,5;2;3;4;5;6;7;8;9;10", // German decimal comma
                 device + ";01.02.2019 10:00:00;Systemkalibrierung;9;9;9;9;9;9;9;9;9;9",
                 device + "X;01.02.2020 10:00:00;Messung;1;2;3;4;5;6;7;8;9;10" });
             try
             {
                 DBManager.ImportCalibrationData(file);
                 // Columns 2..6 are MX/MY, LTX/LTY, RBX/RBY, LBX/LBY, RTX/RTY; the older row is left out.
-                Assert.Equal(new float[] { 1, 2, 3, 4, 7, 8, 9, 10, 5, 6 }, DBManager.getSystemCalibrationValues(device));
+                Assert.Equal(new float[] { 1.5f, 2, 3, 4, 7, 8, 9, 10, 5, 6 }, DBManager.getSystemCalibrationValues(device));
                 Assert.Empty(Query("select * from SYSTEMCALIBRATION where DEVICEID=@0", device + "X").Rows);
             }
             finally

@@ -868,7 +868,7 @@ namespace NormeZo
         fc = new FbCommand("update BB_READING_SCRIPT set CLIENT_ID = " + newID.ToString() + " where CLIENT_ID = " + oldID.ToString(), mgr._fbc);
         fc.ExecuteNonQuery();
       }
-      mgr.UpdateDB();
+      if (null != mgr._fbda) mgr.UpdateDB();
     }
     #endregion
 
@@ -1176,6 +1176,7 @@ namespace NormeZo
       catch (Exception ex)
       {
         Helper.Auxiliary.WriteLine(string.Format("DBManager.saveSession 200 : {0}", ex));
+        return false;
       }
 
       // InputDataStorage write
@@ -1439,7 +1440,7 @@ namespace NormeZo
             cexists = true;
             if (doSetImportMarker)
             {
-              string oldMarker = (string)dr_lokal["CUSTOMPATIENTID"];
+              string oldMarker = dr_lokal["CUSTOMPATIENTID"] as string;
               if ((oldMarker != null) && (oldMarker.Length > 0))
               {
                 dr_lokal["CUSTOMPATIENTID"] = oldMarker + "/ " + import_db_name;
@@ -2050,7 +2051,7 @@ namespace NormeZo
             float[] SysCalList = new float[NbSysCal];
             for (int i = 0; i < NbSysCal; i++)
             {
-              SysCalList[i] = float.Parse(values[idxMatrixElements[i]]);
+              SysCalList[i] = float.Parse(values[idxMatrixElements[i]], inputDate_culture);
             }
 
             //suchen nach identischer Geräte-ID

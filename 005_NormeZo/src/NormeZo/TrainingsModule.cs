@@ -1184,8 +1184,16 @@ namespace NormeZo
             // save played time in milliseconds
             gameSession.PlayedMilliseconds = _gameRunningTime.ElapsedMilliseconds;
 
-            // save data
-            DBManager.saveGameSession( ref x, gameSession);
+            // save data; a session that could not be saved is reported, as in the reading module
+            try
+            {
+                DBManager.saveGameSession( ref x, gameSession);
+            }
+            catch (ArgumentException)
+            {
+                NotifyForm.Show(Resource.S_ReadModule_SaveSessionError);
+                return;
+            }
 
             if (Program.DoCalcGamePositions && Program.UseStableSampleRate ||
                 Properties.Settings.Default.DoExportNewData)
