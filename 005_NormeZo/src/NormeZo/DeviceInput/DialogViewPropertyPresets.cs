@@ -89,9 +89,9 @@ namespace NormeZo.DeviceInput
                 return;
             }
 
-            foreach (string item in _listBoxPresets.SelectedItems) // create a new list, so that no collection is modified
-                RemovablePresets.Add(item);
-            foreach (string item in RemovablePresets)
+            List<string> selectedPresets = _listBoxPresets.SelectedItems.Cast<string>().ToList(); // create a new list, so that no collection is modified
+            RemovablePresets.AddRange(selectedPresets);
+            foreach (string item in selectedPresets)
             {
                 if (_listBoxPresets.Items.Contains(item))
                     _listBoxPresets.Items.Remove(item);
@@ -278,6 +278,7 @@ namespace NormeZo.DeviceInput
                 }
             }
             this.PresetName = newName;
+            RemovablePresets.RemoveAll(name => name == newName); // added again after a removal: no longer removable
             newProp.Name = newName;
 
             int index = _presetList.FindIndex(p => p.Name == newName);
