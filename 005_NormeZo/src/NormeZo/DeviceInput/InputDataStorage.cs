@@ -52,7 +52,15 @@ namespace NormeZo.DeviceInput
             {
                 if (isWhat == false)
                 {
-                    NewSampleEvent.BeginInvoke(this, new InputDataNewSampleEventArgs(this.UniqueID, sample), null, null);
+                    InputDataNewSampleEventArgs args = new InputDataNewSampleEventArgs(this.UniqueID, sample);
+                    foreach (InputDataNewSampleEventHandler h in NewSampleEvent.GetInvocationList())
+                    {
+                        h.BeginInvoke(this, args, ar =>
+                        {
+                            try { h.EndInvoke(ar); }
+                            catch (Exception ex) { Helper.Auxiliary.logprint(11, "InputDataStorageChannel.OnNewSampleEvent : handler error " + ex.Message); }
+                        }, null);
+                    }
                 }
                 else
                 {
