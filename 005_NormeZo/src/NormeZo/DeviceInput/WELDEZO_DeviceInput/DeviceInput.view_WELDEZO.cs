@@ -78,12 +78,12 @@ namespace NormeZo.DeviceInput.WELDEZO_DeviceInput {
         _cbFavorites.Items.Clear();
         _cbFavorites.Items.AddRange(favDescriptions.ToArray());
         // With a single favorite it is picked automatically. Otherwise the old index is restored,
-        // and that index can be -1 or out of range if the list shrank.
+        // or the selection is cleared to -1 if the list shrank below it.
         if (favDescriptions.Count == 1) {
           _cbFavorites.SelectedIndex = 0;
         }
         else {
-          _cbFavorites.SelectedIndex = lastSelectedIndex;  // keep last selection
+          _cbFavorites.SelectedIndex = (lastSelectedIndex < favDescriptions.Count) ? lastSelectedIndex : -1;  // keep last selection
         }
       }
       // The clear earlier in this method, followed by these adds, keeps this list from growing on
