@@ -98,10 +98,9 @@ namespace NormeZo.DeviceInput.WELDEZO_DeviceInput {
     /// </summary>
     private void lookForNewSamples_Tick(object sender, System.Timers.ElapsedEventArgs e) {
 
-      // Both bounds apply: the manager may report more channels than the current favorite mapped,
-      // and the map may hold more entries than the device currently delivers. Indices at or above
-      // the smaller count are not polled on this tick.
-      int maxCh = Math.Min(_weldezoManager.NbChannels, _channelIdList.Count);  // avoid null-pointer
+      // Only the device channel count bounds the loop, because mapped indices need not be
+      // contiguous from zero; indices without a map entry are skipped below.
+      int maxCh = _weldezoManager.NbChannels;
 
       for (int j = 0; j < maxCh; j++) {
         if (_weldezoManager.MsgChannelNewSamples(j) == true) {
