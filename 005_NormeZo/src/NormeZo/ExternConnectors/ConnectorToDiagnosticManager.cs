@@ -139,8 +139,16 @@ namespace NormeZo.ExternConnectors
                 _fileNameProcessed = fileNames[0];
                 _isBusy = true;
                 // A missing element leaves the matching field at its value from new Client(0); a
-                // file that cannot be opened throws out of the tick with _isBusy still true.
-                _requestedClient = parseDiagnosticManagerReceiveFile();
+                // file that cannot be opened yet is left for a later tick.
+                try
+                {
+                    _requestedClient = parseDiagnosticManagerReceiveFile();
+                }
+                catch (IOException)
+                {
+                    _isBusy = false;
+                    return;
+                }
                 Trace.WriteLine($"{DateTime.Now}: ConnectorToDiagnosticManager.tickFunction 200 : requested client:{_requestedClient}");
                 if (!IsActiveClient(_requestedClient))
                 {
@@ -178,10 +186,15 @@ namespace NormeZo.ExternConnectors
                 return;
             }
             string[] fileNames = Directory.GetFiles(HandshakeDirectory, "ifdm*.xml");
-            // The number is the count of existing ifdm files, so with ifdm000 and ifdm001 present
-            // the next is ifdm002; if a lower number is missing, an existing file gets that name
-            // and is overwritten.
-            string fileName = HandshakeDirectory + @"\" + "ifdm"+fileNames.Length.ToString("000")+".xml";
+            // The number starts at the count of existing ifdm files, so with ifdm000 and ifdm001
+            // present the next is ifdm002; a number already in use is skipped.
+            int fileNumber = fileNames.Length;
+            string fileName = HandshakeDirectory + @"\" + "ifdm"+fileNumber.ToString("000")+".xml";
+            while (File.Exists(fileName))
+            {
+                fileNumber++;
+                fileName = HandshakeDirectory + @"\" + "ifdm"+fileNumber.ToString("000")+".xml";
+            }
             Trace.WriteLine($"{DateTime.Now}: ConnectorToDiagnosticManager.createDiagnosticManagerSendFile 010: write file: {fileName}");
             Trace.WriteLine($"{DateTime.Now}: ConnectorToDiagnosticManager.createDiagnosticManagerSendFile 011: client: {_activeClient}");
             var settings = new XmlWriterSettings();
@@ -258,7 +271,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("LastName");
+                readToElement(reader, "LastName");
                 client.LastName = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -266,7 +279,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("BirthDate");
+                readToElement(reader, "BirthDate");
                 client.BirthDayAsString = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -274,7 +287,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("Gender");
+                readToElement(reader, "Gender");
                 string gender=reader.ReadElementContentAsString();
                 // Inbound words map to the codes "m" and "w", while outbound writes the words
                 // "Male" and "Female".
@@ -286,7 +299,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("Address1");
+                readToElement(reader, "Address1");
                 // The name check stops a missing optional element from being taken when
                 // ReadToFollowing ends at end of file.
                 if (reader.Name == "Address1") client.Street = reader.ReadElementContentAsString();
@@ -296,7 +309,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("Address2");
+                readToElement(reader, "Address2");
                 if (reader.Name == "Address2") client.Housenumber = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -304,7 +317,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("City");
+                readToElement(reader, "City");
                 if (reader.Name == "City") client.City = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -312,7 +325,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("ZipCode");
+                readToElement(reader, "ZipCode");
                 if (reader.Name == "ZipCode") client.ZipCode = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -320,7 +333,7 @@ namespace NormeZo.ExternConnectors
             }
             try
             {
-                reader.ReadToFollowing("PersonNumber");
+                readToElement(reader, "PersonNumber");
                 if (reader.Name == "PersonNumber") client.CustomClientID = reader.ReadElementContentAsString();
             }
             catch (Exception)
@@ -329,6 +342,12 @@ namespace NormeZo.ExternConnectors
             reader.Close();
             Trace.WriteLine($"{DateTime.Now}: ConnectorToDiagnosticManager.parseDiagnosticManagerReceiveFile 999: client:{client}");
             return client;
+        }
+
+        private static void readToElement(XmlReader reader, string name)
+        {
+            if (reader.NodeType == XmlNodeType.Element && reader.Name == name) return;
+            reader.ReadToFollowing(name);
         }
 
         internal void RequestFullfilled()
