@@ -266,6 +266,8 @@ namespace NormeZo.ExternConnectors
 
             // Data arriving in pieces is joined here. A tag split across two receives is matched
             // once it is complete.
+            lock (_cmdInBufLock)
+            {
             _commandInputBuffer += cmd;
 
             while (_commandInputBuffer.Length > 0)
@@ -309,12 +311,20 @@ namespace NormeZo.ExternConnectors
                     }
                 }
 
-                // Anything other than a leading start or stop tag stays in the buffer. This
-                // includes a partial tag or an unknown tag.
+                // Text in front of a later start or stop tag is dropped. Otherwise it stays in the
+                // buffer. This includes a partial tag or an unknown tag.
                 if (!handled)
                 {
-                    break;
+                    int posStartTag = _commandInputBuffer.IndexOf("<start/>");
+                    int posStopTag = _commandInputBuffer.IndexOf("<stop/>");
+                    int posNext = posStartTag == -1 ? posStopTag : (posStopTag == -1 ? posStartTag : Math.Min(posStartTag, posStopTag));
+                    if (posNext <= 0)
+                    {
+                        break;
+                    }
+                    _commandInputBuffer = _commandInputBuffer.Remove(0, posNext);
                 }
+            }
             }
             TraceLog(string.Format("commandReceived 999 9"));
         }
@@ -418,6 +428,8 @@ namespace NormeZo.ExternConnectors
                     return;
                 }
 
+                lock (_cmdInBufLock)
+                {
                 string startTag = "<" + _waitingTag + ">";
                 string stopTag = "</" + _waitingTag + ">";
                 string oneTag = "<" + _waitingTag + "/>";
@@ -459,6 +471,7 @@ namespace NormeZo.ExternConnectors
                     }
                     TraceLog(string.Format("waitForAnswer 999 9b", DateTime.Now));
                     return;
+                }
                 }
             }
         }
