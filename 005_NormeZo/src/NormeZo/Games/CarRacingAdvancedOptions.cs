@@ -317,7 +317,7 @@ namespace NormeZo.Games
             _carRacingOptions.Margin = new System.Windows.Forms.Padding(4);
             _carRacingOptions.Name = "_carRacingOptions";
             _carRacingOptions.Padding = new System.Windows.Forms.Padding(4);
-            _carRacingOptions.Size = new System.Drawing.Size(416, 121);
+            _carRacingOptions.Size = new System.Drawing.Size(416, 252);
             _carRacingOptions.TabIndex = 12;
             _carRacingOptions.TabStop = false;
             _carRacingOptions.Text = "CarRacingOptions";
@@ -548,7 +548,7 @@ namespace NormeZo.Games
             Controls.Add(_carRacingOptions);
             Margin = new System.Windows.Forms.Padding(5);
             Name = "CarRacingAdvancedOptions";
-            Size = new System.Drawing.Size(432, 492);
+            Size = new System.Drawing.Size(432, 623);
             Load += new EventHandler(CarRacingAdvancedOptions_Load);
             Controls.SetChildIndex(soundCheck, 0);
             Controls.SetChildIndex(_carRacingOptions, 0);
