@@ -445,9 +445,9 @@ namespace NormeZo.Tests
         }
 
         [Theory]
-        [InlineData(typeof(StreetPolicePlusGame), "_vehicels", 0.05f, 0f)] // streets in a cross, vehicles met by their box
-        [InlineData(typeof(StreetPoliceGame), "_vehicles", 0.5f, 0.5f)] // streets in an X, vehicles met by their turned outline
-        public void StreetPoliceCountsStreetTimeAndScoresForTheVehiclesItSendsOff(Type type, string vehicles, float offStreetX, float reach)
+        [InlineData(typeof(StreetPolicePlusGame), "_vehicels", 0.05f, false)] // streets in a cross, vehicles met by their box
+        [InlineData(typeof(StreetPoliceGame), "_vehicles", 0.5f, true)] // streets in an X, vehicles met by their turned outline
+        public void StreetPoliceCountsStreetTimeAndScoresForTheVehiclesItSendsOff(Type type, string vehicles, float offStreetX, bool byOutline)
         {
             MBP_Addon1Game police = addOnGame(type);
             configureAndStart(police, panel => pointGoal(panel, 2));
@@ -460,11 +460,14 @@ namespace NormeZo.Tests
                 Assert.Equal(500, police.TimeOffField.MilliSeconds);
                 Assert.Equal(0, police.TimeOnField.MilliSeconds);
 
-                // The policeman (his corner) at a waiting vehicle's corner or middle: it drives off, and leaving the field scores.
+                // The policeman (his corner) at a waiting vehicle's corner or in its outline: it drives off, and leaving the field scores.
                 var waiting = field<System.Collections.Generic.LinkedList<GameEntity>>(police, vehicles);
+                // In the turned outline: the middle of three of its corners (in pixels).
+                Func<GameEntity, PointF> meet = v => !byOutline ? v.Position : new PointF(
+                    (v.CollisionRectangle.leftTop.X + v.CollisionRectangle.rightTop.X + v.CollisionRectangle.rightBottom.X) / 3f / size.Width,
+                    (v.CollisionRectangle.leftTop.Y + v.CollisionRectangle.rightTop.Y + v.CollisionRectangle.rightBottom.Y) / 3f / size.Height);
                 Assert.True(playsUntilItStops(police, size, 50, 1000, () => waiting.Where(v => v.Direction.IsEmpty)
-                    .Select(v => (PointF?)(v.Position + new SizeF(reach * v.Sprite.Width / size.Width, reach * v.Sprite.Height / size.Height)))
-                    .FirstOrDefault() ?? new PointF(0.5f, 0.5f)));
+                    .Select(v => (PointF?)meet(v)).FirstOrDefault() ?? new PointF(0.5f, 0.5f)));
                 Assert.Equal(2, police.EndingScore);
                 Assert.True(police.TimeOnField.MilliSeconds > 0);
             }

@@ -188,17 +188,17 @@ namespace NormeZo.Games
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     g.DrawImage(bmp, new Rectangle(Point.Empty, newImageWithoutRot.Size), 0, 0, bmp.Width, bmp.Height, GraphicsUnit.Pixel, attributes);
 
+                    g.Dispose();
+                    bmp.Dispose();
+
                     if (!UseOldRotation)
                     {
                         // RotateImage returns a new bitmap sized to the rotated bounds, so the
-                        // result can be bigger than the requested size, and g still draws on the
-                        // earlier bitmap.
-                        newImageWithoutRot = RotateImage(newImageWithoutRot, Rotation);
+                        // result can be bigger than the requested size.
+                        Bitmap unrotated = newImageWithoutRot;
+                        newImageWithoutRot = RotateImage(unrotated, Rotation);
+                        unrotated.Dispose();
                     }
-
-                    g.DrawImage(newImageWithoutRot, 0, 0);
-
-                    g.Dispose();
                 }
 
                 return newImageWithoutRot;
@@ -360,9 +360,10 @@ namespace NormeZo.Games
                 newPoints[i] = rotatePoint(rotationPoint, theta, new Point(oldPoints[i].X, oldPoints[i].Y));
                 if (theta != 0)
                 {
-                    // With a rotation the corners are also shifted right by half the image width,
-                    // which the unrotated case does not do.
-                    newPoints[i].Offset(new Point((int)(position.X + rotationPoint.X), (int)(position.Y)));
+                    // Draw() places the rotated bounds at position with the sprite turned about
+                    // their centre, so the corners move by half the growth of the bounds.
+                    Rectangle rotatedBounds = boundingBox(img, getRotationMatrix(img, theta));
+                    newPoints[i].Offset(new Point((int)(position.X) + rotatedBounds.Width / 2 - rotationPoint.X, (int)(position.Y) + rotatedBounds.Height / 2 - rotationPoint.Y));
                 }
                 else
                 {
