@@ -185,14 +185,13 @@ namespace NormeZo.Games
                 //Test if ComboBox control
             else if (pair.Value.GetType() == typeof(ComboBox))
             {
-                // Only IndexOutOfRangeException is caught here, so a non-numeric stored difficulty
-                // or an index the combo box rejects with another exception type propagates to the
-                // caller.
+                // Only ArgumentOutOfRangeException is caught here, so an index outside the items is
+                // ignored while a non-numeric stored difficulty propagates to the caller.
                 try
                 {
                     (pair.Value as ComboBox).SelectedIndex = int.Parse(optionsFromDB.Element(pair.Key).Value);
                 }//try
-                catch (IndexOutOfRangeException)
+                catch (ArgumentOutOfRangeException)
                 {
                 }//catch
             }//if
