@@ -323,10 +323,10 @@ namespace NormeZo.Games
                         _timeCollided = 0;
                     }
                     // When the hold time is reached, a point is scored and the target moves on.
-                    // _timeCollided is not reset here, but the target has moved, so the next frame
-                    // usually leaves contact and the next call resets it to -1.
+                    // _timeCollided is reset to -1, so holding starts over for the next target.
                     if (_timeCollided >= _targetTimeCollided)
                     {
+                        _timeCollided = -1;
                         addScore(1);
 
                         // A fresh Random per hit is seeded from the clock.
