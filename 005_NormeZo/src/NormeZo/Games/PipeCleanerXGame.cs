@@ -572,10 +572,9 @@ namespace NormeZo.Games
                 new Point(0, size.Height + (int)(0.11f*size.Height*_levelScaling)),
                 new Point(size.Width + (int)(0.125f*size.Width*_levelScaling), 0)
                 });
-            // Unlike drawing and collisions, the player box here uses the raw sprite size, with no
-            // window scale or sprite-size option. The track test can therefore differ from what is
-            // drawn.
-            Rectangle playerPos = new Rectangle((int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height), _player.Sprite.Width, _player.Sprite.Height);
+            // Like drawing and collisions, the player box here uses the sprite size scaled by the
+            // window scale and the sprite-size option, so the track test matches what is drawn.
+            Rectangle playerPos = new Rectangle((int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height), (int)(_player.Sprite.Width * _smallerSideScaling * _spriteScaling), (int)(_player.Sprite.Height * _smallerSideScaling * _spriteScaling));
             if (squareA.contains(playerPos) || squareB.contains(playerPos))
             {
                 return true;
