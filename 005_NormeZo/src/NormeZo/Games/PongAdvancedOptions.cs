@@ -70,10 +70,10 @@ namespace NormeZo.Games
                 if (Int32.TryParse(_upperSideMask.Text, out val))
                 {
                     // A value below 1 is raised to 1 before the trackbar minimum is applied, e.g.
-                    // "0" or "-4" becomes 1. A value above the trackbar maximum of 30 is not
-                    // clamped here, so setting Value would throw.
+                    // "0" or "-4" becomes 1. A value above the trackbar maximum is lowered to
+                    // that maximum.
                     val = Math.Max(1, val);
-                    _upperSideTrack.Value = Math.Max(_upperSideTrack.Minimum, val);
+                    _upperSideTrack.Value = Math.Min(_upperSideTrack.Maximum, Math.Max(_upperSideTrack.Minimum, val));
                 }
             }
             else if (sender == _upperSideTrack)
@@ -98,7 +98,7 @@ namespace NormeZo.Games
                 if (Int32.TryParse(_lowerSideMask.Text, out val))
                 {
                     val = Math.Max(1, val);
-                    _lowerSideTrack.Value = Math.Max(_lowerSideTrack.Minimum, val);
+                    _lowerSideTrack.Value = Math.Min(_lowerSideTrack.Maximum, Math.Max(_lowerSideTrack.Minimum, val));
                 }
             }
             else if (sender == _lowerSideTrack)
