@@ -20,6 +20,8 @@ namespace NormeZo.Games
         private GameEntity _ballcanon;//the ball canon at the top of the screen
         private List<GameEntity>_balls;//falling balls
         private List<GameEntity>_unusedDropList = new List<GameEntity>();
+        private readonly object _dropListLock = new object(); // guards _unusedDropList between the game loop and the top-up thread
+        private volatile bool _dropFillRunning; // true while a top-up thread is running
         private const int MaxDropsOnScreen = 10;  // maximal number of falling drops that can be seen at the ecreen at once
         private int _totalScore;  //total score that the player reached
         private int _droppedBalls; //how many balls the player did not catch
@@ -100,7 +102,14 @@ namespace NormeZo.Games
         /// </summary>
         public void DoWork()
         {
-            fillNewDropList();
+            try
+            {
+                fillNewDropList();
+            }
+            finally
+            {
+                _dropFillRunning = false;
+            }
         }
 
 
@@ -113,7 +122,8 @@ namespace NormeZo.Games
             // Each call grows the pool by exactly five drops.
             for (int i = 0; i < 5; i++)
             {
-                _unusedDropList.Add(createNewDrop());
+                GameEntity drop = createNewDrop();
+                lock (_dropListLock) { _unusedDropList.Add(drop); }
             }
         }
         /// <summary>
@@ -123,12 +133,14 @@ namespace NormeZo.Games
         {
             // Below 40 pooled drops the pool keeps growing; from 40 on, existing drops are reused
             // in a cycle.
+            lock (_dropListLock)
             if (_unusedDropList.Count < 40)
             {
                 // Starts a background top-up when fewer than five unused drops are left, so later
                 // calls do not have to build sprites on the game loop.
-                if (_unusedDropList.Count - _nextUnusedDrop < 5)
+                if (_unusedDropList.Count - _nextUnusedDrop < 5 && !_dropFillRunning)
                 {
+                    _dropFillRunning = true;
                     Thread k = new Thread(DoWork);
                     k.Start();
                 }
@@ -614,6 +626,7 @@ namespace NormeZo.Games
                     //list is filled up with some drops when the game starts
                     
                     fillNewDropList();
+                    _dropFillRunning = true;
                     Thread t = new Thread(DoWork);
                     t.Start();
                     // The first turn of the cannon is blocked for the first 500 ms.
@@ -641,7 +654,7 @@ namespace NormeZo.Games
             this._ballcanon = null;
             this._balls = null;
             // The pool is emptied so a new load starts from zero pooled drops.
-            this._unusedDropList.Clear();
+            lock (_dropListLock) { this._unusedDropList.Clear(); }
         }
       ///<summary>
       ///Starts the game.
