@@ -643,7 +643,7 @@ namespace NormeZo.Games
             // 
             // _circleSize
             // 
-            this._circleSize.Enabled = false;
+            this._circleSize.Enabled = true;
             this._circleSize.Location = new System.Drawing.Point(93, 62);
             this._circleSize.Margin = new System.Windows.Forms.Padding(4);
             this._circleSize.Maximum = new decimal(new int[] {
