@@ -1303,12 +1303,12 @@ namespace NormeZo.Games
             float LengthLine1 = Line1.length();
             // The interpolation factor along each lane segment is based on the vertical distance
             // from the segment's top point to the car's track Y.
-            float r1 = ((Line1.multiply((Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)))).length() / LengthLine1);
+            float r1 = (Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point1.toPoint().Y - Point3.toPoint().Y);
             PointF leftPointOnLine = Point1.add(Line1.multiply(r1)).toPoint();
 
             Vector2 Line2 = Point4.substract(Point2).multiply(1);//Richtungsektor
             float LengthLine2 = Line2.length();
-            float r2 = ((Line2.multiply((Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)))).length() / LengthLine2);
+            float r2 = (Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point2.toPoint().Y - Point4.toPoint().Y);
             PointF rightPointOnLine = Point2.add(Line2.multiply(r2)).toPoint();
 
             // Checks the car's X plus 0.05 against the two lane edges at the car's height.
@@ -1537,12 +1537,12 @@ namespace NormeZo.Games
 
                 Vector2 Line1 = Point3.substract(Point1).multiply(1);
                 float LengthLine1 = Line1.length();
-                float r1 = ((Line1.multiply((Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)))).length() / LengthLine1);
+                float r1 = (Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point1.toPoint().Y - Point3.toPoint().Y);
                 PointF leftPointOnLine = Point1.add(Line1.multiply(r1)).toPoint();
 
                 Vector2 Line2 = Point4.substract(Point2).multiply(1);
                 float LengthLine2 = Line2.length();
-                float r2 = ((Line2.multiply((Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)))).length() / LengthLine2);
+                float r2 = (Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point2.toPoint().Y - Point4.toPoint().Y);
                 PointF rightPointOnLine = Point2.add(Line2.multiply(r2)).toPoint();
 
                 // The skier X is logged with the same 0.05 offset that the on-track test uses.
