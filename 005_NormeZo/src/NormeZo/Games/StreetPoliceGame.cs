@@ -843,8 +843,8 @@ namespace NormeZo.Games
                     x4 = x4 / (float)sizeTrack.Width;
                     y4 = y4 / (float)sizeTrack.Height;
                     
-                    _allActors.addInfo(timeStep, "Car" + dirtIDCounter,
-                        new string[] { "C" + dirtIDCounter + "-X1", "C" + dirtIDCounter + "-Y1", "C" + dirtIDCounter + "-X2", "C" + dirtIDCounter + "-Y2", "C" + dirtIDCounter + "-X3", "C" + dirtIDCounter + "-Y3", "C" + dirtIDCounter + "-X4", "C" + dirtIDCounter + "-Y4" },
+                    _allActors.addInfo(timeStep, "Car" + Vehicle.uniqeName,
+                        new string[] { "C" + Vehicle.uniqeName + "-X1", "C" + Vehicle.uniqeName + "-Y1", "C" + Vehicle.uniqeName + "-X2", "C" + Vehicle.uniqeName + "-Y2", "C" + Vehicle.uniqeName + "-X3", "C" + Vehicle.uniqeName + "-Y3", "C" + Vehicle.uniqeName + "-X4", "C" + Vehicle.uniqeName + "-Y4" },
                         new string[] { x1+"", y1+"", x2 + "", y2 + "", x3 + "", y3 + "", x4 + "", y4 + "" }
                         );
                 }
