@@ -780,7 +780,7 @@ namespace NormeZo.Games {
                 LevelScaling = (int)properties["LevelScaling"];
             }
             if (properties.ContainsKey("SpawnDelay")) {
-                SpawnFactor = (int)properties["SpawnDelay"];
+                SpawnDelay = (int)properties["SpawnDelay"];
             }
             if (properties.ContainsKey("WarningSound") && (bool)properties["WarningSound"]) {
                 WarningSound = 1;
@@ -789,7 +789,7 @@ namespace NormeZo.Games {
                 BGSound = 1;
             }
             if (properties.ContainsKey("CarsColliding") && (bool)properties["CarsColliding"]) {
-                SpawnFactor = 1;
+                CarsColliding = 1;
             }
             SpawnFactor *= getComparisonParameter("SPPG_SpawnFactor", -13.791524F);
             LevelScaling *= getComparisonParameter("SPPG_LevelScaling", 8.956504F);
