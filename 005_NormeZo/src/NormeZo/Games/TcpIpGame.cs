@@ -152,13 +152,19 @@ namespace NormeZo.Games
 
             // wait for other side, since SOCKETS are blocking in .NET ;/
             TraceLog( String.Format("start 100", DateTime.Now));
-            // Blocks the calling thread in 100 ms steps with no timeout; if the game never
-            // connects this loop never returns.
-            while (!_connector.IsConnected)
+            // Blocks the calling thread in 100 ms steps with no timeout; it ends early only if
+            // the started game process has exited.
+            while (!_connector.IsConnected && !(_externGameProcess != null && _externGameProcess.HasExited))
                {
                System.Threading.Thread.Sleep(100);
                }// wait
             TraceLog( String.Format("start 199", DateTime.Now));
+            if (!_connector.IsConnected)
+               {
+               TraceLog( "start 110 : ERROR : NOT CONNECTED");
+               _connector.finalize(); // frees both ports for the next start
+               return;
+               }
             }// not connected
          TraceLog( String.Format("start 200", DateTime.Now));
 
@@ -203,7 +209,10 @@ namespace NormeZo.Games
 
          // Position is normalised to 0..1; e.g. X = 0.5 on a 400 px wide area with a 25 px sprite
          // draws at 200 - 12 = 188.
-         graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
+         if (_player != null)
+            {
+            graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
+            }
          }// draw
 
       // Unloads Game
