@@ -130,11 +130,12 @@ namespace NormeZo.HEG
             base.stopRecording();
 
             // After recording, the controls follow the "used" flag. This sets the list and LED
-            // bar, and enableControls further narrows the buttons on the next state change.
+            // bar, and enableControls then narrows the buttons to the connection state.
             foreach (Control item in _controlsDisabledDuringRecording)
             {
                 item.Enabled = Manager.IsUsed;
             }
+            enableControls();
 
 
 
@@ -306,7 +307,7 @@ namespace NormeZo.HEG
         }
 
         /// <summary>
-        /// Remembers the selected row index so that the battery timer updates that row. An empty
+        /// Remembers the selected row index. An empty
         /// result tells startConnecting to do nothing.
         /// </summary>
         internal string getNameOfChosenSensor()
@@ -480,17 +481,25 @@ namespace NormeZo.HEG
             {
                 Invoke(new Action(() =>
                 {
-                    // Writes to the row chosen at connect time. After auto-connect the index is
-                    // left at its default, so row 0 is updated.
-                    _sensorsListView.Items[_ixActiveSensor].SubItems[1].Text = batteryvalue.ToString() + "%";
+                    // Writes to the row whose name matches the active sensor.
+                    setActiveSensorBattery(batteryvalue);
 
                 }));
             }
             else
             {
-                _sensorsListView.Items[_ixActiveSensor].SubItems[1].Text = batteryvalue.ToString() + "%";
+                setActiveSensorBattery(batteryvalue);
             }
 
+        }
+
+        private void setActiveSensorBattery(double batteryvalue)
+        {
+            foreach (ListViewItem item in _sensorsListView.Items)
+            {
+                if (item.Text == HegManager.ActiveSensor.SensorName)
+                    item.SubItems[1].Text = batteryvalue.ToString() + "%";
+            }
         }
 
         /// <summary>
