@@ -130,17 +130,17 @@ namespace NormeZo.HEG
             Type = sensorType;
         }
 
-        public async System.Threading.Tasks.Task<double> getBatteryValue()
+        public async System.Threading.Tasks.Task<double> getBatteryValue(int nbRetries = 10)
         {
             if (_isDisconnecting)
                 return 0;
 
-            _bluetoothLeDevice = await BluetoothLEDevice.FromIdAsync(SensorId);
-            _service = await _bluetoothLeDevice.GetGattServicesAsync();
+            BluetoothLEDevice batteryDevice = await BluetoothLEDevice.FromIdAsync(SensorId);
+            GattDeviceServicesResult batteryServices = await batteryDevice.GetGattServicesAsync();
 
-            if (_service.Status == GattCommunicationStatus.Success)
+            if (batteryServices.Status == GattCommunicationStatus.Success)
             {
-                var services = _service.Services;
+                var services = batteryServices.Services;
 
                 // Usual Service UUID
                 GattDeviceService batteryService = services.FirstOrDefault(y => y.Uuid.ToString() == HEG_Service_battery);
@@ -169,19 +169,21 @@ namespace NormeZo.HEG
                             }
                             // The device and service are disposed only on the successful
                             // characteristic path.
-                            _bluetoothLeDevice.Dispose();
+                            batteryDevice.Dispose();
                             batteryService.Dispose();
                         }
                     }
                 }
                 catch
                 {
-                    // On any exception the read is retried after 500 ms by blocking on a new call,
-                    // with no limit on the number of retries.
-                    System.Threading.Tasks.Task.Delay(500).Wait();
-                    System.Threading.Tasks.Task<double> experimenttask = getBatteryValue();
-                    experimenttask.Wait();
-                    return experimenttask.Result;
+                    // On any exception the read is retried after 500 ms by awaiting a new call, at
+                    // most nbRetries times, until it succeeds or the sensor is disconnecting; after
+                    // that the last value read is returned.
+                    if (nbRetries == 0)
+                        return BatteryState;
+                    await System.Threading.Tasks.Task.Delay(500);
+                    System.Threading.Tasks.Task<double> experimenttask = getBatteryValue(nbRetries - 1);
+                    return await experimenttask;
                 }
             }
 
