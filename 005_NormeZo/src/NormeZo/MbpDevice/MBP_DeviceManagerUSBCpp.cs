@@ -161,7 +161,10 @@ namespace NormeZo.MbpDevice
             // to the polling thread of the reading loop.
             if (m.Msg == 0x468) // MBPComPortDll_MsgNewDataAvailable: Das Gerät hat neue Daten gelesen und bereitgestellt
             {
-                _mbpComDevice.InvokeDataReceived();
+                if (_mbpComDevice != null)
+                {
+                    _mbpComDevice.InvokeDataReceived();
+                }
             }
 
             // 0x0219 is WM_DEVICECHANGE. It is forwarded so the native library can detect plugging
