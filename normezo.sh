@@ -41,7 +41,7 @@ create_db "$OUT/database.fdb" "$ROOT/005_NormeZo/database.sql"
 set_registry "SOFTWARE\\Normefen\\EvdeTia Pro\\$SHORT_VERSION" DatabaseHost=127.0.0.1 "DatabaseFile=$OUT/database.fdb"
 
 case "${1:-}" in
-  test)  MONO_IOMAP=all timeout 1800 xvfb-run -a dotnet test NormeZo.sln --no-build ;;
+  test)  LD_PRELOAD="$ROOT/tests/NormeZo.Tests/bin/Debug/net48/libSerialLine.so" MONO_IOMAP=all timeout 1800 xvfb-run -a dotnet test NormeZo.sln --no-build ;;
   start) cd "$OUT" && MONO_IOMAP=all exec mono NormeZo.exe ;;
   *) echo "usage: $0 test|start" >&2; exit 2 ;;
 esac

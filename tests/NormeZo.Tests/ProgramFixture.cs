@@ -65,14 +65,30 @@ namespace NormeZo.Tests
         private const System.Reflection.BindingFlags Hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         private static readonly System.Reflection.FieldInfo PortName = typeof(MbpDevice.MbpDeviceManagerUSB).GetField("_comPortName", Hidden);
 
+        [System.Runtime.InteropServices.DllImport("libc")] private static extern int posix_openpt(int flags);
+        [System.Runtime.InteropServices.DllImport("libc")] private static extern int grantpt(int fd);
+        [System.Runtime.InteropServices.DllImport("libc")] private static extern int unlockpt(int fd);
+        [System.Runtime.InteropServices.DllImport("libc")] private static extern IntPtr ptsname(int fd);
+
+        /// <summary>
+        /// The board's serial port: a pseudo-terminal, whose other end stays open for the run
+        /// (stubs/SerialLine lets Mono open it as a serial port).
+        /// </summary>
+        private static readonly Lazy<string> BoardPort = new Lazy<string>(() =>
+        {
+            int master = posix_openpt(0x102); // O_RDWR | O_NOCTTY
+            grantpt(master);
+            unlockpt(master);
+            return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptsname(master));
+        });
+
         /// <summary>
         /// The board arrives as its USB arrival path makes it: findOurMbpComPort names its port, then
-        /// ConnectToMbpDevice makes the port object that IsDevicePresent asks for (its Open fails here,
-        /// which the code allows).
+        /// ConnectToMbpDevice opens it and starts receiving.
         /// </summary>
         public static void BoardArrives()
         {
-            PortName.SetValue(Program.MainWnd.BalanceBoard, "/dev/ttyACM-normezo-test");
+            PortName.SetValue(Program.MainWnd.BalanceBoard, BoardPort.Value);
             Ui(() => typeof(MbpDevice.MbpDeviceManager).GetMethod("ConnectToMbpDevice", Hidden).Invoke(Program.MainWnd.BalanceBoard, null));
         }
 

@@ -179,10 +179,12 @@ namespace NormeZo.MbpDevice
                         Trace.WriteLine("Open Comport Exception:");
                         Trace.WriteLine(ex.Message);
                         Trace.WriteLine(ex.StackTrace);
+                        _comPort = null;
+                        return false;
                     }
                 }
-                // Receiving starts even when Open threw. The 3000 ms time-out timer then covers
-                // the case where no data arrives.
+                // Receiving starts only once the port is open. The 3000 ms time-out timer then
+                // covers the case where no data arrives.
                 startReceiving(3000);
                 return true;
             }
@@ -576,7 +578,10 @@ namespace NormeZo.MbpDevice
                     {
                         if (DataRecieved != null)
                         {
-                            DataRecieved.BeginInvoke(this, new DataRecievedEventArgs(buffer[i], buffer[i + 1]), null, null);
+                            foreach (DataRecievedEventHandler handler in DataRecieved.GetInvocationList())
+                            {
+                                handler.BeginInvoke(this, new DataRecievedEventArgs(buffer[i], buffer[i + 1]), null, null);
+                            }
                         }
                     }
                 }
