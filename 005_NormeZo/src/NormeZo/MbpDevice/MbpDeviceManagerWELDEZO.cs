@@ -22,8 +22,8 @@ namespace NormeZo.MbpDevice
 
         private static float[] m_lastValues = new float[2];
         /// <summary>
-        /// Static, so once set it stops the loop for every instance, and a thread started by a
-        /// later instance ends at once.
+        /// Static, so once set it stops the loop for every instance; a later instance clears it
+        /// before starting its thread.
         /// </summary>
         private static bool m_doStopThread = false;
         private static short m_statusWELDEZO;
@@ -70,6 +70,7 @@ namespace NormeZo.MbpDevice
                 m_weldezoDataReceived += new DataRecievedEventHandler(_mbpComDevice_DataRecieved);
                 _isDeviceFoundAndConnected = true;
 
+                m_doStopThread = false;
                 m_weldezoThread = new Thread(WELDEZOLoop);
                 m_weldezoThread.IsBackground = true;
                 m_weldezoThread.Start();
