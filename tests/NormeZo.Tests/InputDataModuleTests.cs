@@ -80,7 +80,7 @@ namespace NormeZo.Tests
                 Assert.Equal(125.0, mbp.getChannelByUniqueID("MBP001").Frequency);
                 Assert.Equal(new[] { 0f, -10f, -10f }, values(mbp, "MBP001"));
                 Assert.Equal(new[] { 0f, 0f, 10f }, values(mbp, "MBP002"));
-                Assert.Equal(new[] { 0f, 10f, 10f }, values(mbp, "MBP003"));
+                Assert.Equal(new[] { 0f, 1250f, 1250f }, values(mbp, "MBP003")); // 10 mm in one sample at 125 Hz
                 Assert.Equal(new[] { 0f, 10f, (float)Math.Sqrt(200) }, values(mbp, "MBP004"));
             }
             finally

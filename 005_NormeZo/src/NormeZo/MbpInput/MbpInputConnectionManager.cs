@@ -91,9 +91,9 @@ namespace NormeZo.MbpInput {
             addSampleToChannelByUniqueID(IdChannel_X, new InputDataStorageChannelSample(_timeStep, X));
             addSampleToChannelByUniqueID(IdChannel_Y, new InputDataStorageChannelSample(_timeStep, Y));
 
-            // Distance moved since the last sample, in mm per sample rather than per second; the
+            // Distance moved since the last sample divided by the time step, in mm per second; the
             // first sample measures from the centre, 0,0.
-            float channelSpeed = (float)System.Math.Sqrt((_oldY - Y) * (_oldY - Y) + (_oldX - X) * (_oldX - X));
+            float channelSpeed = (float)System.Math.Sqrt((_oldY - Y) * (_oldY - Y) + (_oldX - X) * (_oldX - X)) / TimeStep;
             // Sway is the distance from the centre.
             float channelSway = (float)System.Math.Sqrt((Y) * (Y) + (X) * (X));
 
