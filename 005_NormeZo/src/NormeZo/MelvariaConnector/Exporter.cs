@@ -452,10 +452,10 @@ namespace NormeZo.MelvariaConnector
 				dataList.Add(new string[] { Resource.S_GameSessionAddon1_TimeOnField_Text, string.Format(cultureInfo, "{0}", statistics.timeOnField) });
 				statistics.timeOffField.changeFormat(false, false, true);
 				dataList.Add(new string[] { Resource.S_GameSessionAddon1_TimeOffField_Text, string.Format(cultureInfo, "{0}", statistics.timeOffField) });
-				// The value is a ratio between 0 and 1 with one decimal, e.g. 30000 ms of 60000 ms
-				// gives 0.5.
-				dataList.Add(new string[] { Resource.S_GameSessionAddon1_percentOnField_Text, string.Format(cultureInfo, "{0:0.0}", (float)statistics.timeOnField.MilliSeconds / (float)statistics.totalTime.MilliSeconds) });
-				dataList.Add(new string[] { Resource.S_GameSessionAddon1_percentOffField_Text, string.Format(cultureInfo, "{0:0.0}", (float)statistics.timeOffField.MilliSeconds / (float)statistics.totalTime.MilliSeconds) });
+				// The value is a percentage between 0 and 100 with one decimal, e.g. 30000 ms of 60000 ms
+				// gives 50.0.
+				dataList.Add(new string[] { Resource.S_GameSessionAddon1_percentOnField_Text, string.Format(cultureInfo, "{0:0.0}", 100f * (float)statistics.timeOnField.MilliSeconds / (float)statistics.totalTime.MilliSeconds) });
+				dataList.Add(new string[] { Resource.S_GameSessionAddon1_percentOffField_Text, string.Format(cultureInfo, "{0:0.0}", 100f * (float)statistics.timeOffField.MilliSeconds / (float)statistics.totalTime.MilliSeconds) });
 			}
 
 			dataList.Add(new string[] { Resource.S_StatsDisplay_Data_NbPoints, statistics.NbPoints.ToString() });
