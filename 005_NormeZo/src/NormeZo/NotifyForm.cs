@@ -229,13 +229,13 @@ namespace NormeZo
         }
 
         /// <summary>
-        /// Null texts are passed straight to the buttons, so captions are replaced even when the
-        /// caller omits them.
+        /// Null texts keep the buttons' existing captions; only texts the caller passes replace
+        /// them.
         /// </summary>
         public static DialogResult showOKCancel(string message, string buttonOKText = null, string buttonCancelText = null)
         {
             NotifyForm notify = new NotifyForm(message, "");
-            notify.setButtonTexts(buttonOKText, buttonCancelText);
+            notify.setButtonTexts(buttonOKText ?? notify.buttonOK.Text, buttonCancelText ?? notify.buttonCancel.Text);
             notify.setTwoButtonsLayout();
 
             notify.ShowDialog();
