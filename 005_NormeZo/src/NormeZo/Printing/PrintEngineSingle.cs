@@ -118,6 +118,11 @@ namespace NormeZo.Printing
                 // ends its row, so the next element starts a new row.
                 if (h > 0) 
                 {
+                    if (!isLeft)
+                    {
+                        yPos += nameBounds.Height + horizontalGap / 3 + halfHeight + horizontalGap;
+                        rect.Y = (int) (yPos + nameBounds.Height + horizontalGap / 3.0);
+                    }
                     isLeft = false;
                     rect.X = bounds.Left;
                     rect.Width = bounds.Width;
