@@ -19,10 +19,11 @@ namespace NormeZo.Printing
 
         public float CalculateHeight(PrintEngine engine, System.Drawing.Graphics graphics) 
         {
-            GraphicsUnit unit = graphics.PageUnit;
+            PointF[] pts = { new PointF(0, 0), new PointF(0, Image.Height / Image.VerticalResolution * graphics.DpiY) };
             // Height is the bitmap's own size in the page unit, whatever width it is later drawn
             // at.
-            return Image.GetBounds(ref unit).Height;
+            graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.Device, pts);
+            return pts[1].Y - pts[0].Y;
         }
 
         public void Draw(PrintEngine engine, float yPos, System.Drawing.Graphics graphics, System.Drawing.Rectangle elementBounds) 
