@@ -190,6 +190,7 @@ namespace NormeZo
             script.StartTime = DateTime.FromBinary((long)row["STARTTIME"]);
             script.RealName = row["NAME"].ToString();
             script.Notes = row["NOTES"].ToString();
+            script.Count = script.Sessions.Count;
             script.IsFourStepProtocol = script.RealName.StartsWith("#MTS#") && script.Sessions.Count == 4;
 
             return script;
