@@ -91,7 +91,7 @@ namespace NormeZo
                 session.FreeValues();
             }
 
-            for (int i = 0; i < session.RealValues.Count; i++)
+            for (int i = 0; session.RealValues != null && i < session.RealValues.Count; i++)
                 if (session.RealValues[i].X == 0 && session.RealValues[i].Y == 0 && i > 0)
                     session.RealValues[i] = session.RealValues[i - 1];
 
