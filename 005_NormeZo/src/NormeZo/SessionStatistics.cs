@@ -289,6 +289,7 @@ namespace NormeZo
         private bool _areaFinished;
         private bool _otherFinished;
         private Worker _worker;
+        private readonly object _finishLock = new object();
 
         public bool IsReady
         {
@@ -349,8 +350,13 @@ namespace NormeZo
             {
                 DataArea = _areaCalc.Area;
                 _areaCalc.Dispose();
-                _areaFinished = true;
-                if (IsReady && CalculationFinished != null)
+                bool ready;
+                lock (_finishLock)
+                {
+                    _areaFinished = true;
+                    ready = IsReady;
+                }
+                if (ready && CalculationFinished != null)
                 {
                     CalculationFinished(this, new EventArgs());
                 }
@@ -543,10 +549,15 @@ namespace NormeZo
             // degrees or more, e.g. 2.5° gives 80.
             NeuroComEquilibrium = Math.Max(0, (12.5 - (calcAngle(MaxFluctFront) + calcAngle(MaxFluctBack))) / 12.5) * 100;
 
-            _otherFinished = true;
-            // Whichever part finishes last raises the event; a finish that interleaves with the
-            // other may see IsReady false in both.
-            if (IsReady && CalculationFinished != null)
+            bool ready;
+            lock (_finishLock)
+            {
+                _otherFinished = true;
+                ready = IsReady;
+            }
+            // Whichever part finishes last raises the event; the flags are set and read under a
+            // shared lock so exactly one part sees both done.
+            if (ready && CalculationFinished != null)
             {
                 CalculationFinished(this, new EventArgs());
                 Data.FreeValues();
