@@ -249,6 +249,33 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void TheSessionWindowPrintedBeforeItsDataScreenIsReadyWritesThePdf()
+        {
+            uint saved = Properties.Settings.Default.SM_SDScreens;
+            string pdf = Path.Combine(Path.GetTempPath(), "normezo-session-early.pdf");
+            File.Delete(pdf);
+            Properties.Settings.Default.SM_SDScreens = 8;
+            try
+            {
+                // the data screen becomes ready through the window's own thread, which printing waits on
+                IAsyncResult print = Program.MainWnd.BeginInvoke((Action)(() =>
+                {
+                    typeof(StatsModule).GetMethod("showStatsDisplaySession", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(Program.MainWnd.StatisticsModule, new object[] { _data.LoadSession() });
+                    StatsDisplay window = Program.MainWnd.MdiChildren.OfType<StatsDisplay>().Last();
+                    window.printPdf(pdf);
+                    window.Close();
+                }));
+                Assert.True(print.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(60)), "printing waits for ever");
+                Assert.True(PdfPages(pdf) > 0);
+            }
+            finally
+            {
+                Properties.Settings.Default.SM_SDScreens = saved;
+            }
+        }
+
+        [Fact]
         public void TheScriptWindowWritesItsTwoPagesAsPdfAndLeavesTheSessionScreensAlone()
         {
             uint saved = Properties.Settings.Default.SM_SDScreens;

@@ -496,17 +496,21 @@ namespace NormeZo
 
         /// <summary>
         /// Starts the calculation if needed, then blocks the calling thread, polling every 100 ms,
-        /// until the screen is ready.
+        /// until the screen is ready; data and notes handle the thread's messages meanwhile.
         /// </summary>
         public virtual void Print(Graphics gr, Rectangle displayRectangle, PrintEngine engine)
         {
-            IsPrinting = true;
-            // Wait until the StatScreen is ready
+            // Wait until the StatScreen is ready (not yet printing, so that the paints handled meanwhile
+            // do not wait for it)
             if (!IsReady && !Worker.IsBusy) StartWorkerThread();
             while (!IsReady)
             {
+                // Data and notes become ready through Invoke onto this thread, so its messages are
+                // handled meanwhile.
+                if (this is StatScreen_Data || this is StatScreen_Notes) Application.DoEvents();
                 Thread.Sleep(100);
             }
+            IsPrinting = true;
 
 
             DoPrint(gr, displayRectangle, engine);

@@ -303,6 +303,7 @@ namespace NormeZo
             // captures the work-status placeholder.
             while (IsPrinting && !IsReady)
             {
+                Application.DoEvents();
                 Thread.Sleep(50);
             }
 
