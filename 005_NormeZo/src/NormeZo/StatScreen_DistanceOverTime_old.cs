@@ -279,11 +279,12 @@ namespace NormeZo
             }
             // Closes the outline from the last data point down to the bottom-right corner and back
             // along the baseline, so the path forms one closed figure under the curve.
-            scalingPath.AddLine(
-                scaledRelativeToImage.Left + (scalingX * (_diffGraphData.Length - 1)),
-                scaledRelativeToImage.Bottom - (_diffGraphData[_diffGraphData.Length - 1] / maxRangeQuater * scaledRelativeToImage.Height),
-                scaledRelativeToImage.Right, scaledRelativeToImage.Bottom
-                );
+            if (_diffGraphData.Length > 0)
+                scalingPath.AddLine(
+                    scaledRelativeToImage.Left + (scalingX * (_diffGraphData.Length - 1)),
+                    scaledRelativeToImage.Bottom - (_diffGraphData[_diffGraphData.Length - 1] / maxRangeQuater * scaledRelativeToImage.Height),
+                    scaledRelativeToImage.Right, scaledRelativeToImage.Bottom
+                    );
             scalingPath.AddLine(scaledRelativeToImage.Right, scaledRelativeToImage.Bottom, scaledRelativeToImage.Left, scaledRelativeToImage.Bottom);
             scalingPath.CloseFigure();
 
