@@ -278,9 +278,9 @@ namespace NormeZo
         private void createImage()
         {
             Graphics g;
-            // Graphics.FromImage takes the lock; later drawing calls on g run partly outside it.
+            // Graphics.FromImage and every drawing call on g take the lock.
             lock (this._img) g = Graphics.FromImage(_img);
-            g.Clear(Color.Transparent);
+            lock (this._img) g.Clear(Color.Transparent);
  
             using (g)
             if (_pts.Length > 0)
@@ -304,10 +304,10 @@ namespace NormeZo
                     // scaled by the width and by the height; because the bitmap is square these
                     // are equal and the result is a true circle.
                     lock (this._img) rectMax = new Rectangle((int)((_center.X - _maxDist) * _img.Width), (int)((_center.Y - _maxDist) * _img.Height), (int)(_maxDist * 2 * _img.Width), (int)(_maxDist * 2 * _img.Height));
-                    g.DrawEllipse(new Pen(ColorLineMaxCircle, lineWidth), rectMax);
+                    lock (this._img) g.DrawEllipse(new Pen(ColorLineMaxCircle, lineWidth), rectMax);
                     Rectangle rectAvg;
                     lock (this._img) rectAvg = new Rectangle((int)((_center.X - _avgDist) * _img.Width), (int)((_center.Y - _avgDist) * _img.Height), (int)(_avgDist * 2 * _img.Width), (int)(_avgDist * 2 * _img.Height));
-                    g.DrawEllipse(new Pen(ColorLineAvgCircle, lineWidth+2), rectAvg);
+                    lock (this._img) g.DrawEllipse(new Pen(ColorLineAvgCircle, lineWidth+2), rectAvg);
                     incWorkStep(4);
                     if (Worker.CancelPending)
                         return;
@@ -318,10 +318,10 @@ namespace NormeZo
                     // The rectangles use the separate per-axis maximum and average deviations, so
                     // they can be wider than they are tall.
                     lock (this._img) rectMax = new Rectangle((int)((_center.X - _maxX) * _img.Width), (int)((_center.Y - _maxY) * _img.Height), (int)(_maxX * 2 * _img.Width), (int)(_maxY * 2 * _img.Height));
-                    g.DrawRectangle(new Pen(ColorLineMaxRect, lineWidth), rectMax);
+                    lock (this._img) g.DrawRectangle(new Pen(ColorLineMaxRect, lineWidth), rectMax);
                     Rectangle rectAvg;
                     lock (this._img) rectAvg = new Rectangle((int)((_center.X - _avgX) * _img.Width), (int)((_center.Y - _avgY) * _img.Height), (int)(_avgX * 2 * _img.Width), (int)(_avgY * 2 * _img.Height));
-                    g.DrawRectangle(new Pen(ColorLineAvgRect, lineWidth+2), rectAvg);
+                    lock (this._img) g.DrawRectangle(new Pen(ColorLineAvgRect, lineWidth+2), rectAvg);
                     incWorkStep(4);
                     if (Worker.CancelPending)
                         return;
@@ -330,8 +330,8 @@ namespace NormeZo
                 // The centre marker is a fixed 30-pixel dot, twice RadiusCenter, so it keeps its
                 // size at every zoom level.
                 lock (this._img) rect = new Rectangle((int)(_center.X * _img.Width - (RadiusCenter)), (int)(_center.Y * _img.Height - RadiusCenter), (int)30, (int)30);
-                g.FillEllipse(new SolidBrush(ColorFillCenter), rect);
-                g.DrawEllipse(new Pen(ColorLineCenter, 2), rect);
+                lock (this._img) g.FillEllipse(new SolidBrush(ColorFillCenter), rect);
+                lock (this._img) g.DrawEllipse(new Pen(ColorLineCenter, 2), rect);
                 incWorkStep(3);
                 if (Worker.CancelPending)
                     return;
