@@ -207,9 +207,9 @@ namespace NormeZo
 
 
 
-                // This value is already converted and is converted again in the label below; the
-                // bar position also uses the converted value against the fixed 0..40 range.
-                double fluctAvgRaw = Program.ConvertMillimeter(_scriptStatistics.getSession(ixSession).AvgFluctBoth);
+                // This value stays in millimetres; it is converted once in the label below, and
+                // the bar position compares it against the fixed 0..40 range.
+                double fluctAvgRaw = _scriptStatistics.getSession(ixSession).AvgFluctBoth;
                 /* Das Balkenende bestimmen */
                 int barDiffHeight = (int)(((Math.Min(fluctAvgRaw, vMax) - vMin) / (vMax - vMin)) * paintRect.Height);
                 /* Balken zeichnen */
