@@ -65,7 +65,7 @@ namespace NormeZo
                 (int)(displayRectangle.Left + _printMargin),
                 (int)pos,
                 (int)(displayRectangle.Width - 2 * _printMargin),
-                (int)(displayRectangle.Height - pos));
+                (int)(displayRectangle.Bottom - pos));
             // Shrinks each side by half of one text line plus two margins, e.g. a line height of
             // 14 with margin 1 gives 16, so 8 pixels per side.
             displayArea.Inflate((int)(-clientHoldingOnToSomeThingHeight * .5), (int)(-clientHoldingOnToSomeThingHeight * .5));
