@@ -806,6 +806,11 @@ namespace NormeZo
                 // in the left column.
                 if (f > 0) // Overrides
                 {
+                    if (left_print == false) // A left element still occupies this row
+                    {
+                        screensPosition += subheadingsize.Height + (pad / 3) + fullheight + pad;
+                        screenArea.Y = (int)(screensPosition + subheadingsize.Height + pad / 3f);
+                    }
                     left_print = false;
                     screenArea.X = screensArea.Left;
                     screenArea.Width = screensArea.Width;
@@ -908,11 +913,14 @@ namespace NormeZo
         {
             // Maximize is intercepted and turned back into a Normal window, alternating between
             // two sizes. The first time, the window covers the client size minus 42 px at the
-            // origin; the next time, it returns to the bounds saved at the last ResizeBegin.
+            // origin; the next time, it returns to the bounds saved at the last ResizeBegin, or to
+            // the bounds before the first maximize when none were saved.
             if (WindowState == FormWindowState.Maximized)
             {
                 if (_windowMaximized == false)
                 {
+                    if (_savedBoundsRectangle.IsEmpty)
+                        _savedBoundsRectangle = RestoreBounds;
                     Bounds = new Rectangle(0, 0,
                         this.ClientRectangle.Size.Width,
                         this.ClientRectangle.Size.Height - 42);
