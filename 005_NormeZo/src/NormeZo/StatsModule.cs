@@ -214,8 +214,7 @@ namespace NormeZo
         /// <summary>
         /// When the call comes from a StatsModule, the client is also deleted through ClientModule
         /// first. findNode selects the node by "Last, First", and deleteClient then acts on
-        /// whatever is selected, so two clients with the same name could make it hit the wrong
-        /// node.
+        /// the node found by the client's id.
         /// </summary>
         public void deleteClientData(Object sender, long clientID, string clientLastName, string clientFirstName)
         {
@@ -226,7 +225,7 @@ namespace NormeZo
 
             _dbTreeViewData.findNode(clientLastName + ", " +clientFirstName);
 
-            _dbTreeViewData.deleteClient(clientID, _dbTreeViewData.SelectedNode);
+            _dbTreeViewData.deleteClient(clientID, _dbTreeViewData.findClientNode((int)clientID));
 
         }
 
