@@ -38,6 +38,8 @@ namespace NormeZo {
                     _timer.Stop ();          // Wenn es nicht gefunden wird, sollen wir auch keinen Versuch mehr unternehmen
 
                     return;
+                } catch (FileNotFoundException) {
+                    _ini = new Dictionary<string, string> ();
                 }
 
                 if ( _ini.Count == 0 || !_installedVersion.Equals ( _ini["CurrentVersion"] ) && !compareVersion ( _installedVersion, _ini["CurrentVersion"] ) ) {
