@@ -896,12 +896,13 @@ namespace NormeZo {
 
         /// <summary>
         /// Catches the maximize action. The first one fills the client area less 42 pixels, the
-        /// next one goes back to the bounds saved in ResizeBegin. The window state is always set
-        /// back to Normal.
+        /// next one goes back to the bounds saved in ResizeBegin, or to those before the first
+        /// maximize when none were saved. The window state is always set back to Normal.
         /// </summary>
         private void StatsDisplay_Resize(object sender, EventArgs e) {
             if (this.WindowState == FormWindowState.Maximized) {
                 if (!this._windowMaximized) {
+                    if (this._savedBoundsRectangle.IsEmpty) this._savedBoundsRectangle = this.RestoreBounds;
                     this.Bounds = new Rectangle(0, 0, this.ClientRectangle.Size.Width, this.ClientRectangle.Size.Height - 42);
                     this._windowMaximized = !this._windowMaximized;
                     this.WindowState = FormWindowState.Normal;
