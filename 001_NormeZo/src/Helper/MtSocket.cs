@@ -165,6 +165,8 @@ namespace Helper
                 if (_isSocketOpen)
                 {
                     System.Diagnostics.Trace.WriteLine(e.ToString());
+                    _isSocketOpen = false;
+                    Close();
                 }
             }
             TraceLog("readingLoop 999");
@@ -330,8 +332,9 @@ namespace Helper
             }
             // Connect to the remote endpoint.
             bool retry = true;
-            // Retries once a second with no limit, so the caller blocks until the peer answers.
-            while ( retry )
+            _doListenForClients = true;
+            // Retries once a second until the peer answers or Exit is called.
+            while ( retry && _doListenForClients )
             {
                 try
                 {
