@@ -195,6 +195,7 @@ namespace Helper
             catch (Exception ex2)
             {
                 System.Diagnostics.Trace.WriteLine(ex2.ToString());
+                _listenerTcp = null; // not started, e.g. the port is in use: the next call makes a new one
             }
         }
 
