@@ -76,6 +76,7 @@ namespace NormeZo.ExternConnectors
         private string _logFilePath;
         private Encoding _commandEncoding = Encoding.UTF8;
         private string _commandInputBuffer = "";
+        private readonly object _cmdInBufLock = new object(); // the socket's reading thread and the answer waiter share the buffer
 
         /// <summary>
         /// Volatile because sendCommandAndWaitForAnswer and the polling thread it starts both read
@@ -247,6 +248,8 @@ namespace NormeZo.ExternConnectors
                 string cmd = "<" + _waitingTag + ">";
                 string cmd2 = "</" + _waitingTag + ">";
                 string cmd3 = "<" + _waitingTag + "/>";
+                lock (_cmdInBufLock)
+                {
                 if (_commandInputBuffer.Contains(cmd2) || _commandInputBuffer.Contains(cmd3))
                 { // fin de la commande
                     if (_commandInputBuffer.Contains(cmd2))
@@ -271,6 +274,7 @@ namespace NormeZo.ExternConnectors
                         TraceLog(string.Format("waitForAnswer 999 9b"  , DateTime.Now));
                         return;
                     }
+                }
                 }
             }
             TraceLog(string.Format("waitForAnswer 999 1 : no result"  , DateTime.Now));
@@ -504,6 +508,8 @@ namespace NormeZo.ExternConnectors
             TraceLog(string.Format("newCommandReceived 000"  , DateTime.Now));
             // Text is accumulated because a TCP read can split a command or hold several of them.
             // Only recognised commands at the very start are consumed here.
+            lock (_cmdInBufLock)
+            {
             _commandInputBuffer += _commandEncoding.GetString(args.Data);
 
             string cmd = null;
@@ -575,6 +581,7 @@ namespace NormeZo.ExternConnectors
 
                 if (_commandInputBuffer.Length == lengthBefore)
                     break;
+            }
             }
             TraceLog("newCommandReceived 999");
         }
