@@ -318,9 +318,11 @@ namespace NormeZo
             lock (session)
             {
                 Data = session;
-                _nbValues = Data.Values.Count;
+                // A session whose data could not be read has no values.
+                var values = Data.Values ?? new System.Collections.Generic.List<PointF>();
+                _nbValues = values.Count;
                 _isHoldingOn = Data.ClientHoldingOnToSomething;
-                _areaCalc = new AreaCalculator(Data.Values.ToArray());
+                _areaCalc = new AreaCalculator(values.ToArray());
             }
 
             _worker = new Worker(DoWork);
@@ -383,7 +385,7 @@ namespace NormeZo
         {
 
             //calculate gamePoints + Gametype + timeOnField + timeOffField + totalTime:
-            PointF[] values = Data.Values.ToArray();
+            PointF[] values = (Data.Values ?? new System.Collections.Generic.List<PointF>()).ToArray();
             GamePoints = -1;
             if (Data.Type.Contains(Resource.S_TypeModifier_Game))
             {
