@@ -281,7 +281,10 @@ namespace NormeZo.MbpDevice
                     }
                     else
                     {
-                        DataRecieved.BeginInvoke(this, new DataRecievedEventArgs(buffer[i], buffer[i + 1]), null, null);
+                        foreach (DataRecievedEventHandler handler in DataRecieved.GetInvocationList())
+                        {
+                            handler.BeginInvoke(this, new DataRecievedEventArgs(buffer[i], buffer[i + 1]), null, null);
+                        }
                     }
                 }
             }
