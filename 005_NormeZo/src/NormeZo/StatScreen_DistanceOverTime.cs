@@ -526,8 +526,8 @@ namespace NormeZo
       lock (_img) rect = new RectangleF(0, 0, _img.Width, _img.Height);
 
       // The final clear to white makes the bitmap opaque.
-      g.Clear(Color.Transparent);
-      g.Clear(Color.White);
+      lock (_img) g.Clear(Color.Transparent);
+      lock (_img) g.Clear(Color.White);
 
       float yMin = 0;
       float yMax = Session.Bounds.Width / 2f / Zoom;
@@ -584,27 +584,27 @@ namespace NormeZo
         MeasureLine.AddLine(rect.Left + stepTime * (_graphData.Length - 1), FirstYHgtPos - ((_graphData[_graphData.Length - 1] - yMin) * ryScale), rect.Right, FirstYHgtPos);
         MeasureLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         MeasureLine.CloseFigure();
-        g.DrawPath(new Pen(ColorMeasureLine, lineWidth), MeasureLine);
+        lock (_img) g.DrawPath(new Pen(ColorMeasureLine, lineWidth), MeasureLine);
       }
       if (_showDiff && _diffData.Length > 0)
       {
         diffLine.AddLine(rect.Left + stepTime * (_diffData.Length - 1), FirstYHgtPos - ((_diffData[_diffData.Length - 1] - yMin) * ryScale),  rect.Right, FirstYHgtPos);
         diffLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         diffLine.CloseFigure();
-        g.DrawPath(new Pen(ColorDiff, lineWidth), diffLine);
+        lock (_img) g.DrawPath(new Pen(ColorDiff, lineWidth), diffLine);
       }
       if (_showMean && _meanGraphData.Length > 0)
       {
         MeanLine.AddLine(rect.Left + stepTime * (_meanGraphData.Length - 1), FirstYHgtPos - ((_meanGraphData[_meanGraphData.Length - 1] - yMin) * ryScale), rect.Right, FirstYHgtPos);
         MeanLine.AddLine(rect.Right, FirstYHgtPos, rect.Left, FirstYHgtPos);
         MeanLine.CloseFigure();
-        g.DrawPath(new Pen(ColorCenter, lineWidth), MeanLine);
+        lock (_img) g.DrawPath(new Pen(ColorCenter, lineWidth), MeanLine);
       }
       incWorkStep(10);
 
 
       if (_showBalancePoint)
-        lock (penCenter)
+        lock (_img) lock (penCenter)
           g.DrawLine(penCenter, rect.Left, FirstYHgtPos - (((float)_center.X - yMin) * ryScale), rect.Right, FirstYHgtPos - (((float)_center.X - yMin) * ryScale));
       }
 

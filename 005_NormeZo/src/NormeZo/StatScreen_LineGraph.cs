@@ -206,14 +206,14 @@ namespace NormeZo
             {
                 g = Graphics.FromImage(_img);
             }
-            g.Clear(Color.Transparent);
+            lock (_img) g.Clear(Color.Transparent);
 
             using (g)
             lock (_graphDataLocker)
             {
                 for (int i = 1; i < _graphData.Length; i++)
                 {
-                    lock (PenLine)
+                    lock (_img) lock (PenLine)
                         g.DrawLine(PenLine, _graphData[i - 1].X, _graphData[i - 1].Y, _graphData[i].X, _graphData[i].Y);
 
                     incWorkStep(1);

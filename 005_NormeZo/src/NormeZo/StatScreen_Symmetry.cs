@@ -543,7 +543,7 @@ namespace NormeZo
             {
             // The clear to transparent is immediately replaced by the clear to white below, so the
             // bitmap always ends up with an opaque background.
-            g.Clear(Color.Transparent);
+            lock (_img) g.Clear(Color.Transparent);
 
             GraphicsPath graphPathL2R = new GraphicsPath();
             GraphicsPath graphPathF2B = new GraphicsPath();
@@ -556,7 +556,7 @@ namespace NormeZo
                 rectangle = new RectangleF(0, 0, _img.Width, _img.Height);
             }
 
-            g.Clear(Color.White);
+            lock (_img) g.Clear(Color.White);
 
             float minBalancePointMM = -Session.Bounds.Width / 2f / Zoom;
             float maxBalancePointMM = Session.Bounds.Width / 2f / Zoom;
@@ -616,14 +616,14 @@ namespace NormeZo
                 graphPathL2R.AddLine(rectangle.Left + xWidth * (_xGraphData.Length - 1), offset_Bottom - (-_xGraphData[_xGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom);
                 graphPathL2R.AddLine(rectangle.Right, offset_Bottom, rectangle.Left, offset_Bottom);
                 graphPathL2R.CloseFigure();
-                g.DrawPath(new Pen(ColorLeftRightLine, lineWidth), graphPathL2R);
+                lock (_img) g.DrawPath(new Pen(ColorLeftRightLine, lineWidth), graphPathL2R);
 
                 if (_showMean)
                 {
                     graphPathL2RMean.AddLine(rectangle.Left + xWidth * (_xMeanGraphData.Length - 1), offset_Bottom - (-_xMeanGraphData[_xMeanGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom);
                     graphPathL2RMean.AddLine(rectangle.Right, offset_Bottom, rectangle.Left, offset_Bottom);
                     graphPathL2RMean.CloseFigure();
-                    g.DrawPath(new Pen(ColorLeftRightCenter, lineWidth), graphPathL2RMean);
+                    lock (_img) g.DrawPath(new Pen(ColorLeftRightCenter, lineWidth), graphPathL2RMean);
                 }
             }
             if (_showFrontBack && _yGraphData.Length > 0)
@@ -631,14 +631,14 @@ namespace NormeZo
                 graphPathF2B.AddLine(rectangle.Left + xWidth * (_yGraphData.Length - 1), offset_Bottom - (_yGraphData[_yGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, rectangle.Bottom);
                 graphPathF2B.AddLine(rectangle.Right, rectangle.Bottom, rectangle.Left, rectangle.Bottom);
                 graphPathF2B.CloseFigure();
-                g.DrawPath(new Pen(ColorFrontBackLine, lineWidth), graphPathF2B);
+                lock (_img) g.DrawPath(new Pen(ColorFrontBackLine, lineWidth), graphPathF2B);
 
                 if (_showMean)
                 {
                     graphPathF2BMean.AddLine(rectangle.Left + xWidth * (_yMeanGraphData.Length - 1), offset_Bottom - (_yMeanGraphData[_yMeanGraphData.Length - 1] - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, rectangle.Bottom);
                     graphPathF2BMean.AddLine(rectangle.Right, rectangle.Bottom, rectangle.Left, rectangle.Bottom);
                     graphPathF2BMean.CloseFigure();
-                    g.DrawPath(new Pen(ColorFrontBackCenter, lineWidth), graphPathF2BMean);
+                    lock (_img) g.DrawPath(new Pen(ColorFrontBackCenter, lineWidth), graphPathF2BMean);
                 }
             }
 
@@ -649,8 +649,8 @@ namespace NormeZo
             {
                 // Both markers use the same mapping as the curves, including the inverted X, so
                 // each dashed line runs through the mean of its curve.
-                if (_showFrontBack) g.DrawLine(penFBC, rectangle.Left, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange);
-                if (_showLeftRight) lock (penLRC) { g.DrawLine(penLRC, rectangle.Left, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange); }
+                if (_showFrontBack) lock (_img) g.DrawLine(penFBC, rectangle.Left, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)_center.Y - minBalancePointMM) * maxBalancePointMMRange);
+                if (_showLeftRight) lock (_img) lock (penLRC) { g.DrawLine(penLRC, rectangle.Left, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange, rectangle.Right, offset_Bottom - ((float)-_center.X - minBalancePointMM) * maxBalancePointMMRange); }
             }
 
             }
