@@ -724,12 +724,12 @@ namespace NormeZo.Games
 
             Vector2 vLeftLane = (leftLanePoint2.substract(leftLanePoint1)).multiply(1);
             float vLeftLength = vLeftLane.length();
-            float vLeftLengthFactor = vLeftLane.multiply(leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)).length() / vLeftLength;
+            float vLeftLengthFactor = (leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (leftLanePoint1.toPoint().Y - leftLanePoint2.toPoint().Y);
             PointF lRes = leftLanePoint1.add(vLeftLane.multiply(vLeftLengthFactor)).toPoint();
 
             Vector2 vRightLane = (rightLanePoint2.substract(rightLanePoint1)).multiply(1);
             float vRightLength = vRightLane.length();
-            float vRightLengthFactor = vRightLane.multiply(rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)).length() / vRightLength;
+            float vRightLengthFactor = (rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (rightLanePoint1.toPoint().Y - rightLanePoint2.toPoint().Y);
             PointF rRes = rightLanePoint1.add(vRightLane.multiply(vRightLengthFactor)).toPoint();
 
             if ((this._car.Position.X + 0.05f < lRes.X) || (this._car.Position.X + 0.05f > rRes.X))
@@ -956,12 +956,12 @@ namespace NormeZo.Games
 
                 Vector2 vLeftLane = (leftLanePoint2.substract(leftLanePoint1)).multiply(1);
                 float vLeftLength = vLeftLane.length();
-                float vLeftLengthFactor = vLeftLane.multiply(leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)).length() / vLeftLength;
+                float vLeftLengthFactor = (leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (leftLanePoint1.toPoint().Y - leftLanePoint2.toPoint().Y);
                 PointF lRes = leftLanePoint1.add(vLeftLane.multiply(vLeftLengthFactor)).toPoint();
 
                 Vector2 vRightLane = (rightLanePoint2.substract(rightLanePoint1)).multiply(1);
                 float vRightLength = vRightLane.length();
-                float vRightLengthFactor = vRightLane.multiply(rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)).length() / vRightLength;
+                float vRightLengthFactor = (rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (rightLanePoint1.toPoint().Y - rightLanePoint2.toPoint().Y);
                 PointF rRes = rightLanePoint1.add(vRightLane.multiply(vRightLengthFactor)).toPoint();
 
 
