@@ -162,11 +162,10 @@ namespace NormeZo.Games
 				int value;
 				if (Int32.TryParse(this._upperSideMask.Text, out value))
 				{
-					// Entered values are raised to at least 1 and then to the track's Minimum.
-					// Nothing lowers them to Maximum (30), so setting a TrackBar above its range
-					// throws.
+					// Entered values are raised to at least 1 and then to the track's Minimum, and
+					// lowered to its Maximum.
 					value = Math.Max(1, value);
-					this._upperSideTrack.Value = Math.Max(this._upperSideTrack.Minimum, value);
+					this._upperSideTrack.Value = Math.Min(this._upperSideTrack.Maximum, Math.Max(this._upperSideTrack.Minimum, value));
 				}
 			}
 			else if (sender == this._upperSideTrack)
@@ -189,7 +188,7 @@ namespace NormeZo.Games
 				if (Int32.TryParse(this._lowerSideMask.Text, out value))
 				{
 					value = Math.Max(1, value);
-					this._lowerSideTrack.Value = Math.Max(this._lowerSideTrack.Minimum, value);
+					this._lowerSideTrack.Value = Math.Min(this._lowerSideTrack.Maximum, Math.Max(this._lowerSideTrack.Minimum, value));
 				}
 			}
 			else if (sender == this._lowerSideTrack)
