@@ -1473,7 +1473,7 @@ namespace NormeZo
           nrow[0] = max_client_id;
           if (doSetImportMarker)
           {
-            string oldMarker = (string)dr_import["CUSTOMPATIENTID"];
+            string oldMarker = dr_import["CUSTOMPATIENTID"] as string;
             if ((oldMarker != null) && (oldMarker.Length > 0))
             {
               nrow["CUSTOMPATIENTID"] = oldMarker + "/ " + import_db_name;
@@ -1724,7 +1724,7 @@ namespace NormeZo
             nrow[2] = k[0];
             if (doSetImportMarker)
             {
-              nrow["NOTES"] = (string)nrow["NOTES"] + "/ " + import_db_name;
+              nrow["NOTES"] = nrow["NOTES"] + "/ " + import_db_name;
             }
             mgr.Data.Rows.Add(nrow);
             bbb = true;
@@ -1829,7 +1829,7 @@ namespace NormeZo
             nrow[4] = k[2];
             if (doSetImportMarker)
             {
-              nrow["NOTES"] = (string)nrow["NOTES"] + "/ " + import_db_name;
+              nrow["NOTES"] = nrow["NOTES"] + "/ " + import_db_name;
             }
 
             // CONTENT WIRD NEUZUGEWIESEN
@@ -1929,7 +1929,7 @@ namespace NormeZo
             nrow[2] = newID;
             if (doSetImportMarker)
             {
-              nrow["NOTES"] = (string)nrow["NOTES"] + "/ " + import_db_name;
+              nrow["NOTES"] = nrow["NOTES"] + "/ " + import_db_name;
             }
 
             //neue einzeltherapie
