@@ -1057,6 +1057,7 @@ namespace NormeZo
 
         private void importDatabaseToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (backgroundWorkerImportDB.IsBusy) return; // an import is still running
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "FDB files (*.FDB)|*.FDB";
             dialog.FilterIndex = 2;
@@ -1111,6 +1112,7 @@ namespace NormeZo
 
         private void importToolStripMenuItem_ClickSpecial(object sender, EventArgs e)
         {
+            if (backgroundWorkerImportDB.IsBusy) return; // an import is still running
             var files = GetAllFiles("Database.fdb", @"H:\PROJEKTE\EvdeTia Pro\Dokumente MBP\Datenbanken");
             DBManager.doSetImportMarker = true;
 
