@@ -146,7 +146,6 @@ namespace NormeZo.Analyse
             m_gameLoaderThread = new Thread(gameLoaderWork);
             m_gameLoaderThread.IsBackground = true;
             m_gameLoaderThread.Priority = ThreadPriority.BelowNormal;
-            m_gameLoaderThread.Start();
 
             m_printPreviewDialog.Document = m_printDocument;
             m_printDocument.DefaultPageSettings.Landscape = true;
@@ -521,6 +520,8 @@ namespace NormeZo.Analyse
         /// <param name="e"></param>
         protected override void OnLoad(EventArgs e)
         {
+            // The window handle exists here, so the loader can marshal its calls to the UI thread.
+            m_gameLoaderThread.Start();
             // True only when base.OnLoad, including the Load handlers, finished without an
             // exception. The exception is swallowed.
             _isCompletelyLoaded = false;
