@@ -160,11 +160,12 @@ namespace NormeZo.Analyse
             m_scriptLoaderThread = new Thread(scriptLoaderWork);
             m_scriptLoaderThread.IsBackground = true;
             m_scriptLoaderThread.Priority = ThreadPriority.BelowNormal;
-            m_scriptLoaderThread.Start();
         }
 
         protected override void OnLoad(EventArgs e)
         {
+            // The window handle exists here, so the loader can marshal its calls to the UI thread.
+            m_scriptLoaderThread.Start();
             isCompletelyLoaded = false;
             try
             {
