@@ -698,7 +698,8 @@ namespace NormeZo
             {
                 string fn = pisDoc["FIRSTNAME"].ToString();
                 string ln = pisDoc["LASTNAME"].ToString();
-                DateTime dt = System.DateTime.Parse(pisDoc["BIRTHDAY"].ToString());
+                DateTime dt;
+                System.DateTime.TryParse(pisDoc["BIRTHDAY"].ToString(), out dt);
                 Trace.WriteLine(string.Format("{0}: ClientsDb.updateDb 200 : update from PIS : {1}", DateTime.Now, rowToClientString(pisDoc)));
 
                 id = connector.updateDb(_connection);
