@@ -246,9 +246,9 @@ namespace NormeZo
     private void ChangedPatient_FormClosing(object sender, FormClosingEventArgs e)
     {
       // Runs on every close, including cancel, so the last position is always persisted.
-      Properties.Settings.Default.CM_CPBounds = this.Bounds;
+      Properties.Settings.Default.CM_CPBounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
       Properties.Settings.Default.CM_CPStartPosition = this.StartPosition;
-      Properties.Settings.Default.CM_CPLocation = this.Location;
+      Properties.Settings.Default.CM_CPLocation = this.WindowState == FormWindowState.Normal ? this.Location : this.RestoreBounds.Location;
       Properties.Settings.Default.Save();
     }
 

@@ -350,10 +350,10 @@ namespace NormeZo {
                 e.Cancel = true;
             }
 
-            Properties.Settings.Default.CMBounds = this.Bounds;
+            Properties.Settings.Default.CMBounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
 
             Properties.Settings.Default.CMStartPosition = this.StartPosition;
-            Properties.Settings.Default.CMLocation = this.Location;
+            Properties.Settings.Default.CMLocation = this.WindowState == FormWindowState.Normal ? this.Location : this.RestoreBounds.Location;
             Properties.Settings.Default.Save();
         }
 

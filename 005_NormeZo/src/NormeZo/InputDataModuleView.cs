@@ -1228,9 +1228,9 @@ namespace NormeZo
         {
             if (!_isOnlyViewer)
             {
-                Settings.Default.IDMV_Bounds = Bounds;
+                Settings.Default.IDMV_Bounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
                 Settings.Default.IDMV_StartPosition = StartPosition;
-                Settings.Default.IDMV_Location = Location;
+                Settings.Default.IDMV_Location = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
                 Settings.Default.IDMV_IsFreeWindow = _chkFreeWindow.Checked;
 
                 Auxiliary.WriteLine(11, "InputDataModuleView.DeviceChannelsModule_FormClosing 100 : save view settings");

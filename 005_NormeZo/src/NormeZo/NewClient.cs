@@ -220,9 +220,9 @@ namespace NormeZo
         {
             // Bounds and location are saved on every close, including cancel, and reloaded by the
             // constructor.
-            Properties.Settings.Default.CM_NPBounds = this.Bounds;
+            Properties.Settings.Default.CM_NPBounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
             Properties.Settings.Default.CM_NPStartPosition = this.StartPosition;
-            Properties.Settings.Default.CM_NPLocation = this.Location;
+            Properties.Settings.Default.CM_NPLocation = this.WindowState == FormWindowState.Normal ? this.Location : this.RestoreBounds.Location;
             Properties.Settings.Default.Save();
         }
 

@@ -1916,9 +1916,9 @@ namespace NormeZo
 
             Settings.Default.ReadModuleSingleMeasurementDuration = _numericUpDownDuration.Value;
             Settings.Default.ReadModuleSingleMeasurementCountdown = _numericUpDownCountDown.Value;
-            Settings.Default.RMBounds = Bounds;
+            Settings.Default.RMBounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             Settings.Default.RMStartPosition = StartPosition;
-            Settings.Default.RMLocation = Location;
+            Settings.Default.RMLocation = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
             Settings.Default.Save();
 
             if (e.CloseReason == CloseReason.UserClosing)

@@ -872,9 +872,9 @@ namespace NormeZo
 
             // Size, position, splitter and shown screens are stored here and read back on the next
             // open.
-            NormeZo.Properties.Settings.Default.SM_SDBounds = Bounds;
+            NormeZo.Properties.Settings.Default.SM_SDBounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             NormeZo.Properties.Settings.Default.SM_SDStartPosition = StartPosition;
-            NormeZo.Properties.Settings.Default.SM_SDLocation = Location;
+            NormeZo.Properties.Settings.Default.SM_SDLocation = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
             NormeZo.Properties.Settings.Default.SM_SDSplitterDistance = splitContainer1.SplitterDistance;
 
             uint lastScreens = 0;

@@ -864,9 +864,9 @@ namespace NormeZo {
         #region user events
 
         private void StatsDisplay_FormClosing(object sender, FormClosingEventArgs e) {
-            Properties.Settings.Default.SM_SD4Bounds = this.Bounds;
+            Properties.Settings.Default.SM_SD4Bounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
             Properties.Settings.Default.SM_SD4StartPosition = this.StartPosition;
-            Properties.Settings.Default.SM_SD4Location = this.Location;
+            Properties.Settings.Default.SM_SD4Location = this.WindowState == FormWindowState.Normal ? this.Location : this.RestoreBounds.Location;
             Properties.Settings.Default.SM_SD4SplitterDistance = this.splitContainer1.SplitterDistance;
 
             uint displayedScreens = 0;

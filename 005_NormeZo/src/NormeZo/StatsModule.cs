@@ -133,10 +133,10 @@ namespace NormeZo
 
         private void StatsModule_FormClosing(object sender, FormClosingEventArgs e)
         {
-            NormeZo.Properties.Settings.Default.SMBounds = this.Bounds;
+            NormeZo.Properties.Settings.Default.SMBounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
 
             NormeZo.Properties.Settings.Default.SMStartPosition = StartPosition;
-            NormeZo.Properties.Settings.Default.SMLocation      = Location;
+            NormeZo.Properties.Settings.Default.SMLocation      = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
 
             NormeZo.Properties.Settings.Default.Save();
 

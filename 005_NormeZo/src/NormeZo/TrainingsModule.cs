@@ -286,9 +286,9 @@ namespace NormeZo
                 ((TcpIpGame) _currentGame).finalize();
             }
             
-            Properties.Settings.Default.TMBounds = Bounds;
+            Properties.Settings.Default.TMBounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             Properties.Settings.Default.TMStartPosition = StartPosition;
-            Properties.Settings.Default.TMLocation = Location;
+            Properties.Settings.Default.TMLocation = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
             Properties.Settings.Default.TMSplitterDistance = splitContainer1.SplitterDistance;
             Properties.Settings.Default.Save();
         }

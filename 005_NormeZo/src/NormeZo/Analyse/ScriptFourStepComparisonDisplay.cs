@@ -407,9 +407,9 @@ namespace NormeZo.Analyse
 
         private void ScriptFourStepComparisonDisplay_FormClosing(object sender, FormClosingEventArgs e)
         {
-            Properties.Settings.Default.CDBounds = Bounds;
+            Properties.Settings.Default.CDBounds = WindowState == FormWindowState.Normal ? Bounds : RestoreBounds;
             Properties.Settings.Default.CDStartPosition = StartPosition;
-            Properties.Settings.Default.CDLocation = Location;
+            Properties.Settings.Default.CDLocation = WindowState == FormWindowState.Normal ? Location : RestoreBounds.Location;
             Properties.Settings.Default.Save();
         }
     }

@@ -551,9 +551,9 @@ namespace NormeZo.Analyse {
 
         private void ScriptGeneralComparisonDisplay_FormClosing(object sender, FormClosingEventArgs e)
         {
-            Properties.Settings.Default.CDBounds = this.Bounds;
+            Properties.Settings.Default.CDBounds = this.WindowState == FormWindowState.Normal ? this.Bounds : this.RestoreBounds;
             Properties.Settings.Default.CDStartPosition = this.StartPosition;
-            Properties.Settings.Default.CDLocation = this.Location;
+            Properties.Settings.Default.CDLocation = this.WindowState == FormWindowState.Normal ? this.Location : this.RestoreBounds.Location;
 
             Properties.Settings.Default.Save();
         }
