@@ -723,12 +723,10 @@ namespace NormeZo.Games
             Vector2 rightLanePoint2 = new Vector2(_rightLane.ElementAt(lp).Position);
 
             Vector2 vLeftLane = (leftLanePoint2.substract(leftLanePoint1)).multiply(1);
-            float vLeftLength = vLeftLane.length();
             float vLeftLengthFactor = (leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (leftLanePoint1.toPoint().Y - leftLanePoint2.toPoint().Y);
             PointF lRes = leftLanePoint1.add(vLeftLane.multiply(vLeftLengthFactor)).toPoint();
 
             Vector2 vRightLane = (rightLanePoint2.substract(rightLanePoint1)).multiply(1);
-            float vRightLength = vRightLane.length();
             float vRightLengthFactor = (rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (rightLanePoint1.toPoint().Y - rightLanePoint2.toPoint().Y);
             PointF rRes = rightLanePoint1.add(vRightLane.multiply(vRightLengthFactor)).toPoint();
 
@@ -955,12 +953,10 @@ namespace NormeZo.Games
                 //analog zum Test verfahren
 
                 Vector2 vLeftLane = (leftLanePoint2.substract(leftLanePoint1)).multiply(1);
-                float vLeftLength = vLeftLane.length();
                 float vLeftLengthFactor = (leftLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (leftLanePoint1.toPoint().Y - leftLanePoint2.toPoint().Y);
                 PointF lRes = leftLanePoint1.add(vLeftLane.multiply(vLeftLengthFactor)).toPoint();
 
                 Vector2 vRightLane = (rightLanePoint2.substract(rightLanePoint1)).multiply(1);
-                float vRightLength = vRightLane.length();
                 float vRightLengthFactor = (rightLanePoint1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (rightLanePoint1.toPoint().Y - rightLanePoint2.toPoint().Y);
                 PointF rRes = rightLanePoint1.add(vRightLane.multiply(vRightLengthFactor)).toPoint();
 

@@ -1300,14 +1300,12 @@ namespace NormeZo.Games
             Vector2 Point4 = new Vector2(_rightLane.ElementAt(numberOfPoint).Position);
 
             Vector2 Line1 = Point3.substract(Point1).multiply(1);//Richtungsektor
-            float LengthLine1 = Line1.length();
             // The interpolation factor along each lane segment is based on the vertical distance
             // from the segment's top point to the car's track Y.
             float r1 = (Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point1.toPoint().Y - Point3.toPoint().Y);
             PointF leftPointOnLine = Point1.add(Line1.multiply(r1)).toPoint();
 
             Vector2 Line2 = Point4.substract(Point2).multiply(1);//Richtungsektor
-            float LengthLine2 = Line2.length();
             float r2 = (Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point2.toPoint().Y - Point4.toPoint().Y);
             PointF rightPointOnLine = Point2.add(Line2.multiply(r2)).toPoint();
 
@@ -1536,12 +1534,10 @@ namespace NormeZo.Games
                 Vector2 Point4 = new Vector2(_rightLane.ElementAt(numberOfPoint).Position);
 
                 Vector2 Line1 = Point3.substract(Point1).multiply(1);
-                float LengthLine1 = Line1.length();
                 float r1 = (Point1.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point1.toPoint().Y - Point3.toPoint().Y);
                 PointF leftPointOnLine = Point1.add(Line1.multiply(r1)).toPoint();
 
                 Vector2 Line2 = Point4.substract(Point2).multiply(1);
-                float LengthLine2 = Line2.length();
                 float r2 = (Point2.toPoint().Y - (this._currentTrackPosition + 0.5f)) / (Point2.toPoint().Y - Point4.toPoint().Y);
                 PointF rightPointOnLine = Point2.add(Line2.multiply(r2)).toPoint();
 
