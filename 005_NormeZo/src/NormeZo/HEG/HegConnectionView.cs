@@ -316,7 +316,6 @@ namespace NormeZo.HEG
             {
                 _sensorStateLabel.Text = Resource.S_HegConnectionView_EstablishConnection;
                 string nameofsensor = _sensorsListView.SelectedItems[0].Text;
-                _ixActiveSensor = _sensorsListView.SelectedIndices[0];
                 return nameofsensor;
             }
             else
@@ -350,8 +349,7 @@ namespace NormeZo.HEG
         }
 
         /// <summary>
-        /// Clears the list before a new search. Rows are re-added as results come in, which keeps
-        /// _ixActiveSensor valid only until the next scan.
+        /// Clears the list before a new search. Rows are re-added as results come in.
         /// </summary>
         internal void startSearching()
         {
@@ -463,7 +461,6 @@ namespace NormeZo.HEG
             Program.MainWnd.InputDataModule.stopRecording();
         }
 
-        int _ixActiveSensor;
         /// <summary>
         /// Skipped during a measurement, so the battery query does not interfere with streaming.
         /// The query blocks this timer thread until it returns.
