@@ -514,7 +514,7 @@ namespace NormeZo.Games
 
             for (int i = 0; i < _treeList.Count; i++)
             {
-                graphics.DrawImage(_environmentGraphics.ElementAt(i).Draw(), (int)(_treeList.ElementAt(i).X * size.Width), (int)(_treeList.ElementAt(i).Y * size.Height));
+                using (Bitmap drawn = _environmentGraphics.ElementAt(i).Draw()) graphics.DrawImage(drawn, (int)(_treeList.ElementAt(i).X * size.Width), (int)(_treeList.ElementAt(i).Y * size.Height));
             }
             float offset = 0;
             using (Font offsetFont = new Font("Tahoma", size.Width / 30, FontStyle.Bold, GraphicsUnit.Pixel))
@@ -529,7 +529,7 @@ namespace NormeZo.Games
                 graphics.DrawString(Program.Resource.GetString("S_Games_Points", Program.Culture) +": " + this._playerScore.ToString(), scoreFont, Brushes.Black, new PointF(0, offset - scoreStringOffset));
             }
 
-            graphics.DrawImage(this._car.Draw(), this._car.Position.X * size.Width, this._car.Position.Y * size.Height);
+            using (Bitmap drawn = this._car.Draw()) graphics.DrawImage(drawn, this._car.Position.X * size.Width, this._car.Position.Y * size.Height);
 
             // Hysteresis: the on/off state flips only after the road test has agreed for about 50
             // ms in a row, so a single misread pixel does not toggle speed, timers or sounds.

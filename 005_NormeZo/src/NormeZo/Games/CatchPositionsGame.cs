@@ -517,18 +517,18 @@ namespace NormeZo.Games
             float _tempX = ((float)Math.Cos(_target.Position.X) * _target.Position.Y * _smallerSideLength + ((float)size.Width / 2.0f) - (_targetSpriteSize.Width / 2.0f));
             float _tempY = (float)Math.Sin(_target.Position.X) * _target.Position.Y * _smallerSideLength + ((float)size.Height / 2.0f) - (_targetSpriteSize.Height / 2.0f);
             
-            graphics.DrawImageUnscaled(_target.Draw(_targetSpriteSize), (int)_tempX, (int)_tempY);
+            using (Bitmap drawn = _target.Draw(_targetSpriteSize)) graphics.DrawImageUnscaled(drawn, (int)_tempX, (int)_tempY);
 
             foreach (var entity in _floatingScores)
             {
                 _tempX = ((float)Math.Cos(entity.Position.X) * entity.Position.Y * _smallerSideLength + ((float)size.Width / 2.0f) - (entity.Sprite.Width / 2.0f));
                 _tempY = (float)Math.Sin(entity.Position.X) * entity.Position.Y * _smallerSideLength + ((float)size.Height / 2.0f) - (entity.Sprite.Height / 2.0f);
 
-                graphics.DrawImageUnscaled(entity.Draw(), (int)_tempX, (int)_tempY);
+                using (Bitmap drawn = entity.Draw()) graphics.DrawImageUnscaled(drawn, (int)_tempX, (int)_tempY);
             }
 
             // Player
-            graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
+            using (Bitmap drawn = _player.Draw()) graphics.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
         }
         #endregion
 

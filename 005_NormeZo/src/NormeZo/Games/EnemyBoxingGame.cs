@@ -356,14 +356,14 @@ namespace NormeZo.Games
                 // drawn with their position as the top-left corner, which the collision boxes also
                 // assume.
                 if (_princess.Count != 0)
-                    g.DrawImage(_princess.Last().Draw(),
+                    using (Bitmap drawn = _princess.Last().Draw()) g.DrawImage(drawn,
                         (int)(_princess.Last().Position.X * size.Width) - (int)(_princess.Last().Sprite.Size.Width * _smallerSideScaling / 2.0f),
                         (int)(_princess.Last().Position.Y * size.Height) - (int)(_princess.Last().Sprite.Size.Height * _smallerSideScaling / 2.0f),
                         (int)(_princess.Last().Sprite.Width * _smallerSideScaling), (int)(_princess.Last().Sprite.Height * _smallerSideScaling));
                 foreach (var enemy in _enemies)
-                    g.DrawImage(enemy.Draw(), (int)(enemy.Position.X * size.Width), (int)(enemy.Position.Y * size.Height),
+                    using (Bitmap drawn = enemy.Draw()) g.DrawImage(drawn, (int)(enemy.Position.X * size.Width), (int)(enemy.Position.Y * size.Height),
                         (int)(enemy.Sprite.Width * _smallerSideScaling), (int)(enemy.Sprite.Height * _smallerSideScaling));
-                g.DrawImage(_player.Draw(), (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height),
+                using (Bitmap drawn = _player.Draw()) g.DrawImage(drawn, (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height),
                     (int)(_player.Sprite.Width * _smallerSideScaling), (int)(_player.Sprite.Height * _smallerSideScaling));
                 g.DrawLine(new Pen(Color.Black, 10), new Point(0, (int)(0.18f * size.Height)), new Point(size.Width, (int)(0.18f * size.Height)));
 

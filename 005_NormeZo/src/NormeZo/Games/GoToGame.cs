@@ -435,18 +435,19 @@ namespace NormeZo.Games
 
                 foreach (GameEntity score in _floatingScores)
                 {
-                    g.DrawImageUnscaled(score.Draw(), 
+                    using (Bitmap drawn = score.Draw()) g.DrawImageUnscaled(drawn, 
                         (int)(_centerSquare.Left + score.Position.X * _smallerSideLength - score.Sprite.Width / 2f), //x
                         (int)(_centerSquare.Top + score.Position.Y * _smallerSideLength - score.Sprite.Height / 2f));
                 }
 
                 // The player is placed in whole-window coordinates, while the target and floating
                 // scores are placed inside the centred square; collision uses the same mix.
-                g.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), //x
+                using (Bitmap drawn = _player.Draw()) g.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), //x
                                                     (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2)); //y
 
-                g.DrawImageUnscaled(_target.Draw(new Size((int)(_targetSpriteSize.Width * _circleSizeMultiplicator),
-                                                          (int)(_targetSpriteSize.Height * _circleSizeMultiplicator))),
+                using (Bitmap drawn = _target.Draw(new Size((int)(_targetSpriteSize.Width * _circleSizeMultiplicator),
+                                                          (int)(_targetSpriteSize.Height * _circleSizeMultiplicator))))
+                g.DrawImageUnscaled(drawn,
                                     (int)(_centerSquare.Left + _target.Position.X * _smallerSideLength - (_targetSpriteSize.Width * _circleSizeMultiplicator  / 2f)), //x
                                     (int)(_centerSquare.Top + _target.Position.Y * _smallerSideLength - (_targetSpriteSize.Height * _circleSizeMultiplicator / 2f))); //y
 

@@ -356,11 +356,11 @@ namespace NormeZo.Games
                     graphics.DrawString(Program.Resource.GetString("S_Games_Points", Program.Culture) + ": " + _playerScore.ToString(), displayFont1, Brushes.Black, new PointF(0, heightDiff - stringHeight));
                 }
 
-                graphics.DrawImage(_player.Draw(), _player.Position.X * size.Width, _player.Position.Y * size.Height,
+                using (Bitmap drawn = _player.Draw()) graphics.DrawImage(drawn, _player.Position.X * size.Width, _player.Position.Y * size.Height,
                                                     _player.Sprite.Width * _smallerSideScaling * _spriteScaling, _player.Sprite.Height * _smallerSideScaling * _spriteScaling);
                 foreach (GameEntity me in _dirtUnits)
                 {   // draw dirt
-                    graphics.DrawImage(me.Draw(), me.Position.X * size.Width, me.Position.Y * size.Height,
+                    using (Bitmap drawn = me.Draw()) graphics.DrawImage(drawn, me.Position.X * size.Width, me.Position.Y * size.Height,
                                                         me.Sprite.Width * _smallerSideScaling * _spriteScaling,
                                                         me.Sprite.Height * _smallerSideScaling * _spriteScaling);
                 }

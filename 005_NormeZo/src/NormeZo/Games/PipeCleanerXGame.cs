@@ -359,10 +359,10 @@ namespace NormeZo.Games
             // Sprites are drawn at position times panel size, with the sprite size times the
             // window scale and the sprite option. collisionCheck and updateAllTargets must use the
             // same formula.
-            graphics.DrawImage(_player.Draw(), _player.Position.X * size.Width, _player.Position.Y * size.Height, _player.Sprite.Width * _smallerSideScaling * _spriteScaling, _player.Sprite.Height * _smallerSideScaling * _spriteScaling);
+            using (Bitmap drawn = _player.Draw()) graphics.DrawImage(drawn, _player.Position.X * size.Width, _player.Position.Y * size.Height, _player.Sprite.Width * _smallerSideScaling * _spriteScaling, _player.Sprite.Height * _smallerSideScaling * _spriteScaling);
             foreach (GameEntity dirtUnit in _dirtUnits)
             {
-                graphics.DrawImage(dirtUnit.Draw(), dirtUnit.Position.X * size.Width, dirtUnit.Position.Y * size.Height, dirtUnit.Sprite.Width * _smallerSideScaling * _spriteScaling, dirtUnit.Sprite.Height * _smallerSideScaling * _spriteScaling);
+                using (Bitmap drawn = dirtUnit.Draw()) graphics.DrawImage(drawn, dirtUnit.Position.X * size.Width, dirtUnit.Position.Y * size.Height, dirtUnit.Sprite.Width * _smallerSideScaling * _spriteScaling, dirtUnit.Sprite.Height * _smallerSideScaling * _spriteScaling);
 
             }
 

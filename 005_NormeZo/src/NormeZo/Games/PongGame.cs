@@ -645,7 +645,7 @@ namespace NormeZo.Games
 
 
 
-                    G.DrawImage(_player.Draw(), (int)(_player.Position.X * size.Width),
+                    using (Bitmap drawn = _player.Draw()) G.DrawImage(drawn, (int)(_player.Position.X * size.Width),
                         (int)(playerDrawingYPosition - _player.Sprite.Height / 2f),
                         _player.Sprite.Width * _smallerSideScaling,
                         _player.Sprite.Height * _smallerSideScaling);
@@ -665,13 +665,13 @@ namespace NormeZo.Games
                         opponentDrawingYPosition = _opponent.Position.Y * 0.82f * size.Height + (0.18f * size.Height);
                     }
 
-                    G.DrawImage(_opponent.Draw(), (int)(_opponent.Position.X * size.Width),
+                    using (Bitmap drawn = _opponent.Draw()) G.DrawImage(drawn, (int)(_opponent.Position.X * size.Width),
                         (int)(opponentDrawingYPosition),
                         _opponent.Sprite.Width * _smallerSideScaling,
                         _opponent.Sprite.Height * _smallerSideScaling);
 
                     float ballYPosition = _ball.Position.Y * 0.82f * size.Height + (0.18f * size.Height);
-                    G.DrawImage(_ball.Draw(), (int)(_ball.Position.X * size.Width),
+                    using (Bitmap drawn = _ball.Draw()) G.DrawImage(drawn, (int)(_ball.Position.X * size.Width),
                         (int)ballYPosition,
                         _ball.Sprite.Width * _smallerSideScaling,
                         _ball.Sprite.Height * _smallerSideScaling);

@@ -413,19 +413,19 @@ namespace NormeZo.Games
 
                     foreach (GameEntity ball in _balls)   //the falling drops are displayed according to their settings and position on the screen
                     {
-                        g.DrawImage(ball.Draw(),
+                        using (Bitmap drawn = ball.Draw()) g.DrawImage(drawn,
                             (int)(ball.Position.X * size.Width),
                             (int)(ball.Position.Y * size.Height),
                             ball.Sprite.Width * _smallerSideScaling,
                             ball.Sprite.Height * _smallerSideScaling);
 
                     }
-                    g.DrawImage(_ballcanon.Draw(), (int)(_ballcanon.Position.X * size.Width),
+                    using (Bitmap drawn = _ballcanon.Draw()) g.DrawImage(drawn, (int)(_ballcanon.Position.X * size.Width),
                             (int)(_ballcanon.Position.Y * size.Height),
                             _ballcanon.Sprite.Width * _smallerSideScaling,
                             _ballcanon.Sprite.Height * _smallerSideScaling);
 
-                    g.DrawImage(_bucket.Draw(),
+                    using (Bitmap drawn = _bucket.Draw()) g.DrawImage(drawn,
                         (int)(_bucket.Position.X * size.Width),
                         (int)(_bucket.Position.Y * size.Height),
                         _bucket.Sprite.Width * _smallerSideScaling,

@@ -532,13 +532,13 @@ namespace NormeZo.Games
             //Draw any outstanding scores
             foreach (GameEntity light in _floatingScores)
             {
-                gra.DrawImageUnscaled(light.Draw(), (int)(_centerSquare.Left + light.Position.X * _smallerSideLength - light.Sprite.Width / 2.0f), (int)(_centerSquare.Top + light.Position.Y * _smallerSideLength - light.Sprite.Height / 2.0f));
+                using (Bitmap drawn = light.Draw()) gra.DrawImageUnscaled(drawn, (int)(_centerSquare.Left + light.Position.X * _smallerSideLength - light.Sprite.Width / 2.0f), (int)(_centerSquare.Top + light.Position.Y * _smallerSideLength - light.Sprite.Height / 2.0f));
             }
             
             // Assumes update has already created _player. draw runs only while the game is
             // running.
             _player_Sprite_Width = _player.Sprite.Width;
-            gra.DrawImageUnscaled(_player.Draw(), (int)(_centerSquare.Left + _player.Position.X * _centerSquare.Width - _player.Sprite.Width / 2.0f), (int)(_centerSquare.Top + _player.Position.Y * _centerSquare.Height - _player.Sprite.Height / 2.0f));
+            using (Bitmap drawn = _player.Draw()) gra.DrawImageUnscaled(drawn, (int)(_centerSquare.Left + _player.Position.X * _centerSquare.Width - _player.Sprite.Width / 2.0f), (int)(_centerSquare.Top + _player.Position.Y * _centerSquare.Height - _player.Sprite.Height / 2.0f));
         }
 
         //add new lighting effect to _floatingScores and play sound

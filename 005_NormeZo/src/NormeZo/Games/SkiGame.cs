@@ -1127,7 +1127,7 @@ namespace NormeZo.Games
             // with its sprite.
             for (int i = 0; i < _treeList.Count; i++)//Malen der Bäume
             {
-                graphics.DrawImage(_environmentGraphics.ElementAt(i).Draw(), (int)(this._treeList.ElementAt(i).X * size.Width), (int)(this._treeList.ElementAt(i).Y * size.Height));
+                using (Bitmap drawn = _environmentGraphics.ElementAt(i).Draw()) graphics.DrawImage(drawn, (int)(this._treeList.ElementAt(i).X * size.Width), (int)(this._treeList.ElementAt(i).Y * size.Height));
             }
 
             float heightOfText = 0.0f;
@@ -1146,7 +1146,7 @@ namespace NormeZo.Games
                     scorefont, Brushes.Black, new PointF(0, (heightOfText - heighOfText)));
             }
 
-            graphics.DrawImage(_car.Draw(), _car.Position.X * size.Width, _car.Position.Y * size.Height);//Malen des Spielers
+            using (Bitmap drawn = _car.Draw()) graphics.DrawImage(drawn, _car.Position.X * size.Width, _car.Position.Y * size.Height);//Malen des Spielers
 
             // Measured after everything is drawn, because carOnTrack samples the finished frame
             // from the screen.

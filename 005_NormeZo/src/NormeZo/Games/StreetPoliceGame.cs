@@ -516,12 +516,12 @@ namespace NormeZo.Games
                     //Draw Cars on Field
                     foreach (GameEntity Vehicle in _vehicles)
                     {
-                        graphics.DrawImageUnscaled(Vehicle.Draw(), (int)((Vehicle.Position.X * size.Width)), (int)((Vehicle.Position.Y * size.Height)));
+                        using (Bitmap drawn = Vehicle.Draw()) graphics.DrawImageUnscaled(drawn, (int)((Vehicle.Position.X * size.Width)), (int)((Vehicle.Position.Y * size.Height)));
 
                     }
 
                     //Draw the Player   
-                    graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height));
+                    using (Bitmap drawn = _player.Draw()) graphics.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height));
                     
 
                 }

@@ -509,10 +509,10 @@ namespace NormeZo.Games {
             }
         
             foreach (var unit in _vehicels) {
-                graphics.DrawImageUnscaled(unit.Draw(), (int)(unit.Position.X * size.Width), (int)(unit.Position.Y * size.Height));
+                using (Bitmap drawn = unit.Draw()) graphics.DrawImageUnscaled(drawn, (int)(unit.Position.X * size.Width), (int)(unit.Position.Y * size.Height));
             }
 
-            graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height));
+            using (Bitmap drawn = _player.Draw()) graphics.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width), (int)(_player.Position.Y * size.Height));
         }
 
         /// <summary>

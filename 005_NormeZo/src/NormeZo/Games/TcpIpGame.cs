@@ -211,7 +211,7 @@ namespace NormeZo.Games
          // draws at 200 - 12 = 188.
          if (_player != null)
             {
-            graphics.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
+            using (Bitmap drawn = _player.Draw()) graphics.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
             }
          }// draw
 

@@ -257,7 +257,7 @@ namespace NormeZo.Games
 
             // Position 0..1 maps to the panel; e.g. X 0.5 on an 800 px width draws at 400 px, the
             // sprite's top-left corner.
-            graphics.DrawImage(_player.Draw(), _player.Position.X * size.Width, _player.Position.Y * size.Height);
+            using (Bitmap drawn = _player.Draw()) graphics.DrawImage(drawn, _player.Position.X * size.Width, _player.Position.Y * size.Height);
 
         }
 

@@ -134,10 +134,10 @@ namespace NormeZo.Games
             Graphics gra = graphics;
             foreach (GameEntity enemy in this._enemies)
             {
-                gra.DrawImageUnscaled(enemy.Draw(), (int)(enemy.Position.X * size.Width - enemy.Sprite.Width / 2), (int)(enemy.Position.Y * size.Height - enemy.Sprite.Height / 2));
+                using (Bitmap drawn = enemy.Draw()) gra.DrawImageUnscaled(drawn, (int)(enemy.Position.X * size.Width - enemy.Sprite.Width / 2), (int)(enemy.Position.Y * size.Height - enemy.Sprite.Height / 2));
             }
 
-            gra.DrawImageUnscaled(_player.Draw(), (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
+            using (Bitmap drawn = _player.Draw()) gra.DrawImageUnscaled(drawn, (int)(_player.Position.X * size.Width - _player.Sprite.Width / 2), (int)(_player.Position.Y * size.Height - _player.Sprite.Height / 2));
 
             gra.DrawString("Score: " + _score.ToString(), new Font(FontFamily.GenericMonospace, 16.0f), Brushes.Black, new PointF(10, 10));
         }
