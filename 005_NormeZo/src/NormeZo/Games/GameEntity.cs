@@ -329,7 +329,7 @@ namespace NormeZo.Games
 
             var boundingBox2 = boundingBox(img, rotationMatrix);
 
-            createCollisionBox(img, theta, position);
+            createCollisionBox(img, theta, position, boundingBox2);
 
             // The bounding box is relative to the image centre, so half the image size is added
             // back to place it at position.
@@ -340,7 +340,7 @@ namespace NormeZo.Games
         /// <summary>
         /// works with a rotation on original picture
         /// </summary>
-        private void createCollisionBox(Image img, float theta, PointF position)
+        private void createCollisionBox(Image img, float theta, PointF position, Rectangle rotatedBounds)
         {
             Point rotationPoint = new Point(img.Width / 2, img.Height / 2);
 
@@ -362,7 +362,6 @@ namespace NormeZo.Games
                 {
                     // Draw() places the rotated bounds at position with the sprite turned about
                     // their centre, so the corners move by half the growth of the bounds.
-                    Rectangle rotatedBounds = boundingBox(img, getRotationMatrix(img, theta));
                     newPoints[i].Offset(new Point((int)(position.X) + rotatedBounds.Width / 2 - rotationPoint.X, (int)(position.Y) + rotatedBounds.Height / 2 - rotationPoint.Y));
                 }
                 else
