@@ -199,6 +199,48 @@ namespace NormeZo.Tests
                 ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
             }
         }
+        /// <summary>A channel entry of a type that no preset holds; it counts how often a file made one.</summary>
+        [Serializable]
+        public class ForeignChannelEntry : InputDataConnectionView.ViewProperties
+        {
+            public static int Made;
+            [OnDeserialized] private void made(StreamingContext context) => Made++;
+        }
+
+        [Fact]
+        public void PresetFilesHoldingOtherTypesAreNeitherImportedNorOffered()
+        {
+            // a file to import that holds a type of the runtime instead of a preset
+            var binder = (SerializationBinder)Activator.CreateInstance(typeof(DialogViewPropertyPresets).GetNestedType("PresetSerializationBinder", BindingFlags.NonPublic));
+            var other = new MemoryStream();
+            new BinaryFormatter().Serialize(other, new Version(1, 2));
+            other.Position = 0;
+            Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = binder }.Deserialize(other));
+
+            // a preset in data\presets whose channel list holds an entry of another type
+            var preset = new InputDataModuleView.ViewProperties { Name = "Foreign preset " + Guid.NewGuid() };
+            preset.InputDataPropertyList.Add(new ForeignChannelEntry());
+            string dir = Path.Combine(Program.MainWnd.WorkingDir, "data", "presets");
+            string file = Path.Combine(dir, preset.Name + ".dat");
+            Directory.CreateDirectory(dir);
+            using (var stream = File.Create(file)) new BinaryFormatter().Serialize(stream, preset);
+            try
+            {
+                List<InputDataModuleView.ViewProperties> list = ProgramFixture.Ui(() =>
+                {
+                    typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+                    return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+                });
+                Assert.DoesNotContain(list, p => p.Name == preset.Name);
+                Assert.Equal(0, ForeignChannelEntry.Made);
+            }
+            finally
+            {
+                File.Delete(file);
+                ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+            }
+        }
+
         /// <summary>
         /// Opens the module as the Input data button does (its handler, behind the subscription gate), lets
         /// <paramref name="use"/> work it, then shows every channel as None again and closes it as the user does.

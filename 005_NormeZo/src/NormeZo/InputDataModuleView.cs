@@ -159,7 +159,7 @@ namespace NormeZo
                 {
                     using (Stream memoryStream = new MemoryStream(File.ReadAllBytes(fileName)))
                     {
-                        IFormatter formatter = new BinaryFormatter();
+                        IFormatter formatter = new BinaryFormatter { Binder = new DialogViewPropertyPresets.PresetSerializationBinder() };
                         ViewProperties newProps = (ViewProperties)formatter.Deserialize(memoryStream);
                         if (PropertiesPresetList.FindIndex(p => p.Name == newProps.Name) == -1)
                         {

@@ -298,10 +298,19 @@ namespace NormeZo.DeviceInput
         }
 
         /// <summary>
-        /// Restricts the types that may be created when reading a preset file.
+        /// Restricts the types that may be created when reading a preset file (an imported one or
+        /// one in data/presets) to those a preset holds: the view properties, their lists and
+        /// arrays, colours, strings and primitive values.
         /// </summary>
-        private sealed class PresetSerializationBinder : SerializationBinder
+        internal sealed class PresetSerializationBinder : SerializationBinder
         {
+            private static readonly Type[] _allowedTypes =
+            {
+                typeof(InputDataModuleView.ViewProperties), typeof(InputDataConnectionView.ViewProperties),
+                typeof(WELDEZO_DeviceInput.WeldezoConnectionView.ViewProperties), typeof(ChannelInputViewController.ViewProperties),
+                typeof(ChannelInputViewController.ViewProperties.GraphicStyleType), typeof(System.Drawing.Color), typeof(string)
+            };
+
             public override Type BindToType(string assemblyName, string typeName)
             {
                 Type type = Type.GetType(typeName + ", " + assemblyName, false);
@@ -314,17 +323,9 @@ namespace NormeZo.DeviceInput
             {
                 if (type.IsArray)
                     return isAllowedType(type.GetElementType());
-                if (type.IsGenericType && !type.GetGenericArguments().All(isAllowedType))
-                    return false;
-                if (typeof(Delegate).IsAssignableFrom(type))
-                    return false;
-
-                Assembly assembly = type.Assembly;
-                if (assembly == typeof(InputDataModuleView.ViewProperties).Assembly || assembly == typeof(System.Drawing.Color).Assembly)
-                    return true;
-                return assembly == typeof(object).Assembly
-                       && type.FullName != "System.DelegateSerializationHolder"
-                       && (type.Namespace == "System" || type.Namespace == "System.Collections" || type.Namespace == "System.Collections.Generic");
+                if (type.IsGenericType)
+                    return type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(isAllowedType);
+                return type.IsPrimitive || _allowedTypes.Contains(type);
             }
         }
     }
