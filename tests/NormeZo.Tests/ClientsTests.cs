@@ -192,6 +192,7 @@ namespace NormeZo.Tests
                 Click(Find<Button>(module, "_buttonUpdate"));
                 Form edit = Program.MainWnd.MdiChildren.OfType<ChangedPatient>().Last();
                 Find<TextBox>(edit, "_textBoxWeight").Text = "65";
+                module.selectClient(ids[1]); // the user picks another client while the edit window is open
                 Click(Find<Button>(edit, "_buttonAdd"));
             });
             DataTable rows = Query("select FIRSTNAME, WEIGHT from CLIENTS where LASTNAME=@0 order by CLIENTID", last);
@@ -201,6 +202,23 @@ namespace NormeZo.Tests
                 Click(Find<Button>(module, "_buttonLogout"));
                 foreach (int id in ids) { module.selectClient(id); Click(Find<Button>(module, "_buttonDelete")); }
             });
+        }
+
+        [Fact]
+        public void ClientDeletedFromTheStatisticsModuleLeavesTheClientList()
+        {
+            string last = "FromStats" + Environment.TickCount;
+            AddClient(last, "Cleo", 2, "160", "60");
+            AddClient(last, "Dora", 2, "170", "70");
+            int[] ids = Query("select CLIENTID from CLIENTS where LASTNAME=@0 order by CLIENTID", last).Rows.Cast<DataRow>().Select(r => (int)r[0]).ToArray();
+            ConfirmedUi(() =>
+            {
+                Click(Find<Button>(Program.MainWnd.ClientModule, "_buttonLogout"));
+                StatsModule stats = Program.MainWnd.StatisticsModule;
+                stats.deleteClientData(stats, ids[0], last, "Cleo");
+            });
+            Assert.Equal(new[] { "Dora" }, Query("select FIRSTNAME from CLIENTS where LASTNAME=@0", last).Rows.Cast<DataRow>().Select(r => (string)r[0]));
+            ConfirmedUi(() => { Program.MainWnd.ClientModule.selectClient(ids[1]); Click(Find<Button>(Program.MainWnd.ClientModule, "_buttonDelete")); });
         }
 
         [Fact]

@@ -500,7 +500,7 @@ namespace NormeZo {
         }
 
         public void setSelectedIndex(int index) {
-            foreach(DataGridViewRow row in _dgvProbands.SelectedRows) {
+            foreach(DataGridViewRow row in _dgvProbands.Rows) {
                 if(row.Index != index) {
                     row.Selected = false;
                 } else {
@@ -642,10 +642,14 @@ namespace NormeZo {
         }
 
         public void deleteClient(object sender, string lastName, string firstName) {
-            // Finds the client by searching for "last,first" and deletes whatever the search
-            // selects; the search matches whole cell values only.
-            _textBoxFind.Text = lastName+","+firstName;
+            // Finds the client by searching for the last name (the search matches whole cell
+            // values only), keeps the rows of that last and first name selected and deletes them.
+            _textBoxFind.Text = lastName;
             _buttonFind_Click(sender, null);
+            foreach(DataGridViewRow row in _dgvProbands.Rows)
+                if(row.Selected && !(string.Equals(row.Cells["LASTNAME"].Value?.ToString(), lastName, StringComparison.OrdinalIgnoreCase)
+                                     && string.Equals(row.Cells["FIRSTNAME"].Value?.ToString(), firstName, StringComparison.OrdinalIgnoreCase)))
+                    row.Selected = false;
             buttonDelete_Click(sender, null);
         }
 
