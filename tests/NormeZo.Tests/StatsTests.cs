@@ -634,6 +634,115 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void ScreensOfASessionThatNeverLeftTheCentreOrLeftThePlateAreDrawnAtFullSize()
+        {
+            foreach (int h in new[] { 0, 250 })
+            {
+                StatScreen screen = ProgramFixture.Ui(() => StatsDisplay.createScreen(StatsDisplayMode.LineGraph, _data.Square(h, "Wide")));
+                // as the screen is printed: the auto zoom, then the picture at that zoom
+                ProgramFixture.Ui(() => screen.createBitMap(400, 400).Dispose());
+                Assert.Equal(1f, screen.Zoom);
+                if (h == 0) Assert.Equal(1f, screen.AutoZoomLevel);
+                ProgramFixture.Ui(() => screen.Dispose());
+            }
+        }
+
+        [Fact]
+        public void LineAndAreaScreensDrawAgainAtAnotherZoomOnceTheirSessionsValuesAreFreed()
+        {
+            // readings not saved: the values a screen frees once it has drawn cannot be read back
+            var form = ProgramFixture.Ui(() => new Form());
+            StatScreen[] screens = ProgramFixture.Ui(() => new[] { StatsDisplayMode.LineGraph, StatsDisplayMode.Area }.Select(mode =>
+            {
+                StatScreen screen = StatsDisplay.createScreen(mode, _data.Square(30, "Unsaved"));
+                form.Controls.Add(screen);
+                return screen;
+            }).ToArray());
+            try
+            {
+                ProgramFixture.Ui(() => form.Show());
+                Wait(() => screens.All(screen => screen.IsReady), "screens drawn");
+                ProgramFixture.Ui(() => { foreach (StatScreen screen in screens) screen.SetZoomLevel(ZoomLevels.x16); });
+                Wait(() => screens.All(screen => screen.IsReady && !screen.Worker.IsBusy), "screens drawn again");
+                Assert.Equal(8, ((PointF[])typeof(StatScreen_LineGraph).GetField("_graphData", Private).GetValue(screens[0])).Length);
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => form.Dispose());
+            }
+        }
+
+        [Fact]
+        public void TheFourStepAnalysisIsPaintedOnlyWhenItIsAskedTo()
+        {
+            var form = ProgramFixture.Ui(() => new Form { Width = 600, Height = 800 });
+            var analysis = ProgramFixture.Ui(() => new StatScreen_FourStepAnalysis(_data.LoadScript()));
+            int paints = 0;
+            try
+            {
+                ProgramFixture.Ui(() => { form.Controls.Add(analysis); analysis.Paint += (s, e) => paints++; form.Show(); });
+                Wait(() => analysis.IsReady, "analysis computed");
+                Thread.Sleep(500);
+                int before = ProgramFixture.Ui(() => { analysis.Refresh(); return paints; });
+                Thread.Sleep(1000);
+                Assert.Equal(before, ProgramFixture.Ui(() => paints));
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => form.Dispose());
+            }
+        }
+
+        [Fact]
+        public void DeletingAClientsNodeDeletesEachOfItsSessionsAndScripts()
+        {
+            // a client of its own with two single sessions and a script, so that the other tests keep theirs
+            var other = (StatsData)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(StatsData));
+            ProgramFixture.Ui(() =>
+            {
+                var client = new Client(0) { FirstName = "Node", LastName = "Deleted", Weight = 800, Height = 180,
+                    BirthDay = new DateTime(1970, 1, 1), ZipCode = "", Street = "", Housenumber = "", City = "", CustomClientID = "" };
+                Program.MainWnd.ClientModule.CreateNewClient(client, false);
+                other.Client = new Client(DBManager.getClients(null, "CLIENTID = " + Program.MainWnd.ClientModule.FindClientID(client)).Data.Rows[0]);
+                StatsData.Save(other.Square(10, "First"), 0);
+                StatsData.Save(other.Square(20, "Second"), 0);
+                other.SaveScript("Standardmessung", DateTime.Now, id => new[] { StatsData.Save(other.Square(10, "Step 1"), id) });
+                Program.MainWnd.refreshDB(true);
+            });
+            Func<string, int> count = table => { var db = new DBManager(); db.fillData("select count(*) from " + table + " where CLIENT_ID=@0", other.Client.ID); return Convert.ToInt32(db.Data.Rows[0][0]); };
+            try
+            {
+                // the tree is built again until it holds the client (a build already running when the client came ignores the call)
+                Wait(() => ProgramFixture.Ui(() =>
+                {
+                    if (Tree.Nodes.Find("##CLIENT##" + other.Client.ID, true).Length > 0) return true;
+                    if (!Tree.IsBusy) Program.MainWnd.refreshDB(true);
+                    return false;
+                }), "the client in the tree");
+                other.Group(Tree, "##SESSIONSNODE##"); // expanded, as the user sees the client's entries
+                TreeNode client = other.ClientNode(Tree);
+                ProgramFixture.Ui(() =>
+                {
+                    Tree.SelectedNode = client;
+                    typeof(DBTreeView).GetMethod("deleteNode", Private).Invoke(Tree, new object[] { Tree, EventArgs.Empty });
+                });
+                Assert.Equal(0, count("BB_READING_SESSION"));
+                Assert.Equal(0, count("BB_READING_SCRIPT"));
+            }
+            finally
+            {
+                ProgramFixture.Ui(() =>
+                {
+                    var db = new DBManager();
+                    db.fillData("delete from BB_READING_SCRIPT where CLIENT_ID=@0", other.Client.ID);
+                    db.fillData("delete from BB_READING_SESSION where CLIENT_ID=@0", other.Client.ID);
+                    DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", other.Client.ID);
+                    Program.MainWnd.refreshDB(true);
+                });
+            }
+        }
+
+        [Fact]
         public void WithoutSubscriptionASessionWithInputDataOpensOnlyItsStatistics()
         {
             TreeNode sessions = _data.Group(Tree, "##SESSIONSNODE##");

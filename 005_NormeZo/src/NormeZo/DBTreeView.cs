@@ -126,9 +126,11 @@ namespace NormeZo
         public void deleteClient(long clientID, TreeNode clientNode)
         {
             if (clientNode == null) return; // not in the tree (it is being built again): nothing to delete here
-            foreach (TreeNode node1 in clientNode.Nodes)
+            // Copies of the collections are walked: deleting a node removes it, and an emptied
+            // group, from the collection.
+            foreach (TreeNode node1 in new ArrayList(clientNode.Nodes))
             {
-                foreach (TreeNode node2 in node1.Nodes)
+                foreach (TreeNode node2 in new ArrayList(node1.Nodes))
                 {
                     this.SelectedNode = node2;
                     this.deleteNode(this, null);
@@ -150,7 +152,7 @@ namespace NormeZo
             if (this.SelectedNode.Name.Contains("##CLIENT##"))
             {
                 // delete client
-                this.deleteClient((int)(this.SelectedNode.Tag as DataRow)["CLIENT_ID"], this.SelectedNode);
+                this.deleteClient((int)(this.SelectedNode.Tag as DataRow)["CLIENTID"], this.SelectedNode);
             }
             else if (this.SelectedNode.Name.Contains("##SESSION##"))
             {

@@ -171,7 +171,7 @@ namespace NormeZo
             Width = width;
             Height = height;
             CalcAutoZoom();
-            SetZoomLevel(AutoZoomLevel);
+            SetZoomLevel(Math.Max(AutoZoomLevel, 1));
             Worker_DoWork();
             Bitmap image = new Bitmap(Width, Height);
             Graphics gr = Graphics.FromImage(image);
@@ -203,7 +203,10 @@ namespace NormeZo
                 if (Math.Abs(pt.Y - center.Y) > maxRadiusY)
                     maxRadiusY = Math.Abs(pt.Y - center.Y);
             }
-            if (maxRadiusX >= maxRadiusY)
+            // No reading off the centre (or none at all) leaves nothing to fit: 100%.
+            if (maxRadiusX == 0 && maxRadiusY == 0)
+                AutoZoomLevel = 1;
+            else if (maxRadiusX >= maxRadiusY)
                 AutoZoomLevel = (int)((Session.Bounds.Width / 2 - InvalidateThreshold) / maxRadiusX);
             else
                 AutoZoomLevel = (int)((Session.Bounds.Height / 2 - InvalidateThreshold) / maxRadiusY);

@@ -287,7 +287,7 @@ namespace NormeZo {
                 }
             }
                       
-            _isLeft = left > Session.Values.Count / 2;
+            _isLeft = left > _pts.Length / 2;
 
             // Draw Triangles
             foreach (Triangle triangle in _triangles) {

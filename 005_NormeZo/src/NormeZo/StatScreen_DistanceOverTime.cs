@@ -143,7 +143,7 @@ namespace NormeZo
       var chartHeight = Session.Bounds.Width/2;
       // Chosen so the largest distance reaches the top of the chart, which spans half the session
       // width.
-      AutoZoomLevel = chartHeight / _max;
+      AutoZoomLevel = _max == 0 ? 1 : chartHeight / _max; // no distance from the centre: 100%
 
       _statScreensToolTips.SetToolTip(this, Resource.S_StatsScreen_Tooltip_DistanceOverTime);
 
@@ -164,7 +164,7 @@ namespace NormeZo
       // The 10-unit reduction keeps the peak from touching the top edge. The result is truncated
       // to int, unlike the constructor's value.
       var chartHeight = Session.Bounds.Width / 2 - 10;//damit line nicht am rand klebt
-      AutoZoomLevel = (int)(chartHeight / _max);
+      AutoZoomLevel = _max == 0 ? 1 : (int)(chartHeight / _max);
     }
 
     /// <summary>

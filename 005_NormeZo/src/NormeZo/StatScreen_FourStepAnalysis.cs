@@ -16,6 +16,9 @@ namespace NormeZo
         /// </summary>
         string[] _sessionName = null;
         ScriptStatistics _scriptStatistics;
+        // The font OnPaint sets and draws with, kept apart from the control's Font: each change of
+        // that asks for another paint, and the paints would never end.
+        private new Font Font;
 
         public StatScreen_FourStepAnalysis(ReadingScript script)
         {

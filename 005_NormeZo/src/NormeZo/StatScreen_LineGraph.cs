@@ -25,6 +25,8 @@ namespace NormeZo
         /// </summary>
         private object _graphDataLocker = new object();
         private PointF[] _graphData;
+        // The session's points, kept once the session's values are freed after a drawing.
+        private PointF[] _pts;
 
         /// <summary>
         /// Fixed drawing surface; points are normalized and then multiplied by its width and
@@ -77,7 +79,7 @@ namespace NormeZo
             var Values = Session.Values.ToArray();
             lock (_graphDataLocker)
             {
-                this._graphData = Values;
+                this._graphData = _pts = Values;
             }
 
             _img = new Bitmap(800, 800);
@@ -140,7 +142,7 @@ namespace NormeZo
         {
             lock (_graphDataLocker)
             {
-                _graphData = new PointF[Session.Values.Count];
+                _graphData = new PointF[_pts.Length];
 
                 int zähler = 0;
                 var Center = Program.MainWnd.BalanceBoard.normalizePoint(new PointF(Session.Bounds.Width / 2, Session.Bounds.Height / 2), Zoom, Session.Bounds, Session.SysCal);
@@ -151,7 +153,7 @@ namespace NormeZo
                     // failing, the loop never ends unless the worker is cancelled.
                     try
                     {
-                        _graphData[i] = Program.MainWnd.BalanceBoard.normalizePoint(Session.Values[i], Zoom, Session.Bounds, Session.SysCal);
+                        _graphData[i] = Program.MainWnd.BalanceBoard.normalizePoint(_pts[i], Zoom, Session.Bounds, Session.SysCal);
                         if (_graphData[i].X < Center.X)
                             zähler++;
                         // _img is locked for each point because OnPaint draws the same bitmap from
@@ -174,7 +176,7 @@ namespace NormeZo
                 }   
 
                 // Display on what side of the screen we are (so the key can be displayed an the other side)
-                _isLeft = zähler > Session.Values.Count / 2;
+                _isLeft = zähler > _pts.Length / 2;
             }
 
             createImage();
@@ -224,8 +226,8 @@ namespace NormeZo
             if (!this.Worker.CancelPending)
             {
                 IsReady = true;
-                // The raw values are released only after a completed run. A cancelled run keeps
-                // them so a later zoom can recompute.
+                // The session's values are released only after a completed run; a later zoom or
+                // legend change recomputes from the copy in _pts.
                 Session.FreeValues();
             }
             Invalidate();

@@ -156,9 +156,8 @@ namespace NormeZo
             float maxWidth = Session.Bounds.Width / 2;
             // Zoom is chosen so the largest deviation on either axis just fills half the plate
             // width; with half-width 200 and a peak of 50, the level is 4. If every sample sits
-            // exactly on the centre, the divisor is 0 and the float result is infinity before the
-            // int cast.
-            this.AutoZoomLevel = (int)(maxWidth / Math.Max(maxX, maxY));
+            // exactly on the centre, there is nothing to fit and the level is 1 (100%).
+            this.AutoZoomLevel = maxX == 0 && maxY == 0 ? 1 : (int)(maxWidth / Math.Max(maxX, maxY));
 
             // set description text
             _statScreensToolTips.SetToolTip(this, Resource.S_StatsScreen_Tooltip_Symmetry);

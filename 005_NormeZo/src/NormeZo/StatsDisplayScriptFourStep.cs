@@ -943,7 +943,7 @@ namespace NormeZo {
                 if (this._tableLayoutRight != null) {
                     for (int i = 0; i < this._tableLayoutRight.Controls.Count; i++) {
                         try {
-                            Control box = this.Controls[i];
+                            Control box = this._tableLayoutRight.Controls[i];
                             for (int j = 0; j < box.Controls.Count; j++) {
                                 Control child = box.Controls[j];
                                 if (child.GetType() == typeof(StatsDisplay)) {
@@ -959,7 +959,7 @@ namespace NormeZo {
 
                 if (this._tableLayoutLeft != null) {
                     for (int i = 0; i < this._tableLayoutLeft.Controls.Count; i++) {
-                        Control box = this.Controls[i];
+                        Control box = this._tableLayoutLeft.Controls[i];
                         for (int j = 0; j < box.Controls.Count; j++) {
                             Control child = box.Controls[j];
                             if (child.GetType() == typeof(StatsDisplay)) {
