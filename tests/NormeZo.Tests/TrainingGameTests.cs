@@ -445,6 +445,28 @@ namespace NormeZo.Tests
         }
 
         [Theory]
+        [InlineData(typeof(StreetPolicePlusGame))]
+        [InlineData(typeof(StreetPoliceGame))]
+        public void StreetPoliceHoldsALaneLongestAfterAVehicleWhenEasyAndShortestWhenHard(Type type)
+        {
+            MBP_Addon1Game police = addOnGame(type);
+            decimal[] delays = ProgramFixture.Ui(() =>
+            {
+                police.load(null, false);
+                // the panel as the module shows it: its Load makes the difficulty choose the presets
+                typeof(UserControl).GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(police.AdvancedOptions, new object[] { EventArgs.Empty });
+                ComboBox difficulty = control<ComboBox>(police.AdvancedOptions, "_comboBoxDifficulty");
+                return new[] { AdvancedOptionsDifficulty.HARD, AdvancedOptionsDifficulty.NORMAL, AdvancedOptionsDifficulty.EASY }.Select(level =>
+                {
+                    difficulty.SelectedIndex = (int)level;
+                    Assert.Equal((int)level, difficulty.SelectedIndex); // the preset's values keep it chosen
+                    return control<NumericUpDown>(police.AdvancedOptions, "spawnDelay").Value;
+                }).ToArray();
+            });
+            Assert.Equal(new decimal[] { 1, 3, 5 }, delays);
+        }
+
+        [Theory]
         [InlineData(typeof(StreetPolicePlusGame), "_vehicels", 0.05f, false)] // streets in a cross, vehicles met by their box
         [InlineData(typeof(StreetPoliceGame), "_vehicles", 0.5f, true)] // streets in an X, vehicles met by their turned outline
         public void StreetPoliceCountsStreetTimeAndScoresForTheVehiclesItSendsOff(Type type, string vehicles, float offStreetX, bool byOutline)

@@ -137,7 +137,7 @@ namespace NormeZo.Games
             this.spawnDelay.TabIndex = 3;
             this.spawnDelay.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.spawnDelay.Value = new decimal(new int[] {
-            1,
+            5,
             0,
             0,
             0});
@@ -305,7 +305,7 @@ namespace NormeZo.Games
             switch (_comboBoxDifficulty.SelectedIndex)
             {
                 case (int)AdvancedOptionsDifficulty.EASY:
-                    if (spawnDelay.Value != 1)
+                    if (spawnDelay.Value != 5)
                         _comboBoxDifficulty.SelectedIndex = (int)AdvancedOptionsDifficulty.CUSTOM;
                     break;
                 case (int)AdvancedOptionsDifficulty.NORMAL:
@@ -313,7 +313,7 @@ namespace NormeZo.Games
                         _comboBoxDifficulty.SelectedIndex = (int)AdvancedOptionsDifficulty.CUSTOM;
                     break;
                 case (int)AdvancedOptionsDifficulty.HARD:
-                    if (spawnDelay.Value != 5)
+                    if (spawnDelay.Value != 1)
                         _comboBoxDifficulty.SelectedIndex = (int)AdvancedOptionsDifficulty.CUSTOM;
                     break;
                 default:

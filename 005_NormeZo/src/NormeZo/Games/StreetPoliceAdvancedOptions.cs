@@ -91,7 +91,7 @@ namespace NormeZo.Games
                     // compares against the same preset, so the selection stays on that preset.
                     _levelScaleOption.Value = 2;
                     _spawnFactor.Value = 2;
-                    spawnDelay.Value = 1;
+                    spawnDelay.Value = 5;
                     break;
                 case AdvancedOptionsDifficulty.NORMAL:
                     _levelScaleOption.Value = 5;
@@ -101,7 +101,7 @@ namespace NormeZo.Games
                 case AdvancedOptionsDifficulty.HARD:
                     _levelScaleOption.Value = 8;
                     _spawnFactor.Value = 8;
-                    spawnDelay.Value = 5;
+                    spawnDelay.Value = 1;
                     break;
             }
         }

@@ -95,7 +95,7 @@ namespace NormeZo.Games
                     // ArgumentOutOfRangeException.
                     _levelScaleOption.Value = 2;
                     _spawnFactor.Value = 2;
-                    spawnDelay.Value = 1;
+                    spawnDelay.Value = 5;
                     break;
                 case 1: // Normal
                     _levelScaleOption.Value = 5;
@@ -105,7 +105,7 @@ namespace NormeZo.Games
                 case 2: // Schwer
                     _levelScaleOption.Value = 8;
                     _spawnFactor.Value = 8;
-                    spawnDelay.Value = 5;
+                    spawnDelay.Value = 1;
                     break;
                 // Other indexes, including 3 (custom) and -1 (nothing selected), leave the values
                 // as they are.
@@ -236,7 +236,7 @@ namespace NormeZo.Games
             this.spawnDelay.TabIndex = 3;
             this.spawnDelay.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.spawnDelay.Value = new decimal(new int[] {
-            1,
+            5,
             0,
             0,
             0});
@@ -414,7 +414,7 @@ namespace NormeZo.Games
             switch (_comboBoxDifficulty.SelectedIndex)
             {
                 case 0: // einfach
-                    if (spawnDelay.Value != 1)
+                    if (spawnDelay.Value != 5)
                         _comboBoxDifficulty.SelectedIndex = 3;
                     break;
                 case 1: // normal
@@ -422,7 +422,7 @@ namespace NormeZo.Games
                         _comboBoxDifficulty.SelectedIndex = 3;
                     break;
                 case 2: // schwer
-                    if (spawnDelay.Value != 5)
+                    if (spawnDelay.Value != 1)
                         _comboBoxDifficulty.SelectedIndex = 3;
                     break;
                 default:
