@@ -148,6 +148,9 @@ namespace NormeZo.Tests
             _module.StartMeasurement += start;
             _module.StopMeasurement += stop;
             Settings.Default.DoExportNewData = true;
+            // no script in the list, as without script files: a single reading needs none
+            var scripts = control<ComboBox>("_cbScripts");
+            object[] listed = ProgramFixture.Ui(() => { object[] all = scripts.Items.Cast<object>().ToArray(); scripts.Items.Clear(); return all; });
             try
             {
                 ProgramFixture.Ui(() =>
@@ -163,6 +166,7 @@ namespace NormeZo.Tests
             }
             finally
             {
+                ProgramFixture.Ui(() => { scripts.Items.AddRange(listed); scripts.SelectedIndex = scripts.FindString("Standardmessung"); });
                 Settings.Default.DoExportNewData = false;
                 _module.StartCountdown -= countdown;
                 _module.StartMeasurement -= start;

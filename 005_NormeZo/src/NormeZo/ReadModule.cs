@@ -1003,7 +1003,7 @@ namespace NormeZo
 
             int stopInScript = -1;
 
-            if (nInScript != script.Count)
+            if (script != null && nInScript != script.Count)
             {
                 stopInScript = _rtbScript.Text.IndexOf((nInScript + 1).ToString() + "." + Program.Resource.GetString("S_ReadModule_ScriptReading", Program.Culture));
             }
@@ -1013,9 +1013,13 @@ namespace NormeZo
                 stopInScript = _rtbScript.Text.Length;
             }
 
-            _rtbScript.SelectionStart = startInScript;
-            _rtbScript.SelectionLength = stopInScript - startInScript;
-            _rtbScript.SelectionFont = new Font(_rtbScript.Font.SystemFontName, _rtbScript.Font.Size, FontStyle.Bold);
+            // Without a script there is no reading to highlight.
+            if (startInScript >= 0)
+            {
+                _rtbScript.SelectionStart = startInScript;
+                _rtbScript.SelectionLength = stopInScript - startInScript;
+                _rtbScript.SelectionFont = new Font(_rtbScript.Font.SystemFontName, _rtbScript.Font.Size, FontStyle.Bold);
+            }
 
             _currentSession.updateStartTime();
             // A new bitmap rather than one cleared through a Graphics: libgdiplus does not show the
