@@ -16,5 +16,17 @@ namespace NormeZo.Tests
             Assert.Equal("B", tree.getInput02().getElement());
             Assert.Equal("[[{0:A}]<+>[{1:B}]]", tree.ToString());
         }
+
+        [Fact]
+        public void CscTreeOrderIsTheSameFromBothSidesWhenOnlyOneTreeHasAnElement()
+        {
+            var leaf = new ChannelSetConfiguration.CscTree();
+            leaf.setElement("A");
+            var operatorOnly = new ChannelSetConfiguration.CscTree();
+            operatorOnly.setOperator("+");
+
+            Assert.Equal(1, leaf.CompareTo(operatorOnly));
+            Assert.Equal(-1, operatorOnly.CompareTo(leaf));
+        }
     }
 }

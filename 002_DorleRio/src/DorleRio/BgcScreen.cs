@@ -185,6 +185,7 @@ namespace DorleRio
                     Trace.WriteLine("Error Generated. Details: " + err.ToString());
                 }
             }
+            db.Close();
             Trace.WriteLine("BgcScreen.createConnectionInstrument 999");
         }
 
@@ -332,6 +333,7 @@ namespace DorleRio
                     Trace.WriteLine("Error Generated. Details: " + err.ToString());
                 }
             }
+            db.Close();
             Trace.WriteLine("BgcScreen.createMissingCiUsableInstruments 999");
             return viCiIIsUsable;
         }

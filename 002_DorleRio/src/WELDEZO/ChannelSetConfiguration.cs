@@ -424,11 +424,14 @@ namespace WELDEZO
 
                 int comp4 = 0;
 
-                // When only the other tree has an element, no branch returns here, and the
-                // comparison moves on to the operator.
                 if (_elem != null && other._elem == null)
                 {
                     return 1;
+                }
+
+                if (_elem == null && other._elem != null)
+                {
+                    return -1;
                 }
 
                 if (_elem != null && other._elem != null)

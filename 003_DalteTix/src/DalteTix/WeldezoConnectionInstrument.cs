@@ -454,8 +454,8 @@ namespace DalteTix
                         ViewMessage("*** Lost connection to server.");
                         Error = ConnectionError.ConnectionLost;
                         // Reconnects straight from the timer callback. connectServer blocks for up
-                        // to about 10 s, and further ticks can run at the same time on other
-                        // threads.
+                        // to about 10 s; ticks that come meanwhile return at once, since
+                        // OnReceivingRateTimer lets one check run at a time.
                         if (connectServer())
                         {
                             ViewMessage("*** Yeah!. Found connection to server again...");
