@@ -439,34 +439,38 @@ namespace NormeZo.HEG
         /// </summary>
         private void timer_Elapsed_Heg_Value(object sender, System.Timers.ElapsedEventArgs e)
         {
-
-            List<HegSample> buffer = _sensorManager.getActiveSensor().getReceivedPointsBuffer();
-            bool erorrstate = _sensorManager.getActiveSensor().ErrorState != HegSensor.Error.NoError;
-            if (buffer.Count == 0)
-                return;
-
-
-            foreach (HegSample p in buffer)
+            // A tick that overruns the 10 ms interval overlaps the next one: one at a time takes
+            // the buffer and adds its samples, so the counter and the average stay in order.
+            lock (_hegRatioDamperBuffer)
             {
-                float timeInSeconds = _sampleCounter * (float)_sensorManager.getActiveSensor().SampleTimeDiff;
-                addSampleToChannelByUniqueID(IdChannelHegRatio, timeInSeconds, p._ratio);
-                addSampleToChannelByUniqueID(IdChannelHegRed, timeInSeconds, p._redValue);
-                addSampleToChannelByUniqueID(IdChannelHegInfrared, timeInSeconds, p._infraRedValue);
+                List<HegSample> buffer = _sensorManager.getActiveSensor().getReceivedPointsBuffer();
+                bool erorrstate = _sensorManager.getActiveSensor().ErrorState != HegSensor.Error.NoError;
+                if (buffer.Count == 0)
+                    return;
 
-                // Moving average over the last samples. The window stays one below
-                // _nbMaxRationDamperBuffer because dequeue happens once the count reaches it. With
-                // a max of 40, the average covers 39 ratios. The buffer is never empty at the
-                // division.
-                _hegRatioDamperBuffer.Enqueue(p._ratio);
-                if (_hegRatioDamperBuffer.Count >= _nbMaxRationDamperBuffer)
-                    _hegRatioDamperBuffer.Dequeue();
-                float average = 0;
-                foreach (var item in _hegRatioDamperBuffer)
-                    average += item;
-                average = average / _hegRatioDamperBuffer.Count;
-                addSampleToChannelByUniqueID(IdChannelHegRatioDamper, timeInSeconds, average);
 
-                _sampleCounter++;
+                foreach (HegSample p in buffer)
+                {
+                    float timeInSeconds = _sampleCounter * (float)_sensorManager.getActiveSensor().SampleTimeDiff;
+                    addSampleToChannelByUniqueID(IdChannelHegRatio, timeInSeconds, p._ratio);
+                    addSampleToChannelByUniqueID(IdChannelHegRed, timeInSeconds, p._redValue);
+                    addSampleToChannelByUniqueID(IdChannelHegInfrared, timeInSeconds, p._infraRedValue);
+
+                    // Moving average over the last samples. The window stays one below
+                    // _nbMaxRationDamperBuffer because dequeue happens once the count reaches it. With
+                    // a max of 40, the average covers 39 ratios. The buffer is never empty at the
+                    // division.
+                    _hegRatioDamperBuffer.Enqueue(p._ratio);
+                    if (_hegRatioDamperBuffer.Count >= _nbMaxRationDamperBuffer)
+                        _hegRatioDamperBuffer.Dequeue();
+                    float average = 0;
+                    foreach (var item in _hegRatioDamperBuffer)
+                        average += item;
+                    average = average / _hegRatioDamperBuffer.Count;
+                    addSampleToChannelByUniqueID(IdChannelHegRatioDamper, timeInSeconds, average);
+
+                    _sampleCounter++;
+                }
             }
         }
 
