@@ -36,6 +36,13 @@ namespace NormeZo.Tests
         internal static System.Windows.Forms.ComboBox graphicStyle(InputDataConnectionManager manager, string id) =>
             connection(manager.Prefix).getVisualPropertiesOfChannel(id)._cmbGraphicStyle;
 
+        /// <summary>The module's preset list, filled again as at its start: the database's presets, then data\presets.</summary>
+        private static List<InputDataModuleView.ViewProperties> refillPresetList() => ProgramFixture.Ui(() =>
+        {
+            typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
+            return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
+        });
+
         internal static void waitFor(Func<bool> condition, int seconds)
         {
             Stopwatch watch = Stopwatch.StartNew();
@@ -181,11 +188,7 @@ namespace NormeZo.Tests
                 Assert.Contains("MBP001", imported.InputDataPropertyList.SelectMany(c => c.ChannelPropertyList).Select(c => c.UniqueChannelId));
 
                 // presets in data\presets are offered beside those of the database
-                List<InputDataModuleView.ViewProperties> list = ProgramFixture.Ui(() =>
-                {
-                    typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
-                    return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
-                });
+                List<InputDataModuleView.ViewProperties> list = refillPresetList();
                 Assert.Contains(list, p => p.Name == preset.Name);
 
                 // the module keeps its list in the database
@@ -196,9 +199,10 @@ namespace NormeZo.Tests
             {
                 File.Delete(file);
                 DBManager.setInputDataViewPropertiesPresets(dbPresets);
-                ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+                refillPresetList();
             }
         }
+
         /// <summary>A channel entry of a type that no preset holds; it counts how often a file made one.</summary>
         [Serializable]
         public class ForeignChannelEntry : InputDataConnectionView.ViewProperties
@@ -226,18 +230,14 @@ namespace NormeZo.Tests
             using (var stream = File.Create(file)) new BinaryFormatter().Serialize(stream, preset);
             try
             {
-                List<InputDataModuleView.ViewProperties> list = ProgramFixture.Ui(() =>
-                {
-                    typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null);
-                    return (List<InputDataModuleView.ViewProperties>)typeof(InputDataModuleView).GetField("PropertiesPresetList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
-                });
+                List<InputDataModuleView.ViewProperties> list = refillPresetList();
                 Assert.DoesNotContain(list, p => p.Name == preset.Name);
                 Assert.Equal(0, ForeignChannelEntry.Made);
             }
             finally
             {
                 File.Delete(file);
-                ProgramFixture.Ui(() => typeof(InputDataModuleView).GetMethod("fillPresetList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Module, null));
+                refillPresetList();
             }
         }
 
