@@ -196,6 +196,15 @@ namespace NormeZo.Tests
         }
     
         [Fact]
+        public void ScriptStatisticsDisposedWhileComputingFinishTheirRunBeforeFreeingIt()
+        {
+            var stats = new ScriptStatistics(_data.LoadScript());
+            Wait(() => typeof(ScriptStatistics).GetField("_sessionStatistics", Private).GetValue(stats) != null, "the run started");
+            stats.Dispose();
+            Assert.True(stats.IsReady);
+        }
+
+        [Fact]
         public void TheSessionWindowShowsItsScreensAndWritesThemAsPdf()
         {
             uint saved = Properties.Settings.Default.SM_SDScreens;
@@ -310,6 +319,19 @@ namespace NormeZo.Tests
                 for (int y = (int)(part.Top * page.Height); y < part.Bottom * page.Height; y += 2)
                     if (page.GetPixel(x, y).GetBrightness() < 0.5f) count++;
             return count;
+        }
+
+        [Fact]
+        public void TheScriptWindowWithoutItsLineGraphKeepsItsOtherBoxes()
+        {
+            withScriptWindow(window =>
+            {
+                TableLayoutPanel left = window._tableLayoutLeft;
+                int boxes = left.Controls.Count;
+                window.removeDisplay(StatsDisplayMode.LineGraph);
+                Assert.Equal(boxes - 1, left.Controls.Count);
+                Assert.DoesNotContain(left.Controls.Cast<Control>(), box => box.IsDisposed);
+            });
         }
 
         [Fact]
@@ -648,6 +670,36 @@ namespace NormeZo.Tests
         }
 
         [Fact]
+        public void TheSymmetryScreenOfAnEmptySessionPutsItsBalancePointAtTheCentre()
+        {
+            ReadingSession empty = _data.Square(30, "Empty");
+            empty.Values.Clear();
+            StatScreen screen = ProgramFixture.Ui(() => StatsDisplay.createScreen(StatsDisplayMode.Symmetry, empty));
+            Assert.Equal(PointF.Empty, (PointF)screen.GetType().GetField("_center", Private).GetValue(screen));
+            ProgramFixture.Ui(() => screen.Dispose());
+        }
+
+        [Fact]
+        public void WithTheLegendUncheckedTheSymmetryAndDistanceScreensKeepTheirScaleBelowTheChart()
+        {
+            foreach (var mode in new[] { StatsDisplayMode.Symmetry, StatsDisplayMode.DistanceOverTime })
+            {
+                // upright, the legend takes room above the chart only, so the scale below it stays where it is
+                Bitmap[] pictures = new[] { true, false }.Select(legend => ProgramFixture.Ui(() =>
+                {
+                    using (StatScreen screen = StatsDisplay.createScreen(mode, _data.Square(30, "Legend")))
+                    {
+                        screen.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(item => item.Tag?.ToString() == "Legend").Checked = legend;
+                        return screen.createBitMap(400, 600);
+                    }
+                })).ToArray();
+                for (int y = 573; y < 598; y++)
+                    for (int x = 2; x < 398; x++)
+                        Assert.Equal(pictures[0].GetPixel(x, y), pictures[1].GetPixel(x, y));
+            }
+        }
+
+        [Fact]
         public void LineAndAreaScreensDrawAgainAtAnotherZoomOnceTheirSessionsValuesAreFreed()
         {
             // readings not saved: the values a screen frees once it has drawn cannot be read back
@@ -739,6 +791,30 @@ namespace NormeZo.Tests
                     DBManager.deleteRowFromTable("CLIENTS", "CLIENTID", other.Client.ID);
                     Program.MainWnd.refreshDB(true);
                 });
+            }
+        }
+
+        [Fact]
+        public void AClientNodeWhoseRebuildFailsIsShownUnloadedAndTheErrorIsNoticed()
+        {
+            _data.ClientNode(Tree);
+            int before;
+            lock (ProgramFixture.Notices) before = ProgramFixture.Notices.Count;
+            var db = new DBManager();
+            // a game whose session is gone: the rebuild fails on the game's label
+            db.fillData("insert into BB_THERAPY_GAME (GAME_ID, CLIENT_ID, TYPE, POINTS, \"TIME\", ASSOCIATED_SESSION_ID) values (@0, @1, 'test', 3, 5, -1)",
+                db.getGeneratorValue("GEN_BB_THERAPY_GAME_ID"), _data.Client.ID);
+            try
+            {
+                ProgramFixture.Ui(() => Tree.refreshClientNode(_data.Client.ID, true, true, true));
+                Wait(() => { lock (ProgramFixture.Notices) return ProgramFixture.Notices.Count > before; }, "the error's notice");
+                TreeNode client = _data.ClientNode(Tree);
+                Assert.Equal("Tester, Stat", ProgramFixture.Ui(() => client.Text));
+                Assert.Equal("#DUMMY#", ProgramFixture.Ui(() => Assert.Single(client.Nodes.Cast<TreeNode>()).Name));
+            }
+            finally
+            {
+                db.fillData("delete from BB_THERAPY_GAME where CLIENT_ID=@0 and ASSOCIATED_SESSION_ID=-1", _data.Client.ID);
             }
         }
 

@@ -832,7 +832,8 @@ namespace NormeZo
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // The new node is inserted at the old index so the client order is kept. On error the
-            // old node stays with its progress text and no children.
+            // client is put back unloaded, as the first load builds it, so that the next expand
+            // loads it again, and the error is shown.
             if (e.Error == null && e.Cancelled == false)
             {
                 BeginUpdate();
@@ -848,6 +849,17 @@ namespace NormeZo
                 newNode.Expand();                
                 }
                 EndUpdate();
+            }
+            else if (e.Error != null)
+            {
+                TreeNode oldNode = (TreeNode)_refreshingNodesByWorker[(BackgroundWorker)sender];
+                int index = _rootNode.Nodes.IndexOf(oldNode);
+                if (index >= 0)
+                {
+                    oldNode.Remove();
+                    _rootNode.Nodes.Insert(index, buildClientNode((DataRow)oldNode.Tag, false, false, false));
+                }
+                NotifyForm.Show(e.Error.Message);
             }
             
             _refreshingNodesByWorker.Remove((BackgroundWorker)sender);

@@ -614,20 +614,24 @@ namespace NormeZo
         //---------------------------------
         public void Dispose()
         {
-            // Throws if called before DoWork has allocated the array. Statistics are released
-            // before the worker is stopped.
-            for (int k = 0; k < _sessionStatistics.Length; k++)
+            // The worker is stopped first, and a run it is in finishes before the statistics it
+            // uses are released. A worker stopped before its run has allocated none.
+            if (_worker != null)
+            {
+                _worker.Dispose();
+                while (_worker.IsBusy)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
+
+            for (int k = 0; _sessionStatistics != null && k < _sessionStatistics.Length; k++)
             {
                 if (_sessionStatistics[k] != null)
                 {
                     _sessionStatistics[k].Data.FreeValues();
                     _sessionStatistics[k].Dispose();
                 }
-            }
-
-            if (_worker != null)
-            {
-                _worker.Dispose();
             }
         }
 

@@ -320,9 +320,9 @@ namespace NormeZo {
         protected override void OnPaint(PaintEventArgs e) {
             base.OnPaint(e);
 
-            // When printing, paint blocks until the image is ready so the printed page is never
-            // just a progress display.
-            while (IsPrinting && !IsReady) {
+            // When printing, paint blocks while a run is drawing the image, so the printed page is
+            // never just a progress display; a cancelled run ends the wait.
+            while (IsPrinting && !IsReady && Worker.IsBusy) {
                 Thread.Sleep(100);
             }
 

@@ -301,7 +301,7 @@ namespace NormeZo
         {
             // While printing, painting blocks until the worker finishes, so the printout never
             // captures the work-status placeholder.
-            while (IsPrinting && !IsReady)
+            while (IsPrinting && !IsReady && Worker.IsBusy)
             {
                 Application.DoEvents();
                 Thread.Sleep(50);

@@ -329,6 +329,8 @@ namespace NormeZo
       //
       // Draw the legend box and calculate size for the graph
       //
+      float legendW = 0;
+      float legendH = 0;
       if (_showLegend)
       {
         legendRect.X = measureWidth;
@@ -356,8 +358,8 @@ namespace NormeZo
         
         legendRect.Width += measureWidth;
 
-        var legendW = legendRect.X + legendRect.Width;
-        var legendH = legendRect.Y + legendRect.Height;
+        legendW = legendRect.X + legendRect.Width;
+        legendH = legendRect.Y + legendRect.Height;
         // A wide area puts the legend to the left and reduces the graph width. A narrow one, where
         // width is under 1.5 times height, puts it above and reduces the graph height.
         if (Rect.Width < Rect.Height * 1.5)
@@ -370,14 +372,13 @@ namespace NormeZo
           // landscape - Breiten anpassen
           legendH = 0;
         }
-
-
-        graphRect.X += (int)(measureYWidth + legendW);
-        //Maximalwert plus ein wenig Padding
-        graphRect.Width -= (int)(measureYWidth + measureXWidth + legendW);
-        graphRect.Y += (int)(distY + legendH);
-        graphRect.Height -= (int)(distY + distX + legendH);
       }
+
+      graphRect.X += (int)(measureYWidth + legendW);
+      //Maximalwert plus ein wenig Padding
+      graphRect.Width -= (int)(measureYWidth + measureXWidth + legendW);
+      graphRect.Y += (int)(distY + legendH);
+      graphRect.Height -= (int)(distY + distX + legendH);
 
 
       // The bitmap is stretched into graphRect, so the 1200x800 drawing is scaled to the current

@@ -882,7 +882,7 @@ namespace NormeZo
 
             // During printing the page must not come out empty, so the paint waits here until the
             // worker has finished.
-            while (IsPrinting && IsReady == false)
+            while (IsPrinting && IsReady == false && Worker.IsBusy)
             {
                 System.Threading.Thread.Sleep(50);
             }

@@ -122,9 +122,9 @@ namespace NormeZo
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            // A print request can paint before loading ends; this blocks in 50 ms steps until the
-            // notes exist, since DoPrint reads _notesText.Text.
-            while (IsPrinting && !IsReady)
+            // A print request can paint before loading ends; this blocks in 50 ms steps while the
+            // run that loads the notes is busy, since DoPrint reads _notesText.Text.
+            while (IsPrinting && !IsReady && Worker.IsBusy)
             {
                 Thread.Sleep(50);
             }

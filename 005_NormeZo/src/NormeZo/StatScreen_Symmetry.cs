@@ -149,9 +149,8 @@ namespace NormeZo
                 if (_showMean) calcMeanGraph(i, yMeanGraphValues.Length, ref yMeanGraphValues, ref yMeanGraphValuesIx, ref _yMeanGraphData, _yGraphData[i]);
             }
 
-            // With an empty session this divides 0 by 0 and _center becomes NaN in both
-            // coordinates; the later marker and label positions then come out as NaN.
-            _center = new PointF(xSum / values.Length, ySum / values.Length);
+            // An empty session has no balance point to average; it is put at the centre.
+            _center = values.Length == 0 ? PointF.Empty : new PointF(xSum / values.Length, ySum / values.Length);
 
             float maxWidth = Session.Bounds.Width / 2;
             // Zoom is chosen so the largest deviation on either axis just fills half the plate
@@ -330,6 +329,8 @@ namespace NormeZo
             int marginVertBottom = (int)(iCharHeight * 3.0f);
 
             // decrease marginHorz for legend
+            float legendMarginHoriz = 0;
+            float legendMarginVert = 0;
             if(_showLegend)
             {
                 rflegend.X = iCharWidth;
@@ -357,8 +358,8 @@ namespace NormeZo
                 rflegend.Height += iCharHeight;
                 rflegend.Width += iCharWidth;
 
-                float legendMarginHoriz = rflegend.X + rflegend.Width;
-                float legendMarginVert = rflegend.Y + rflegend.Height;
+                legendMarginHoriz = rflegend.X + rflegend.Width;
+                legendMarginVert = rflegend.Y + rflegend.Height;
                 // The legend takes space from the side when the area is at least 1.5 times wider
                 // than high, and from the top otherwise; for 900x500 it goes beside the chart, for
                 // 700x500 above it.
@@ -366,14 +367,13 @@ namespace NormeZo
                     legendMarginHoriz = 0;
                 else
                     legendMarginVert = 0;
-
-                // The margins are applied only inside this block, so with the legend hidden the
-                // chart fills the full rectangle with no room for the scale labels.
-                r.X += (int)(marginHorz + legendMarginHoriz);
-                r.Width -= (int)(marginHorzRaster + marginHorz + legendMarginHoriz);
-                r.Y += (int)(marginVertTop + legendMarginVert);
-                r.Height -= (int)(marginVertTop + marginVertBottom + legendMarginVert);
             }
+
+            // The scale labels keep their margins whether or not the legend is shown.
+            r.X += (int)(marginHorz + legendMarginHoriz);
+            r.Width -= (int)(marginHorzRaster + marginHorz + legendMarginHoriz);
+            r.Y += (int)(marginVertTop + legendMarginVert);
+            r.Height -= (int)(marginVertTop + marginVertBottom + legendMarginVert);
 
             // draw graph image
             lock (_img) { e.Graphics.DrawImage(_img, r); }

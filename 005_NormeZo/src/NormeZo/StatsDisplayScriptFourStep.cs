@@ -657,6 +657,7 @@ namespace NormeZo {
             foreach (var control in oldControls) {
                 if (mode == StatsDisplayMode.LineGraph && control.Controls[0] as StatScreen_LineGraph != null) {
                     control.Dispose();
+                    oldControls.Remove(control);
                     break;
                 }
             }
