@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
+using System.Threading;
 using NormeZo.MbpDevice;
 using Xunit;
 
@@ -82,6 +86,33 @@ namespace NormeZo.Tests
             Assert.True(_board.IsOriginCalibrated);
             Assert.Equal(30001, _board.Origin.X, 0.01);
             Assert.Equal(31000, _board.Origin.Y, 0.01);
+        }
+
+        [Fact]
+        public void FramesMarkedWith0x11AreReadFromTheBoardsLineOnceItIsSynchronised()
+        {
+            // a frame: Y and X big-endian (each less 32767), then the marker pair of this firmware
+            byte[] frame = { 0x03, 0x04, 0x01, 0x02, 0x11, 0x11 };
+            byte[] frames = frame.Concat(frame).Concat(frame).ToArray();
+            var received = new List<PointF>();
+            MbpDeviceManager.NewDataEventHandler handler = (sender, args) => { lock (received) received.Add(args.Data); };
+            _board.NewData += handler;
+            ProgramFixture.BoardArrives();
+            try
+            {
+                ProgramFixture.BoardSends(frames); // the first bytes after connecting are dropped
+                ProgramFixture.BoardSends(frames); // the line synchronises on a marker pair
+                ProgramFixture.BoardSends(frames);
+                for (var watch = Stopwatch.StartNew(); watch.Elapsed < TimeSpan.FromSeconds(5); Thread.Sleep(20))
+                    lock (received) if (received.Count > 0) break;
+            }
+            finally
+            {
+                _board.NewData -= handler;
+                ProgramFixture.BoardLeaves();
+            }
+
+            lock (received) Assert.Contains(new PointF(0x0102 + 32767, 0x0304 + 32767), received);
         }
 
         [Fact]

@@ -69,6 +69,8 @@ namespace NormeZo.Tests
         [System.Runtime.InteropServices.DllImport("libc")] private static extern int grantpt(int fd);
         [System.Runtime.InteropServices.DllImport("libc")] private static extern int unlockpt(int fd);
         [System.Runtime.InteropServices.DllImport("libc")] private static extern IntPtr ptsname(int fd);
+        [System.Runtime.InteropServices.DllImport("libc")] private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+        private static int _boardLine; // the pseudo-terminal's other end: what is written there, the board sends
 
         /// <summary>
         /// The board's serial port: a pseudo-terminal, whose other end stays open for the run
@@ -76,11 +78,22 @@ namespace NormeZo.Tests
         /// </summary>
         private static readonly Lazy<string> BoardPort = new Lazy<string>(() =>
         {
-            int master = posix_openpt(0x102); // O_RDWR | O_NOCTTY
-            grantpt(master);
-            unlockpt(master);
-            return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptsname(master));
+            _boardLine = posix_openpt(0x102); // O_RDWR | O_NOCTTY
+            grantpt(_boardLine);
+            unlockpt(_boardLine);
+            return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(ptsname(_boardLine));
         });
+
+        /// <summary>
+        /// The board sends bytes on its line, and the manager's DataReceived handler reads them, as
+        /// the serial port raises it on Windows (Mono's SerialPort never raises DataReceived).
+        /// </summary>
+        public static void BoardSends(byte[] bytes)
+        {
+            write(_boardLine, bytes, (IntPtr)bytes.Length);
+            Thread.Sleep(50);
+            typeof(MbpDevice.MbpDeviceManagerUSB).GetMethod("newDataFromComPortReceived", Hidden).Invoke(Program.MainWnd.BalanceBoard, new object[] { null, null });
+        }
 
         /// <summary>
         /// The board arrives as its USB arrival path makes it: findOurMbpComPort names its port, then

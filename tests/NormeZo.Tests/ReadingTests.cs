@@ -161,6 +161,8 @@ namespace NormeZo.Tests
                     control<Button>("_btnStart").PerformClick();
                 });
                 Assert.True(_module.isRunningReading);
+                // a redo asked from outside finds no script session to redo, and the reading goes on
+                ProgramFixture.Ui(() => _module.redoSessionFromOutside(this, EventArgs.Empty));
 
                 feedUntil(() => noticed(Resource.S_ReadModule_SaveSessionSuccessful), 30);
             }

@@ -1074,7 +1074,8 @@ namespace NormeZo
 
         public void redoSessionFromOutside(object sender, EventArgs e)
         {
-            if (_isRunningScript || _isRunningSession)
+            // Only a script has a last session to redo; a single reading has no script.
+            if (_currentScript != null && (_isRunningScript || _isRunningSession))
             {
                 redoLastSession(sender, e);
             }

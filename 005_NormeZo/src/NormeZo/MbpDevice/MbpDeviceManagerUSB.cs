@@ -356,8 +356,8 @@ namespace NormeZo.MbpDevice
 
         DateTime m_timeReceiveInPointOld = new DateTime(0001, 1, 1, 0, 0, 0);
         /// <summary>
-        /// Each marker at posCheckData closes a frame whose 4 data bytes sit just before it. After
-        /// sync, only 0x10 0x10 is accepted as a marker.
+        /// Each marker at posCheckData closes a frame whose 4 data bytes sit just before it. The
+        /// same marker pairs as for the sync are accepted, 0x10 0x10 or 0x11 0x11.
         /// </summary>
         private void handleReceivedDataAfterSynchronization()
         {
@@ -365,7 +365,7 @@ namespace NormeZo.MbpDevice
             {
                 try
                 {
-                    if (m_receivingData[m_posCheckData] == 0x10 && m_receivingData[m_posCheckData+1] == 0x10)
+                    if ((m_receivingData[m_posCheckData] == 0x10 && m_receivingData[m_posCheckData+1] == 0x10) || (m_receivingData[m_posCheckData] == 0x11 && m_receivingData[m_posCheckData+1] == 0x11))
                     {
                         // Values are big-endian. 32767 is added with 16-bit wrap-around, which
                         // moves a signed reading into the unsigned range. Bytes 00 01 give 32768,
