@@ -306,6 +306,7 @@ namespace NormeZo.Tests
                 }
             }
 
+            ClientModule replaced = ProgramFixture.Ui(() => Program.MainWnd.ClientModule);
             ProgramFixture.Ui(() =>
             {
                 MainWindow.ImportDbList.Add(file);
@@ -319,6 +320,7 @@ namespace NormeZo.Tests
                 Thread.Sleep(100);
             Assert.Contains(last, ProgramFixture.Ui(() => Program.MainWnd.DatabaseImportProgress.richTextBox1.Text));
             ProgramFixture.Ui(() => Program.MainWnd.DatabaseImportProgress.Hide());
+            Assert.True(replaced.IsDisposed); // the client module made anew for the imported clients replaces it
 
             DataTable rows = Query("select CLIENTID, HEIGHT from CLIENTS where LASTNAME=@0", last);
             Assert.Equal(1650, ((DataRow)Assert.Single(rows.Rows))["HEIGHT"]);

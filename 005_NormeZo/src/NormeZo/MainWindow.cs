@@ -1160,9 +1160,10 @@ namespace NormeZo
 
             if (e.ProgressPercentage == 100)
             {
-                // After an import the client module is closed through its closing handler and
-                // recreated, and then all data is reloaded.
+                // After an import the client module is closed through its closing handler, disposed
+                // and recreated, and then all data is reloaded.
                 ClientModule.ClientModule_FormClosing(null, new FormClosingEventArgs(CloseReason.UserClosing, true));
+                ClientModule.Dispose();
                 ClientModule = new ClientModule();
                 ClientModule.MdiParent = this;
                 ClientModule.ConnectWithOtherModules();
