@@ -214,9 +214,8 @@ namespace DorleRio
             {
                 if (!inin.IsCiUsable)
                 {
-                    // Channel configs that already have a usable instrument are not filtered out
-                    // here, so such a channel can still get a new bar graph.
-                    if (!viIIsToCreate.Exists(e => e.ChannelConfig.Equals(inin.ChannelConfig)))
+                    // Channel configs that already have a usable instrument get no new bar graph.
+                    if (!viIIsToCreate.Exists(e => e.ChannelConfig.Equals(inin.ChannelConfig)) && !viCiIIsUsable.Exists(e => e.ChannelConfig.Equals(inin.ChannelConfig)))
                     {
                         viIIsToCreate.Add(inin);
                     }
@@ -491,9 +490,13 @@ namespace DorleRio
                                     Trace.WriteLine("WARNING: Couldn't process Link instruments");
                                     break;
                                 // A listed instrument of any other type, such as MultiLine or a
-                                // test table type, stops loading with an exception.
+                                // test table type, keeps the channel that the known instruments
+                                // pass read for it.
                                 default:
-                                    throw new NotSupportedException();
+                                    cicItem.ChannelNumber = instrumentInfo.ChannelNumber;
+                                    cicItem.ChannelDescription = instrumentInfo.ChannelDescription;
+                                    ChannelInfoList.Add(cicItem);
+                                    break;
                             }
                             // Link instruments have no table, so they are left out of the channel
                             // list.
