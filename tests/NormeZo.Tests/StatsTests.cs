@@ -685,14 +685,14 @@ namespace NormeZo.Tests
             foreach (var mode in new[] { StatsDisplayMode.Symmetry, StatsDisplayMode.DistanceOverTime })
             {
                 // upright, the legend takes room above the chart only, so the scale below it stays where it is
-                Bitmap[] pictures = new[] { true, false }.Select(legend => ProgramFixture.Ui(() =>
+                Bitmap[] pictures = new[] { true, false }.Select(legend =>
                 {
-                    using (StatScreen screen = StatsDisplay.createScreen(mode, _data.Square(30, "Legend")))
-                    {
-                        screen.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(item => item.Tag?.ToString() == "Legend").Checked = legend;
-                        return screen.createBitMap(400, 600);
-                    }
-                })).ToArray();
+                    StatScreen screen = ProgramFixture.Ui(() => StatsDisplay.createScreen(mode, _data.LoadSession()));
+                    // unchecking the legend draws the screen again in the background; the picture is taken once that is done
+                    ProgramFixture.Ui(() => screen.ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(item => item.Tag?.ToString() == "Legend").Checked = legend);
+                    Wait(() => legend || (screen.IsReady && !screen.Worker.IsBusy), "the screen drawn again");
+                    return ProgramFixture.Ui(() => { using (screen) return screen.createBitMap(400, 600); });
+                }).ToArray();
                 for (int y = 573; y < 598; y++)
                     for (int x = 2; x < 398; x++)
                         Assert.Equal(pictures[0].GetPixel(x, y), pictures[1].GetPixel(x, y));
