@@ -324,14 +324,21 @@ namespace NormeZo.Tests
         [Fact]
         public void TheScriptWindowWithoutItsLineGraphKeepsItsOtherBoxes()
         {
-            withScriptWindow(window =>
+            var window = ProgramFixture.Ui(() => { var shown = new StatsDisplayScriptFourStep(_data.LoadScript()) { MdiParent = Program.MainWnd }; shown.Show(); return shown; });
+            TableLayoutPanel left = window._tableLayoutLeft;
+            try
             {
-                TableLayoutPanel left = window._tableLayoutLeft;
-                int boxes = left.Controls.Count;
-                window.removeDisplay(StatsDisplayMode.LineGraph);
-                Assert.Equal(boxes - 1, left.Controls.Count);
-                Assert.DoesNotContain(left.Controls.Cast<Control>(), box => box.IsDisposed);
-            });
+                // drawn first: a screen disposed while its worker still draws is a race of its own
+                Wait(() => ProgramFixture.Ui(() => left.Controls.Cast<Control>().SelectMany(box => box.Controls.OfType<StatScreen>()).All(screen => screen.IsReady && !screen.Worker.IsBusy)), "the screens drawn");
+                int boxes = ProgramFixture.Ui(() => left.Controls.Count);
+                ProgramFixture.Ui(() => window.removeDisplay(StatsDisplayMode.LineGraph));
+                Assert.Equal(boxes - 1, ProgramFixture.Ui(() => left.Controls.Count));
+                Assert.DoesNotContain(ProgramFixture.Ui(() => left.Controls.Cast<Control>().ToArray()), box => box.IsDisposed);
+            }
+            finally
+            {
+                ProgramFixture.Ui(() => window.Close());
+            }
         }
 
         [Fact]
